@@ -1,0 +1,1238 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using ATL;
+using Gdiplus;
+using std;
+
+internal partial class Module1
+{
+	/// <summary>
+	/// Reads the run of decimal digits starting at iBegin and stops at the first non-digit or the
+	/// end of the string. Subtracting 48 turns a digit character into its value, so "ab12x" from
+	/// index 2 gives 12. No digits, or digits that add up to zero such as "000", give -1. Callers
+	/// therefore cannot tell a literal zero from a missing number.
+	/// </summary>
+	internal unsafe static int GetInt(kz* sTemp, int iBegin)
+	{
+		int next;
+		int i;
+		int value = 0;
+		for (i = iBegin; i < hbz((la*)sTemp); i = next)
+		{
+			if (isdigit(hby((la*)sTemp, i)) == 0)
+			{
+				break;
+			}
+			value = value * 10 + hby((la*)sTemp, i) - 48;
+			next = i + 1;
+		}
+		int result;
+		if (value > 0)
+		{
+			result = value;
+		}
+		else
+		{
+			result = -1;
+		}
+		return result;
+	}
+
+	internal unsafe static void RedirWriteError(CMyRedir* self, sbyte* pszError)
+	{
+	}
+
+	/// <summary>
+	/// Shuts the redirector down in a fixed order. First the worker thread is stopped, then its
+	/// handle and the event at +8 are closed. After that the child process at +32 is terminated and
+	/// closed, then the two pipe handles at +24 and +28 are closed. Last, the stored thread id at
+	/// +12 is cleared.
+	/// </summary>
+	internal unsafe static void RedirectorClose(CRedirector* self)
+	{
+		CRedirector* threadHandle = (CRedirector*)((nint)self + 4);
+		CRedirector* firstPipe;
+		CRedirector* secondPipe;
+		if (*(int*)threadHandle != 0)
+		{
+			// A thread cannot wait on its own handle. When this runs on the worker thread itself,
+			// the signal and the wait are skipped and only the handles are closed.
+			if ((int)GetCurrentThreadId() != *(int*)((nint)self + 12))
+			{
+				SetEvent(*(int*)((nint)self + 8));
+				// 258 is WAIT_TIMEOUT. The thread gets 5000 ms to react to the event before it is
+				// terminated by force.
+				if (WaitForSingleObject(*(int*)threadHandle, 5000u) == 258)
+				{
+					TerminateThread(*(int*)threadHandle, 4294967294u);
+				}
+			}
+			RedirectorDestroyHandle(self, (void**)threadHandle);
+		}
+		RedirectorDestroyHandle(self, (void**)((nint)self + 8));
+		CRedirector* processHandle = (CRedirector*)((nint)self + 32);
+		uint process = (uint)(*(int*)processHandle);
+		if (process != 0)
+		{
+			TerminateProcess(process, 0u);
+		}
+		if (*(int*)processHandle != 0)
+		{
+			RedirectorDestroyHandle(self, (void**)processHandle);
+		}
+		firstPipe = (CRedirector*)((nint)self + 24);
+		if (*(int*)firstPipe != 0)
+		{
+			RedirectorDestroyHandle(self, (void**)firstPipe);
+		}
+		secondPipe = (CRedirector*)((nint)self + 28);
+		if (*(int*)secondPipe != 0)
+		{
+			RedirectorDestroyHandle(self, (void**)secondPipe);
+		}
+		*(int*)((nint)self + 12) = 0;
+	}
+
+	/// <summary>
+	/// Zeroing the slot after closing it makes a repeat call a no-op. That lets RedirectorClose run
+	/// more than once without closing a handle twice.
+	/// </summary>
+	internal unsafe static void RedirectorDestroyHandle(CRedirector* self, void** rhObject)
+	{
+		uint hObject = (uint)(*(int*)rhObject);
+		if (hObject != 0)
+		{
+			CloseHandle(hObject);
+			*(int*)rhObject = 0;
+		}
+	}
+
+	/// <summary>
+	/// Waits on the worker thread handle at +4. It returns the raw WaitForSingleObject result, so a
+	/// timeout shows up as 258.
+	/// </summary>
+	internal unsafe static int RedirectorWait(CRedirector* self, uint dwTimwout)
+	{
+		return (int)WaitForSingleObject(*(int*)((nint)self + 4), dwTimwout);
+	}
+
+	internal unsafe static CRuntimeClass* GetRuntimeClassInfo()
+	{
+		return hco();
+	}
+
+	internal unsafe static AFX_MSGMAP* HoverButtonGetMessageMap(CHoverButton* self)
+	{
+		return ekr();
+	}
+
+	/// <summary>
+	/// Mouse messages are relayed to the tooltip (TTM_RELAYEVENT, 1031) before the normal
+	/// pre-translation. Without the relay the tooltip would never see the pointer move over the
+	/// button.
+	/// </summary>
+	internal unsafe static int HoverButtonPreTranslateMessage(CHoverButton* self, tagMSG* pMsg)
+	{
+		ekv(self);
+		SendMessageW(*(int*)((nint)self + 224), 1031u, 0u, pMsg);
+		return hcu((CWnd*)self, pMsg);
+	}
+
+	/// <summary>
+	/// TTM_ACTIVATE (1025) is only sent when TTM_GETTOOLCOUNT (1037) reports at least one
+	/// registered tool.
+	/// </summary>
+	internal unsafe static void HoverButtonActivateTooltip(CHoverButton* self, int bActivate)
+	{
+		if (SendMessageW(*(int*)((nint)self + 224), 1037u, 0u, 0) != 0)
+		{
+			SendMessageW(*(int*)((nint)self + 224), 1025u, (uint)bActivate, 0);
+		}
+	}
+
+	/// <summary>
+	/// Sets the hover flag at +160 and clears the pressed flag at +184. The button is then
+	/// repainted without erasing its background.
+	/// </summary>
+	internal unsafe static int HoverButtonOnMouseHover(CHoverButton* self, uint wparam, int lparam)
+	{
+		*(int*)((nint)self + 184) = 0;
+		*(int*)((nint)self + 160) = 1;
+		InvalidateRect(*(int*)((nint)self + 32), 0, 0);
+		return 0;
+	}
+
+	internal unsafe static int HoverButtonOnMouseLeave(CHoverButton* self, uint wparam, int lparam)
+	{
+		// When hcc returns zero, the hover and pressed state is left as it is and nothing is
+		// repainted.
+		if (hcc((CWnd*)self) == 0)
+		{
+			return 0;
+		}
+		*(int*)((nint)self + 180) = 0;
+		*(int*)((nint)self + 184) = 0;
+		*(int*)((nint)self + 160) = 0;
+		InvalidateRect(*(int*)((nint)self + 32), 0, 0);
+		return 0;
+	}
+
+	/// <summary>
+	/// Pressed and hover are exclusive: pressing sets +184 and clears +160. Release clears both,
+	/// and also +180.
+	/// </summary>
+	internal unsafe static int HoverButtonOnLButtonDown(CHoverButton* self)
+	{
+		*(int*)((nint)self + 184) = 1;
+		*(int*)((nint)self + 160) = 0;
+		hcb((CWnd*)self, 0);
+		InvalidateRect(*(int*)((nint)self + 32), 0, 0);
+		return 0;
+	}
+
+	internal unsafe static int HoverButtonOnLButtonUp(CHoverButton* self)
+	{
+		*(int*)((nint)self + 180) = 0;
+		*(int*)((nint)self + 184) = 0;
+		*(int*)((nint)self + 160) = 0;
+		hcb((CWnd*)self, 1);
+		InvalidateRect(*(int*)((nint)self + 32), 0, 0);
+		return 0;
+	}
+
+	internal unsafe static void WndInvalidate(CWnd* self, int bErase)
+	{
+		InvalidateRect(*(int*)((nint)self + 32), 0, bErase);
+	}
+
+	internal unsafe static int GetObject(void* h, int c, void* pv)
+	{
+		return GetObjectW(h, c, pv);
+	}
+
+	/// <summary>
+	/// 24 is the size of BITMAP in a 32-bit build: four 4-byte fields, two 2-byte fields and a
+	/// 4-byte bits pointer.
+	/// </summary>
+	internal unsafe static int BitmapGetBitmap(CBitmap* self, tagBITMAP* pBitMap)
+	{
+		return GetObjectW(*(int*)((nint)self + 4), 24, (void*)pBitMap);
+	}
+
+	internal unsafe static HINSTANCE__* AfxGetInstanceHandle()
+	{
+		return (HINSTANCE__*)(*(int*)((nint)AfxGetModuleState() + 8));
+	}
+
+	/// <summary>
+	/// A null source DC is passed on as a null HDC. That only works with raster operations that do
+	/// not read a source.
+	/// </summary>
+	internal unsafe static int DCBitBlt(CDC* self, int x, int y, int nWidth, int nHeight, CDC* pSrcDC, int xSrc, int ySrc, uint dwRop)
+	{
+		HDC__* hdcSrc = ((pSrcDC != null) ? ((HDC__*)(*(int*)((nint)pSrcDC + 4))) : null);
+		return BitBlt(*(int*)((nint)self + 4), x, y, nWidth, nHeight, hdcSrc, xSrc, ySrc, dwRop);
+	}
+
+	internal unsafe static CPoint* PointInit(CPoint* self, int initX, int initY)
+	{
+		*(int*)self = initX;
+		*(int*)((nint)self + 4) = initY;
+		return self;
+	}
+
+	internal unsafe static void* GdiObjectGetSafeHandle(CGdiObject* self)
+	{
+		int result = ((self != null) ? (*(int*)((nint)self + 4)) : 0);
+		return (void*)result;
+	}
+
+	internal unsafe static CBitmap* DCSelectBitmap(CDC* self, CBitmap* pBitmap)
+	{
+		return (CBitmap*)hcg(*(int*)((nint)self + 4), (pBitmap != null) ? ((void*)(*(int*)((nint)pBitmap + 4))) : null);
+	}
+
+	internal unsafe static HDC__* DCGetSafeHdc(CDC* self)
+	{
+		return (self != null) ? ((HDC__*)(*(int*)((nint)self + 4))) : null;
+	}
+
+	internal unsafe static int DCCreateCompatibleDC(CDC* self, CDC* pDC)
+	{
+		return hch(self, CreateCompatibleDC((pDC != null) ? ((HDC__*)(*(int*)((nint)pDC + 4))) : null));
+	}
+
+	internal unsafe static void* AllocateObject(uint nSize)
+	{
+		return @new(nSize);
+	}
+
+	internal unsafe static void ToolTipActivate(CToolTipCtrl* self, int bActivate)
+	{
+		SendMessageW(*(int*)((nint)self + 32), 1025u, (uint)bActivate, 0);
+	}
+
+	internal unsafe static tagRECT* RectToLPRect(CRect* self)
+	{
+		return (tagRECT*)self;
+	}
+
+	internal unsafe static void WndGetClientRect(CWnd* self, tagRECT* lpRect)
+	{
+		GetClientRect(*(int*)((nint)self + 32), lpRect);
+	}
+
+	internal unsafe static CRect* RectInit(CRect* self)
+	{
+		*(int*)self = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
+		*(int*)((nint)self + 12) = 0;
+		return self;
+	}
+
+	internal unsafe static int ToolTipGetToolCount(CToolTipCtrl* self)
+	{
+		return SendMessageW(*(int*)((nint)self + 32), 1037u, 0u, 0);
+	}
+
+	internal unsafe static int SendMessage([In] HWND__* hWnd, [In] uint Msg, [In] uint wParam, [In] int lParam)
+	{
+		return SendMessageW(hWnd, Msg, wParam, lParam);
+	}
+
+	internal unsafe static void ToolTipRelayEvent(CToolTipCtrl* self, tagMSG* lpMsg)
+	{
+		SendMessageW(*(int*)((nint)self + 32), 1031u, 0u, lpMsg);
+	}
+
+	internal unsafe static void WndOnMouseMove(CWnd* self, uint nFlags, CPoint point)
+	{
+		hcn(self);
+	}
+
+	internal unsafe static CSize* SizeInit(CSize* self)
+	{
+		*(int*)self = 0;
+		*(int*)((nint)self + 4) = 0;
+		return self;
+	}
+
+	internal unsafe static CObject* ObjectInit(CObject* self)
+	{
+		return self;
+	}
+
+	internal unsafe static void ObjectDestroy(CObject* self)
+	{
+	}
+
+	internal unsafe static void BaseDlgSetPaintManager(CBaseDlgUI* self, [In] DuiLib.CPaintManagerUI* pPaintMgr)
+	{
+		*(int*)((nint)self + 16) = (int)pPaintMgr;
+	}
+
+	internal unsafe static nl* SrcFileIteratorInit(nl* self)
+	{
+		*(int*)self = 0;
+		return self;
+	}
+
+	internal unsafe static nm* TemplateIteratorInit(nm* self)
+	{
+		*(int*)self = 0;
+		return self;
+	}
+
+	internal unsafe static void MainDlgClose(CMainDlgUI* self)
+	{
+		gzy((DuiLib.CWindowWnd*)self);
+	}
+
+	internal unsafe static void MainDlgSetDpi(CMainDlgUI* self, int DPI)
+	{
+		haa((DuiLib.CPaintManagerUI*)((nint)self + 48), DPI);
+	}
+
+	/// <summary>
+	/// Timer id 1002 fires every 600 ms on the window of g_pMainDlgUI, not on self. The counter at
+	/// +1912 is reset on both start and stop.
+	/// </summary>
+	internal unsafe static void MainDlgStartTimer(CMainDlgUI* self)
+	{
+		*(int*)((nint)self + 1912) = 0;
+		SetTimer(hak((DuiLib.CWindowWnd*)g_pMainDlgUI), 1002u, 600u, 0);
+	}
+
+	internal unsafe static void MainDlgStopTimer(CMainDlgUI* self, int wm_res)
+	{
+		// The id must match the one passed to SetTimer in MainDlgStartTimer, or the timer keeps
+		// running.
+		KillTimer(hak((DuiLib.CWindowWnd*)g_pMainDlgUI), 1002u);
+		enq(self, wm_res);
+		*(int*)((nint)self + 1912) = 0;
+	}
+
+	internal unsafe static TemplateInfo** TemplateIteratorGet(nm* self)
+	{
+		return (TemplateInfo**)(*(int*)self);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool TemplateConstIteratorNotEqual([In] ms* self, [In] ms* _Right)
+	{
+		return (byte)(((byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) == 0) ? 1u : 0u) != 0;
+	}
+
+	internal unsafe static ms* TemplateConstIteratorInit(ms* self)
+	{
+		*(int*)self = 0;
+		return self;
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileIteratorGet(nl* self)
+	{
+		return (SrcFileInfo**)(*(int*)self);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool SrcFileConstIteratorNotEqual([In] mr* self, [In] mr* _Right)
+	{
+		return (byte)(((byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) == 0) ? 1u : 0u) != 0;
+	}
+
+	internal unsafe static mr* SrcFileConstIteratorInit(mr* self)
+	{
+		*(int*)self = 0;
+		return self;
+	}
+
+	internal unsafe static void StringAssign(eo* self, ep* _Newstr)
+	{
+		StringAssignFrom((em*)((nint)self + 4), _Newstr);
+	}
+
+	/// <summary>
+	/// The list is three pointers: first at +0, last at +4 and end of capacity at +8. Each element
+	/// is a 4-byte pointer, so 12 bytes between first and last means 3 elements. An index equal to
+	/// or above the size goes to eqi before the address is formed.
+	/// </summary>
+	internal unsafe static TemplateInfo** TemplateListAt([In] nn* self, [In] uint _Pos)
+	{
+		int begin = *(int*)self;
+		if ((uint)((*(int*)((nint)self + 4) - begin) >> 2) <= _Pos)
+		{
+			eqi();
+		}
+		return (TemplateInfo**)((int)(_Pos * 4) + begin);
+	}
+
+	internal unsafe static nm* TemplateListEnd([In] nn* self, nm* result)
+	{
+		*(int*)result = *(int*)((nint)self + 4);
+		return result;
+	}
+
+	internal unsafe static nm* TemplateListBegin([In] nn* self, nm* result)
+	{
+		*(int*)result = *(int*)self;
+		return result;
+	}
+
+	/// <summary>
+	/// Clearing only moves last back to first. The TemplateInfo objects the slots point to are not
+	/// freed here, and capacity is kept.
+	/// </summary>
+	internal unsafe static void TemplateListClear([In][Out] nn* self)
+	{
+		int first = *(int*)self;
+		if (first != *(int*)((nint)self + 4))
+		{
+			*(int*)((nint)self + 4) = first;
+		}
+	}
+
+	internal unsafe static void TemplateListPushBack(nn* self, TemplateInfo** _Val)
+	{
+		erb(self, _Val);
+	}
+
+	internal unsafe static void TemplateListDestroy(nn* self)
+	{
+		eqj(self);
+	}
+
+	internal unsafe static nn* TemplateListInit(nn* self)
+	{
+		*(int*)self = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
+		return self;
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileListAt([In] no* self, [In] uint _Pos)
+	{
+		int begin = *(int*)self;
+		if ((uint)((*(int*)((nint)self + 4) - begin) >> 2) <= _Pos)
+		{
+			eqm();
+		}
+		return (SrcFileInfo**)((int)(_Pos * 4) + begin);
+	}
+
+	internal unsafe static uint SrcFileListSize([In] no* self)
+	{
+		return (uint)(*(int*)((nint)self + 4) - *(int*)self >> 2);
+	}
+
+	internal unsafe static nl* SrcFileListEnd([In] no* self, nl* result)
+	{
+		*(int*)result = *(int*)((nint)self + 4);
+		return result;
+	}
+
+	internal unsafe static nl* SrcFileListBegin([In] no* self, nl* result)
+	{
+		*(int*)result = *(int*)self;
+		return result;
+	}
+
+	internal unsafe static void SrcFileListClear([In][Out] no* self)
+	{
+		int first = *(int*)self;
+		if (first != *(int*)((nint)self + 4))
+		{
+			*(int*)((nint)self + 4) = first;
+		}
+	}
+
+	internal unsafe static void SrcFileListPushBack(no* self, SrcFileInfo** _Val)
+	{
+		eri(self, _Val);
+	}
+
+	internal unsafe static void SrcFileListDestroy(no* self)
+	{
+		eqn(self);
+	}
+
+	internal unsafe static no* SrcFileListInit(no* self)
+	{
+		*(int*)self = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
+		return self;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool StringEquals([In] kz* str1, [In] kz* str2)
+	{
+		return (byte)((hdb(str1, hbs((la*)str2)) == 0) ? 1u : 0u) != 0;
+	}
+
+	internal unsafe static nm* TemplateIteratorInit(nm* self, TemplateInfo** pointer, _Container_base0* container)
+	{
+		*(int*)self = (int)pointer;
+		return self;
+	}
+
+	internal unsafe static nl* SrcFileIteratorInit(nl* self, SrcFileInfo** pointer, _Container_base0* container)
+	{
+		*(int*)self = (int)pointer;
+		return self;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool TemplateConstIteratorEqual([In] ms* self, [In] ms* _Right)
+	{
+		return (byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) != 0;
+	}
+
+	internal unsafe static ms* TemplateConstIteratorIncrement(ms* self)
+	{
+		*(int*)self += 4;
+		return self;
+	}
+
+	internal unsafe static TemplateInfo** TemplateConstIteratorGet(ms* self)
+	{
+		return (TemplateInfo**)(*(int*)self);
+	}
+
+	internal unsafe static ms* TemplateConstIteratorInit(ms* self, TemplateInfo** _Parg, _Container_base0* _Pvector)
+	{
+		*(int*)self = (int)_Parg;
+		return self;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool SrcFileConstIteratorEqual([In] mr* self, [In] mr* _Right)
+	{
+		return (byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) != 0;
+	}
+
+	internal unsafe static mr* SrcFileConstIteratorIncrement(mr* self)
+	{
+		*(int*)self += 4;
+		return self;
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileConstIteratorGet(mr* self)
+	{
+		return (SrcFileInfo**)(*(int*)self);
+	}
+
+	internal unsafe static mr* SrcFileConstIteratorInit(mr* self, SrcFileInfo** _Parg, _Container_base0* _Pvector)
+	{
+		*(int*)self = (int)_Parg;
+		return self;
+	}
+
+	/// <summary>
+	/// The source string keeps its characters inline while its capacity at +20 is below 8, and in a
+	/// heap buffer addressed from +0 otherwise. The length is read from +16. With capacity 7 the
+	/// inline bytes are used; with 8 or more the stored pointer is used.
+	/// </summary>
+	internal unsafe static void StringAssignFrom(em* self, ep* _Newstr)
+	{
+		dyg(self);
+		char* text = (char*)_Newstr;
+		if (8u <= (uint)(*(int*)((nint)_Newstr + 20)))
+		{
+			text = (char*)(*(int*)_Newstr);
+		}
+		eqq(self, text, (uint)(*(int*)((nint)_Newstr + 16)), *(int*)((nint)self + 60));
+	}
+
+	internal unsafe static np* TemplateListGetAllocator(nn* self)
+	{
+		return (np*)self;
+	}
+
+	internal unsafe static void TemplateListOrphanRange([In] nn* self, [In][Out] TemplateInfo** first, TemplateInfo** last)
+	{
+	}
+
+	internal unsafe static nq* SrcFileListGetAllocator(no* self)
+	{
+		return (nq*)self;
+	}
+
+	internal unsafe static void SrcFileListOrphanRange([In] no* self, [In][Out] SrcFileInfo** first, SrcFileInfo** last)
+	{
+	}
+
+	internal unsafe static void TemplateIteratorCompat([In][Out] ms* self, [In] ms* _Right)
+	{
+	}
+
+	internal unsafe static void SrcFileIteratorCompat([In][Out] mr* self, [In] mr* _Right)
+	{
+	}
+
+	internal unsafe static np* TemplateValueGetAllocator(nr* self)
+	{
+		return (np*)self;
+	}
+
+	internal unsafe static nq* SrcFileValueGetAllocator(ns* self)
+	{
+		return (nq*)self;
+	}
+
+	internal unsafe static nt* TemplateValueForward([In] nt* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void TemplateDestroyRange(TemplateInfo** _First, [In] TemplateInfo** _Last, np* _Al)
+	{
+	}
+
+	internal unsafe static TemplateInfo** TemplateMoveRange(TemplateInfo** _First, TemplateInfo** _Last, TemplateInfo** _Dest)
+	{
+		return TemplateCopyMemory(_First, _Last, _Dest);
+	}
+
+	internal unsafe static TemplateInfo** TemplateUnfancy([In] TemplateInfo** _Ptr)
+	{
+		return _Ptr;
+	}
+
+	internal unsafe static void TemplateDestroyElement(np* allocator, [In] TemplateInfo** _Ptr)
+	{
+	}
+
+	/// <summary>
+	/// Shrinking just moves last. Growing within capacity value-initializes the new slots in place.
+	/// Growing past capacity is handed to err, which also sets the new size.
+	/// </summary>
+	internal unsafe static void TemplateListResize([In][Out] nn* self, uint _Newsize, [In] _Value_init_tag* _Val)
+	{
+		int last = *(int*)((nint)self + 4);
+		int first = *(int*)self;
+		uint size = (uint)((last - first) >> 2);
+		if (_Newsize < size)
+		{
+			*(int*)((nint)self + 4) = (int)_Newsize * 4 + first;
+		}
+		else if (_Newsize > size)
+		{
+			if (_Newsize > (uint)(*(int*)((nint)self + 8) - first >> 2))
+			{
+				err(self, _Newsize, _Val);
+				return;
+			}
+			TemplateInfo** begin = (TemplateInfo**)last;
+			*(int*)((nint)self + 4) = (int)TemplateValueConstruct(begin, _Newsize - size, (np*)self);
+		}
+	}
+
+	internal unsafe static nr* TemplateValueInit(nr* self, _Zero_then_variadic_args_t tag)
+	{
+		*(int*)self = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
+		return self;
+	}
+
+	internal unsafe static nv* SrcFileDataForward([In] nv* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void SrcFileDestroyRange(SrcFileInfo** _First, [In] SrcFileInfo** _Last, nq* _Al)
+	{
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileMoveRange(SrcFileInfo** _First, SrcFileInfo** _Last, SrcFileInfo** _Dest)
+	{
+		return SrcFileCopyMemory(_First, _Last, _Dest);
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileUnfancy([In] SrcFileInfo** _Ptr)
+	{
+		return _Ptr;
+	}
+
+	internal unsafe static void SrcFileDestroyElement(nq* allocator, [In] SrcFileInfo** _Ptr)
+	{
+	}
+
+	internal unsafe static ns* SrcFileValueInit(ns* self, _Zero_then_variadic_args_t tag)
+	{
+		*(int*)self = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
+		return self;
+	}
+
+	internal unsafe static nt* TemplateDataInit(nt* self)
+	{
+		*(int*)self = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
+		return self;
+	}
+
+	internal unsafe static np* TemplateAllocatorInit(np* self)
+	{
+		return self;
+	}
+
+	internal unsafe static nv* SrcFileDataInit(nv* self)
+	{
+		*(int*)self = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
+		return self;
+	}
+
+	internal unsafe static nq* SrcFileAllocatorInit(nq* self)
+	{
+		return self;
+	}
+
+	/// <summary>
+	/// memmove is used so that the source and destination ranges may overlap. The return value is
+	/// the end of the written destination range.
+	/// </summary>
+	internal unsafe static TemplateInfo** TemplateCopyMemory(TemplateInfo** _First, [In] TemplateInfo** _Last, TemplateInfo** _Dest)
+	{
+		uint byteCount = (uint)(int)_Last - (uint)_First;
+		memmove((void*)_Dest, _First, byteCount);
+		return (TemplateInfo**)((int)byteCount + (nint)_Dest);
+	}
+
+	internal unsafe static TemplateInfo** TemplateDereference([In] TemplateInfo*** _Val)
+	{
+		return (TemplateInfo**)(*(int*)_Val);
+	}
+
+	internal unsafe static TemplateInfo** TemplateIdentity([In] TemplateInfo** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static TemplateInfo** TemplateValueConstruct(TemplateInfo** _First, uint _Count, np* _Al)
+	{
+		TemplateInfo** last = (TemplateInfo**)((int)(_Count * 4) + (nint)_First);
+		esv(_First, last);
+		return last;
+	}
+
+	internal unsafe static TemplateInfo** TemplateUnwrap([In] TemplateInfo** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileCopyMemory(SrcFileInfo** _First, SrcFileInfo** _Last, SrcFileInfo** _Dest)
+	{
+		uint byteCount = (uint)(int)_Last - (uint)_First;
+		memmove((void*)_Dest, _First, byteCount);
+		return (SrcFileInfo**)((int)byteCount + (nint)_Dest);
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileDereference([In] SrcFileInfo*** _Val)
+	{
+		return (SrcFileInfo**)(*(int*)_Val);
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileUnwrap([In] SrcFileInfo** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileUnchecked([In] SrcFileInfo** _Arg)
+	{
+		return _Arg;
+	}
+
+	/// <summary>
+	/// Setting the start equal to the current position marks everything as committed, so the
+	/// guard's teardown has nothing left to undo.
+	/// </summary>
+	internal unsafe static TemplateInfo** TemplateGuardRelease(nx* self)
+	{
+		int current = *(int*)((nint)self + 4);
+		*(int*)self = current;
+		return (TemplateInfo**)current;
+	}
+
+	internal unsafe static void TemplateGuardDestroy(nx* self)
+	{
+	}
+
+	internal unsafe static nx* TemplateGuardInit(nx* self, TemplateInfo** _Dest, np* _Al_)
+	{
+		*(int*)self = (int)_Dest;
+		*(int*)((nint)self + 4) = (int)_Dest;
+		*(int*)((nint)self + 8) = (int)_Al_;
+		return self;
+	}
+
+	/// <summary>
+	/// Capacity grows by half again, so 10 slots become 15. If the requested size is larger, such
+	/// as 20, that size is used instead. The comparison against the maximum minus half avoids
+	/// unsigned overflow and clamps at 1073741823 elements.
+	/// </summary>
+	internal unsafe static uint TemplateListCalculateGrowth([In] nn* self, uint _Newsize)
+	{
+		uint capacity = (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
+		uint half = capacity >> 1;
+		if (capacity > 1073741823 - half)
+		{
+			return 1073741823u;
+		}
+		uint grown = half + capacity;
+		return (grown < _Newsize) ? _Newsize : grown;
+	}
+
+	internal unsafe static uint TemplateListMaxSize([In] nn* self)
+	{
+		return 1073741823u;
+	}
+
+	/// <summary>
+	/// 1073741823 is the largest count whose size in 4-byte pointers still fits in 32 bits.
+	/// Requests of 4096 bytes or more go through dvy, smaller ones through new, and a zero count
+	/// yields null.
+	/// </summary>
+	internal unsafe static TemplateInfo** TemplateAllocate([In][Out] np* self, uint _Count)
+	{
+		if (_Count > 1073741823)
+		{
+			dvx();
+		}
+		uint byteCount = _Count * 4;
+		void* result = ((byteCount >= 4096) ? dvy(byteCount) : ((byteCount != 0) ? @new(byteCount) : null));
+		return (TemplateInfo**)result;
+	}
+
+	internal unsafe static uint SrcFileListCalculateGrowth([In] no* self, uint _Newsize)
+	{
+		uint capacity = (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
+		uint half = capacity >> 1;
+		if (capacity > 1073741823 - half)
+		{
+			return 1073741823u;
+		}
+		uint grown = half + capacity;
+		return (grown < _Newsize) ? _Newsize : grown;
+	}
+
+	internal unsafe static uint SrcFileListMaxSize([In] no* self)
+	{
+		return 1073741823u;
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileAllocate([In][Out] nq* self, uint _Count)
+	{
+		if (_Count > 1073741823)
+		{
+			dvx();
+		}
+		uint byteCount = _Count * 4;
+		void* result = ((byteCount >= 4096) ? dvy(byteCount) : ((byteCount != 0) ? @new(byteCount) : null));
+		return (SrcFileInfo**)result;
+	}
+
+	internal unsafe static np* TemplateListGetAllocatorRef([In] nn* self)
+	{
+		return (np*)self;
+	}
+
+	internal unsafe static uint TemplateListCapacity([In] nn* self)
+	{
+		return (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
+	}
+
+	internal unsafe static uint TemplateAllocatorMaxSize([In] np* allocator)
+	{
+		return 1073741823u;
+	}
+
+	internal unsafe static nq* SrcFileListGetAllocatorRef([In] no* self)
+	{
+		return (nq*)self;
+	}
+
+	internal unsafe static uint SrcFileListCapacity([In] no* self)
+	{
+		return (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
+	}
+
+	internal unsafe static uint SrcFileAllocatorMaxSize([In] nq* allocator)
+	{
+		return 1073741823u;
+	}
+
+	internal unsafe static np* TemplateValueGetAllocatorRef(nr* self)
+	{
+		return (np*)self;
+	}
+
+	internal unsafe static nq* SrcFileValueGetAllocatorRef(ns* self)
+	{
+		return (nq*)self;
+	}
+
+	internal unsafe static TemplateInfo** TemplateUninitializedMove(TemplateInfo** _First, TemplateInfo** _Last, TemplateInfo** _Dest, np* _Al)
+	{
+		TemplateCopyMemory(_First, _Last, _Dest);
+		return (TemplateInfo**)((nint)(_Last - _First) * 4 + (nint)_Dest);
+	}
+
+	internal unsafe static TemplateInfo** TemplateIteratorDereference(TemplateInfo*** _It)
+	{
+		return (TemplateInfo**)(*(int*)_It);
+	}
+
+	internal unsafe static void TemplateConstruct(TemplateInfo** _Obj, TemplateInfo** source)
+	{
+		*(int*)_Obj = *(int*)source;
+	}
+
+	internal unsafe static void TemplateAllocatorConstruct(np* allocator, TemplateInfo** _Ptr, TemplateInfo** source)
+	{
+		*(int*)_Ptr = *(int*)source;
+	}
+
+	internal unsafe static void SrcFileConstruct(SrcFileInfo** _Obj, SrcFileInfo** source)
+	{
+		*(int*)_Obj = *(int*)source;
+	}
+
+	internal unsafe static void SrcFileAllocatorConstruct(nq* allocator, SrcFileInfo** _Ptr, SrcFileInfo** source)
+	{
+		*(int*)_Ptr = *(int*)source;
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileUninitializedMove(SrcFileInfo** _First, SrcFileInfo** _Last, SrcFileInfo** _Dest, nq* _Al)
+	{
+		SrcFileCopyMemory(_First, _Last, _Dest);
+		return (SrcFileInfo**)((nint)(_Last - _First) * 4 + (nint)_Dest);
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileIteratorDereference(SrcFileInfo*** _It)
+	{
+		return (SrcFileInfo**)(*(int*)_It);
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileGuardRelease(ny* self)
+	{
+		int current = *(int*)((nint)self + 4);
+		*(int*)self = current;
+		return (SrcFileInfo**)current;
+	}
+
+	internal unsafe static void SrcFileGuardDestroy(ny* self)
+	{
+	}
+
+	internal unsafe static ny* SrcFileGuardInit(ny* self, SrcFileInfo** _Dest, nq* _Al_)
+	{
+		*(int*)self = (int)_Dest;
+		*(int*)((nint)self + 4) = (int)_Dest;
+		*(int*)((nint)self + 8) = (int)_Al_;
+		return self;
+	}
+
+	internal unsafe static TemplateInfo** TemplateForward([In] TemplateInfo** _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void* TemplateVoidify([In] TemplateInfo** _It)
+	{
+		return _It;
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileForward([In] SrcFileInfo** _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void* SrcFileVoidify([In] SrcFileInfo** _It)
+	{
+		return _It;
+	}
+
+	internal unsafe static TemplateInfo** TemplateForwardArg([In] TemplateInfo** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void TemplateAllocatorConstructCopy(np* allocator, TemplateInfo** _Ptr, [In] TemplateInfo** source)
+	{
+		*(int*)_Ptr = *(int*)source;
+	}
+
+	internal unsafe static SrcFileInfo** SrcFileForwardArg([In] SrcFileInfo** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void SrcFileAllocatorConstructCopy(nq* allocator, SrcFileInfo** _Ptr, [In] SrcFileInfo** source)
+	{
+		*(int*)_Ptr = *(int*)source;
+	}
+
+	/// <summary>
+	/// Counts above 1073741823 are rejected through dvx, since count × 4 would no longer fit in 32
+	/// bits.
+	/// </summary>
+	internal static uint GetPointerArraySize(uint _Count)
+	{
+		if (_Count > 1073741823)
+		{
+			dvx();
+		}
+		return _Count * 4;
+	}
+
+	internal unsafe static void delete(void* pointer, void* place, bo.__clr_placement_new_t tag)
+	{
+	}
+
+	/// <summary>
+	/// Placement form: no memory is allocated, and the given address is returned as the object's
+	/// location.
+	/// </summary>
+	internal unsafe static void* @new(uint size, void* _Where, bo.__clr_placement_new_t tag)
+	{
+		return _Where;
+	}
+
+	internal unsafe static __POSITION* FileDialogGetStartPosition(CFileDialog* self)
+	{
+		return (__POSITION*)(*(int*)((nint)hde(self) + 28));
+	}
+
+	internal unsafe static int CopyFile(char* lpExistingFileName, char* lpNewFileName, int bFailIfExists)
+	{
+		return CopyFileW(lpExistingFileName, lpNewFileName, bFailIfExists);
+	}
+
+	internal unsafe static uint GetPrivateProfileInt(char* lpAppName, char* lpKeyName, int nDefault, char* lpFileName)
+	{
+		return GetPrivateProfileIntW(lpAppName, lpKeyName, nDefault, lpFileName);
+	}
+
+	internal unsafe static int WndSendMessage(CWnd* self, uint message, uint wParam, int lParam)
+	{
+		return SendMessageW(*(int*)((nint)self + 32), message, wParam, lParam);
+	}
+
+	internal unsafe static int WndSendMessageEx(CWnd* self, uint message, uint wParam, int lParam)
+	{
+		return SendMessageW(*(int*)((nint)self + 32), message, wParam, lParam);
+	}
+
+	/// <summary>
+	/// Only a non-zero status is stored. A later Ok result returns 0 without clearing an earlier
+	/// recorded error.
+	/// </summary>
+	internal unsafe static Status ImageSetStatus(Image* self, Status status)
+	{
+		if (status != 0)
+		{
+			*(int*)((nint)self + 8) = (int)status;
+			return status;
+		}
+		return (Status)0;
+	}
+
+	internal unsafe static void* GdiplusAlloc(uint in_size)
+	{
+		return GdipAlloc(in_size);
+	}
+
+	internal unsafe static void GdiplusDelete(void* in_pVoid)
+	{
+		GdipFree(in_pVoid);
+	}
+
+	internal unsafe static void GdiplusDeleteArray(void* in_pVoid)
+	{
+		GdipFree(in_pVoid);
+	}
+
+	internal unsafe static void ImageSetNativeImage(Image* self, GpImage* nativeImage)
+	{
+		*(int*)((nint)self + 4) = (int)nativeImage;
+	}
+
+	/// <summary>
+	/// Fills *_Time as well when the pointer is non-null, and returns the same value.
+	/// </summary>
+	internal unsafe static long GetTime64(long* _Time)
+	{
+		return _time64(_Time);
+	}
+
+	internal unsafe static uint FormatMessage(uint dwFlags, void* lpSource, uint dwMessageId, uint dwLanguageId, char* lpBuffer, uint nSize, sbyte** Arguments)
+	{
+		return FormatMessageW(dwFlags, lpSource, dwMessageId, dwLanguageId, lpBuffer, nSize, Arguments);
+	}
+
+	/// <summary>
+	/// -2147024882 is E_OUTOFMEMORY and becomes a memory exception. Every other HRESULT becomes an
+	/// OLE exception. Both throw, so this never returns normally.
+	/// </summary>
+	internal static void ThrowComError(int hr)
+	{
+		if (hr == -2147024882)
+		{
+			AfxThrowMemoryException();
+		}
+		AfxThrowOleException(hr);
+	}
+
+	[SpecialName]
+	internal unsafe static CComBSTR* ComBstrCopy(CComBSTR* self, [In] CComBSTR* src)
+	{
+		char* copy = ComBstrCopyString(src);
+		*(int*)self = (int)copy;
+		// Throws only when the source held a BSTR but the copy came back null. A null source gives
+		// a null copy without error.
+		if ((byte)((*(int*)src == 0) ? 1u : 0u) == 0 && (byte)(((nint)copy == 0) ? 1u : 0u) != 0)
+		{
+			ThrowComError(-2147024882);
+		}
+		return self;
+	}
+
+	internal unsafe static char* ComBstrCopyString([In] CComBSTR* self)
+	{
+		uint bstr = (uint)(*(int*)self);
+		if ((byte)((bstr == 0) ? 1u : 0u) != 0)
+		{
+			return null;
+		}
+		// Copying by byte length keeps any embedded null characters and odd byte counts that a
+		// character-based copy would drop.
+		uint byteLen = ((bstr != 0) ? SysStringByteLen(bstr) : 0);
+		uint source = (uint)(*(int*)self);
+		return SysAllocStringByteLen(source, byteLen);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool ComBstrIsEmpty([In] CComBSTR* self)
+	{
+		return (byte)((*(int*)self == 0) ? 1u : 0u) != 0;
+	}
+
+	/// <summary>
+	/// The type is set to VT_EMPTY (0) before VariantCopy. That way the copy does not try to clear
+	/// whatever uninitialized bytes the destination held.
+	/// </summary>
+	[SpecialName]
+	internal unsafe static CComVariant* ComVariantCopy(CComVariant* self, [In] CComVariant* varSrc)
+	{
+		*(short*)self = 0;
+		int hr = VariantCopy((tagVARIANT*)self, (tagVARIANT*)varSrc);
+		// On failure the destination becomes VT_ERROR (10) with the HRESULT at +8, so it still
+		// holds a valid variant when the exception is thrown.
+		if (hr < 0)
+		{
+			*(short*)self = 10;
+			*(int*)((nint)self + 8) = hr;
+			ThrowComError(hr);
+		}
+		return self;
+	}
+
+	internal unsafe static int ComVariantInternalCopy(CComVariant* self, [In] tagVARIANT* pSrc)
+	{
+		return VariantCopy((tagVARIANT*)self, pSrc);
+	}
+
+	/// <summary>
+	/// Unlike ComVariantCopy, the type is not reset here. VariantCopy clears the destination first,
+	/// so self must already hold a valid variant.
+	/// </summary>
+	internal unsafe static void ComVariantCopyChecked(CComVariant* self, [In] tagVARIANT* pSrc)
+	{
+		int hr = VariantCopy((tagVARIANT*)self, pSrc);
+		if (hr < 0)
+		{
+			*(short*)self = 10;
+			*(int*)((nint)self + 8) = hr;
+			ThrowComError(hr);
+		}
+	}
+
+	[SpecialName]
+	internal unsafe static CFileTimeSpan* FileTimeSpanCopy(CFileTimeSpan* self, [In] CFileTimeSpan* span)
+	{
+		*(long*)self = *(long*)span;
+		return self;
+	}
+
+	internal static int _AfxInitManaged()
+	{
+		return 0;
+	}
+}

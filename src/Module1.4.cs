@@ -1,0 +1,1227 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+
+internal partial class Module1
+{
+	internal static unsafe uint GetPrivateProfileString(char* lpAppName, char* lpKeyName, char* lpDefault, char* lpReturnedString, uint nSize, char* lpFileName)
+	{
+		return GetPrivateProfileStringW(lpAppName, lpKeyName, lpDefault, lpReturnedString, nSize, lpFileName);
+	}
+
+	/// <summary>
+	/// Values that are zero or negative as an int pass through unchanged; a positive Win32 code
+	/// keeps its low 16 bits under the 0x8007 prefix. For example, 5 becomes 0x80070005.
+	/// </summary>
+	internal static int HRESULT_FROM_WIN32(uint x)
+	{
+		uint hr;
+		if ((int)x <= 0)
+		{
+			hr = x;
+		}
+		else
+		{
+			hr = (x & 0xFFFFu) | 0x80070000u;
+		}
+
+		return (int)hr;
+	}
+
+	/// <summary>
+	/// The product is taken in 64 bits so that overflow can be detected. On overflow a negative
+	/// HRESULT is returned and *piResult is left untouched; for example, 65536 * 65536 = 4294967296
+	/// fails.
+	/// </summary>
+	internal unsafe static int AtlMultiplyUInt(uint* piResult, uint iLeft, uint iRight)
+	{
+		ulong product = (ulong)iLeft * (ulong)iRight;
+		if (product > 4294967295L)
+		{
+			return -2147024362;
+		}
+
+		*piResult = (uint)product;
+		return 0;
+	}
+
+	internal unsafe static int AtlMultiplyULong(uint* piResult, uint iLeft, uint iRight)
+	{
+		ulong product = (ulong)iLeft * (ulong)iRight;
+		if (product > 4294967295L)
+		{
+			return -2147024362;
+		}
+
+		*piResult = (uint)product;
+		return 0;
+	}
+
+	internal unsafe static void CComCriticalSection_Construct(ATL.CComCriticalSection* self)
+	{
+	}
+
+	/// <summary>
+	/// Returns 0 on success. If hfw returns zero, the thread's last error is turned into a negative
+	/// HRESULT by the same rule as HRESULT_FROM_WIN32.
+	/// </summary>
+	internal unsafe static int CComCriticalSection_Init(ATL.CComCriticalSection* self)
+	{
+		uint error = 0u;
+		uint hr = 0u;
+		if (hfw((_RTL_CRITICAL_SECTION*)self, 0u, 0u) == 0)
+		{
+			error = GetLastError();
+			uint converted;
+			if ((int)error <= 0)
+			{
+				converted = error;
+			}
+			else
+			{
+				converted = (error & 0xFFFFu) | 0x80070000u;
+			}
+
+			hr = converted;
+		}
+
+		int result = (int)hr;
+		return result;
+	}
+
+	internal unsafe static int CComCriticalSection_Term(ATL.CComCriticalSection* self)
+	{
+		DeleteCriticalSection((_RTL_CRITICAL_SECTION*)self);
+		return 0;
+	}
+
+	internal unsafe static HINSTANCE__* CAtlBaseModule_GetModuleInstance(ATL.CAtlBaseModule* self)
+	{
+		return *(HINSTANCE__**)((nint)self + 4);
+	}
+
+	internal unsafe static void* CWin32Heap_Allocate(ATL.CWin32Heap* self, uint nBytes)
+	{
+		return HeapAlloc(*(void**)((nint)self + 4), 0u, nBytes);
+	}
+
+	/// <summary>
+	/// A null pointer is skipped, so freeing null is allowed.
+	/// </summary>
+	internal unsafe static void CWin32Heap_Free(ATL.CWin32Heap* self, void* p)
+	{
+		if (p != null)
+		{
+			HeapFree(*(void**)((nint)self + 4), 0u, p);
+		}
+	}
+
+	internal unsafe static uint CWin32Heap_GetSize(ATL.CWin32Heap* self, void* p)
+	{
+		return HeapSize(*(void**)((nint)self + 4), 0u, p);
+	}
+
+	internal unsafe static ATL.CNilStringData* CNilStringData_Construct(ATL.CNilStringData* self)
+	{
+		*(int*)self = 0;
+		*(int*)(int)(checked((nint)self) + 12L) = 2;
+		*(int*)(int)(checked((nint)self) + 4L) = 0;
+		*(int*)(int)(checked((nint)self) + 8L) = 0;
+		*(short*)(int)(checked((nint)self) + 16L) = 0;
+		*(short*)(int)(checked((nint)self) + 18L) = 0;
+		return self;
+	}
+
+	internal unsafe static void CNilStringData_SetManager(ATL.CNilStringData* self, ATL.IAtlStringMgr* pMgr)
+	{
+		*(ATL.IAtlStringMgr**)self = pMgr;
+	}
+
+	[SpecialName]
+	internal unsafe static ATL.CHandle* CHandle_Assign(ATL.CHandle* self, ATL.CHandle* h)
+	{
+		void* result = *(void**)h;
+		*(void**)h = null;
+		*(void**)self = result;
+		return self;
+	}
+
+	internal unsafe static void CHandle_Attach(ATL.CHandle* self, void* h)
+	{
+		*(void**)self = h;
+	}
+
+	internal unsafe static void* CHandle_Detach(ATL.CHandle* self)
+	{
+		void* result = *(void**)self;
+		*(void**)self = null;
+		return result;
+	}
+
+	internal unsafe static ATL.CAtlReleaseManagedClassFactories* CAtlReleaseManagedClassFactories_Construct(ATL.CAtlReleaseManagedClassFactories* self)
+	{
+		return self;
+	}
+
+	internal unsafe static void RegisterClassFactoriesCleanup()
+	{
+		_atexit_m((delegate*<void>)(&fxk));
+	}
+
+	[SpecialName]
+	internal unsafe static ATL.CRegKey* CRegKey_Assign(ATL.CRegKey* self, ATL.CRegKey* key)
+	{
+		HKEY__* result = *(HKEY__**)key;
+		uint options = (uint)(*(int*)(checked((nint)key) + 4L));
+		ATL.CAtlTransactionManager* value = *(ATL.CAtlTransactionManager**)(checked((nint)key) + 8L);
+		*(HKEY__**)key = null;
+		*(int*)(checked((nint)key) + 4L) = 0;
+		*(int*)(checked((nint)key) + 8L) = 0;
+		*(HKEY__**)self = result;
+		*(int*)(checked((nint)self) + 4L) = (int)options;
+		*(ATL.CAtlTransactionManager**)(checked((nint)self) + 8L) = value;
+		return self;
+	}
+
+	/// <summary>
+	/// Clears the handle and both other fields, so the key no longer refers to anything after the
+	/// handle is returned.
+	/// </summary>
+	internal unsafe static HKEY__* CRegKey_Detach(ATL.CRegKey* self)
+	{
+		HKEY__* result = *(HKEY__**)self;
+		*(int*)self = 0;
+		*(int*)(checked((nint)self) + 4L) = 0;
+		*(int*)(checked((nint)self) + 8L) = 0;
+		return result;
+	}
+
+	internal unsafe static void CRegKey_Attach(ATL.CRegKey* self, HKEY__* hKey)
+	{
+		*(HKEY__**)self = hKey;
+		*(int*)(checked((nint)self) + 4L) = 0;
+		*(int*)(checked((nint)self) + 8L) = 0;
+	}
+
+	/// <summary>
+	/// Rejects a null module, or one whose first field is not 44, with a negative HRESULT and
+	/// leaves it unchanged. Otherwise it clears the field at +28 before setting up the critical
+	/// section at +4.
+	/// </summary>
+	internal unsafe static int AtlWinModuleInit(ATL._ATL_WIN_MODULE70* pWinModule)
+	{
+		if (pWinModule == null)
+		{
+			return -2147024809;
+		}
+
+		if (*(int*)pWinModule != 44)
+		{
+			return -2147024809;
+		}
+
+		*(int*)(checked((nint)pWinModule) + 28L) = 0;
+		return CComCriticalSection_Init((ATL.CComCriticalSection*)(checked((nint)pWinModule) + 4L));
+	}
+
+	internal unsafe static ATL.IAtlStringMgr* CAtlStringMgr_GetInterface(ATL.CAtlStringMgr* self)
+	{
+		return (ATL.IAtlStringMgr*)self;
+	}
+
+	internal unsafe static ATL.ATLImplementationDetails.CAtlStringMgrStaticInitializer* CAtlStringMgrStaticInitializer_Construct(ATL.ATLImplementationDetails.CAtlStringMgrStaticInitializer* self)
+	{
+		fxs();
+		return self;
+	}
+
+	internal unsafe static void* CAtlStringMgrStaticInitializer_GetPointer(ATL.ATLImplementationDetails.CAtlStringMgrStaticInitializer* self)
+	{
+		return self;
+	}
+
+	internal unsafe static void InitializeStringMgr()
+	{
+		fxs();
+	}
+
+	internal unsafe static uint CMenu_CheckMenuItem(CMenu* self, uint nIDCheckItem, uint nCheck)
+	{
+		return CheckMenuItem(*(HMENU__**)((nint)self + 4), nIDCheckItem, nCheck);
+	}
+
+	internal unsafe static int CMenu_GetMenuItemCount(CMenu* self)
+	{
+		return GetMenuItemCount(*(HMENU__**)((nint)self + 4));
+	}
+
+	internal unsafe static uint CMenu_GetMenuItemID(CMenu* self, int nPos)
+	{
+		return GetMenuItemID(*(HMENU__**)((nint)self + 4), nPos);
+	}
+
+	internal unsafe static CMenu* CMenu_GetSubMenu(CMenu* self, int nPos)
+	{
+		return hgf(GetSubMenu(*(HMENU__**)((nint)self + 4), nPos));
+	}
+
+	internal unsafe static int CMenu_ModifyMenu(CMenu* self, uint nPosition, uint nFlags, uint nIDNewItem, char* lpszNewItem)
+	{
+		return ModifyMenuW(*(HMENU__**)((nint)self + 4), nPosition, nFlags, nIDNewItem, lpszNewItem);
+	}
+
+	internal unsafe static void ExceptionPtr_Destroy(std.exception_ptr* self)
+	{
+		__ExceptionPtrDestroy(self);
+	}
+
+	[SpecialName]
+	internal unsafe static std.exception_ptr* ExceptionPtr_Assign(std.exception_ptr* self, std.exception_ptr* _Rhs)
+	{
+		__ExceptionPtrCopy(self, _Rhs);
+		return self;
+	}
+
+	[SpecialName]
+	internal unsafe static std._Iterator_base12* IteratorBase_Construct(std._Iterator_base12* self, std._Iterator_base12* _Right)
+	{
+		*(int*)(checked((nint)self) + 4L) = 0;
+		*(std._Container_proxy**)self = _Right->_Myproxy;
+		return self;
+	}
+
+	internal unsafe static std._Iterator_base12* IteratorBase_Assign(std._Iterator_base12* self, std._Iterator_base12* _Right)
+	{
+		*(std._Container_proxy**)self = _Right->_Myproxy;
+		return self;
+	}
+
+	[SpecialName]
+	internal unsafe static Gdiplus.SizeF* SizeF_Copy(Gdiplus.SizeF* self, Gdiplus.SizeF* size)
+	{
+		*(float*)self = *(float*)size;
+		*(float*)(checked((nint)self) + 4L) = *(float*)(checked((nint)size) + 4L);
+		return self;
+	}
+
+	[SpecialName]
+	internal unsafe static Gdiplus.Size* Size_Copy(Gdiplus.Size* self, Gdiplus.Size* size)
+	{
+		*(int*)self = *(int*)size;
+		*(int*)(checked((nint)self) + 4L) = *(int*)(checked((nint)size) + 4L);
+		return self;
+	}
+
+	[SpecialName]
+	internal unsafe static Gdiplus.PointF* PointF_Copy(Gdiplus.PointF* self, Gdiplus.PointF* point)
+	{
+		*(float*)self = *(float*)point;
+		*(float*)(checked((nint)self) + 4L) = *(float*)(checked((nint)point) + 4L);
+		return self;
+	}
+
+	[SpecialName]
+	internal unsafe static Gdiplus.StringFormat* StringFormat_Copy(Gdiplus.StringFormat* self, Gdiplus.StringFormat* source)
+	{
+		*(int*)self = 0;
+		*(int*)(checked((nint)self) + 4L) = (int)GdipCloneStringFormat(*(Gdiplus.GpStringFormat**)source, (Gdiplus.GpStringFormat**)self);
+		return self;
+	}
+
+	internal unsafe static void GraphicsPath_SetNativePath(Gdiplus.GraphicsPath* self, Gdiplus.GpPath* nativePathArg)
+	{
+		*(Gdiplus.GpPath**)self = nativePathArg;
+	}
+
+	internal static void ComCheckError(int hr)
+	{
+		if (hr < 0)
+		{
+			_com_issue_error(hr);
+		}
+	}
+
+	/// <summary>
+	/// VariantInit must come first, because VariantCopy clears the destination before copying and
+	/// would otherwise release whatever garbage the destination held. A failed copy raises a COM
+	/// error instead of returning.
+	/// </summary>
+	[SpecialName]
+	internal unsafe static _variant_t* Variant_Copy(_variant_t* self, _variant_t* varSrc)
+	{
+		VariantInit((tagVARIANT*)self);
+		int hr = VariantCopy((tagVARIANT*)self, (tagVARIANT*)varSrc);
+		if (hr < 0)
+		{
+			_com_issue_error(hr);
+		}
+
+		return self;
+	}
+
+	[SpecialName]
+	internal unsafe static std.aan* EmptyAssign(std.aan* self, std.aan* other)
+	{
+		return self;
+	}
+
+	internal unsafe static void CDelegateStatic_Destruct(DuiLib.CDelegateStatic* self)
+	{
+		hgh((DuiLib.CDelegateBase*)self);
+	}
+
+	[SpecialName]
+	internal unsafe static DuiLib.MenuObserverImpl.Iterator* MenuObserverIterator_Copy(DuiLib.MenuObserverImpl.Iterator* self, DuiLib.MenuObserverImpl.Iterator* v)
+	{
+		*(std.aad**)self = (std.aad*)(*(std.aad**)v);
+		*(int*)(checked((nint)self) + 4L) = *(int*)(checked((nint)v) + 4L);
+		*(int*)(checked((nint)self) + 8L) = *(int*)(checked((nint)v) + 8L);
+		return self;
+	}
+
+	internal unsafe static void DestroyTree(std.aaq* self)
+	{
+		gbn((std.ex*)self, (std.adq*)self);
+	}
+
+	internal unsafe static std.aaq* ConstructTree(std.aaq* self)
+	{
+		*(std.aex**)self = null;
+		*(int*)(checked((nint)self) + 4L) = 0;
+		*(std.aex**)self = Tree_BuyHeadNode((std.adq*)self);
+		return self;
+	}
+
+	internal unsafe static void DestroyTree(std.er* self)
+	{
+		gbn((std.ex*)self, (std.adq*)self);
+	}
+
+	/// <summary>
+	/// Elements are 2 bytes apart and the bound is the count at +4. An index outside 0..count-1
+	/// goes to euj and yields null.
+	/// </summary>
+	internal unsafe static ushort* SimpleArray_ElementAt(ATL.adl* self, int nIndex)
+	{
+		if (nIndex >= 0 && nIndex < *(int*)(checked((nint)self) + 4L))
+		{
+			return (ushort*)((int)(*(ushort**)self) + nIndex * 2);
+		}
+
+		euj(-2147483637);
+		return null;
+	}
+
+	/// <summary>
+	/// The pointer is set to null after free, so a later RemoveAll or SimpleArray_Destruct on the
+	/// same array does not free it again.
+	/// </summary>
+	internal unsafe static void SimpleArray_RemoveAll(ATL.adl* self)
+	{
+		void* data = *(void**)self;
+		if (data != null)
+		{
+			free(data);
+			*(void**)self = null;
+		}
+
+		*(int*)(checked((nint)self) + 4L) = 0;
+		*(int*)(checked((nint)self) + 8L) = 0;
+	}
+
+	internal unsafe static int SimpleArray_GetSize(ATL.adl* self)
+	{
+		return *(int*)(checked((nint)self) + 4L);
+	}
+
+	internal unsafe static ATL.adl* SimpleArray_Construct(ATL.adl* self)
+	{
+		*(void**)self = null;
+		*(int*)(checked((nint)self) + 4L) = 0;
+		*(int*)(checked((nint)self) + 8L) = 0;
+		return self;
+	}
+
+	internal unsafe static std.ex* Tree_GetValue(std.er* self)
+	{
+		return (std.ex*)self;
+	}
+
+	internal unsafe static std.adq* Tree_GetAllocator(std.er* self)
+	{
+		return (std.adq*)self;
+	}
+
+	internal unsafe static std.er* ConstructTree(std.er* self, std.adr* _Parg)
+	{
+		*(std.aex**)self = null;
+		*(int*)(checked((nint)self) + 4L) = 0;
+		*(std.aex**)self = Tree_BuyHeadNode((std.adq*)self);
+		return self;
+	}
+
+	[SpecialName]
+	internal unsafe static std.je* EmptyAssign(std.je* self, std.je* other)
+	{
+		return self;
+	}
+
+	internal unsafe static std.adq* Tree_GetAllocator(std.aea* self)
+	{
+		return (std.adq*)self;
+	}
+
+	internal unsafe static void Tree_ResetHead(std.er* self)
+	{
+		*(std.aex**)self = Tree_BuyHeadNode((std.adq*)self);
+	}
+
+	[SpecialName]
+	internal unsafe static std.fc* EmptyAssign(std.fc* self, std.fc* other)
+	{
+		return self;
+	}
+
+	/// <summary>
+	/// uint.MaxValue - tLeft &lt; tRight means the sum would wrap, so 0xFFFFFFFF + 1 fails and
+	/// leaves *ptResult unchanged.
+	/// </summary>
+	internal unsafe static int AtlAddUInt(uint* ptResult, uint tLeft, uint tRight)
+	{
+		if (uint.MaxValue - tLeft < tRight)
+		{
+			return -2147024362;
+		}
+
+		*ptResult = tLeft + tRight;
+		return 0;
+	}
+
+	internal unsafe static int AtlAddULong(uint* ptResult, uint tLeft, uint tRight)
+	{
+		if (uint.MaxValue - tLeft < tRight)
+		{
+			return -2147024362;
+		}
+
+		*ptResult = tLeft + tRight;
+		return 0;
+	}
+
+	internal unsafe static int AtlAddInt(int* ptResult, int tLeft, int tRight)
+	{
+		if (int.MaxValue - tLeft < tRight)
+		{
+			return -2147024362;
+		}
+
+		*ptResult = tLeft + tRight;
+		return 0;
+	}
+
+	internal unsafe static void SimpleArray_Destruct(ATL.adl* self)
+	{
+		SimpleArray_RemoveAll(self);
+	}
+
+	/// <summary>
+	/// nAlign must be a power of two for the mask to work. For example, n = 13 and nAlign = 8 give
+	/// (8 + 13 - 1) &amp; ~7 = 16, and n = 16 stays 16.
+	/// </summary>
+	internal static int AtlAlignUp(int n, uint nAlign)
+	{
+		return (int)(nAlign + n - 1) & ~(int)((long)nAlign - 1L);
+	}
+
+	internal unsafe static std.ex* Forward(std.ex* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static std.aew* CompressedPair_Construct(std.aew* self, std._One_then_variadic_args_t _Dummy, std.adr* _Val1, std._Zero_then_variadic_args_t* _Val2)
+	{
+		*(std.aex**)self = null;
+		*(int*)(checked((nint)self) + 4L) = 0;
+		return self;
+	}
+
+	/// <summary>
+	/// The head node's three links all point back at itself, and both flag bytes at +12 and +13 are
+	/// set to 1. Tree_EraseSubtree stops on the flag at +13, so walking into the head ends an
+	/// erase.
+	/// </summary>
+	internal unsafe static std.aex* Tree_BuyHeadNode(std.adq* _Al)
+	{
+		std.aex* ptr = AllocateNodes(_Al, 1u);
+		*(std.aex**)ptr = ptr;
+		*(std.aex**)(checked((nint)ptr) + 4L) = ptr;
+		*(std.aex**)(checked((nint)ptr) + 8L) = ptr;
+		*(sbyte*)(checked((nint)ptr) + 12L) = 1;
+		*(sbyte*)(checked((nint)ptr) + 13L) = 1;
+		return ptr;
+	}
+
+	[SpecialName]
+	internal unsafe static std.adv* EmptyAssign(std.adv* self, std.adv* other)
+	{
+		return self;
+	}
+
+	internal unsafe static std.aex* AllocateNodes(std.adq* _Al, uint _Count)
+	{
+		if (_Count > 67108863)
+		{
+			dvx();
+		}
+
+		uint size = _Count * 64;
+		void* result;
+		if (size >= 4096)
+		{
+			result = dvy(size);
+		}
+		else
+		{
+			if (size == 0)
+			{
+				result = null;
+				return (std.aex*)result;
+			}
+
+			result = @new(size);
+		}
+
+		return (std.aex*)result;
+	}
+
+	internal unsafe static std.aea* CompressedPair_Construct(std.aea* self, std._Zero_then_variadic_args_t tag)
+	{
+		*(std.aex**)self = null;
+		*(int*)(checked((nint)self) + 4L) = 0;
+		return self;
+	}
+
+	/// <summary>
+	/// Recurses into the link at +8, then moves along the link at +0 in a loop, freeing each node
+	/// with gcf. It continues only while the byte at +13 is zero, so it never frees the head node
+	/// made by Tree_BuyHeadNode.
+	/// </summary>
+	internal unsafe static void Tree_EraseSubtree(std.ex* _Al, std.adq* _Rootnode, std.aex* _Ptr)
+	{
+		if (*(sbyte*)(checked((nint)_Ptr) + 13L) == 0)
+		{
+			do
+			{
+				Tree_EraseSubtree(_Al, (std.adq*)_Rootnode, *(std.aex**)(checked((nint)_Ptr) + 8L));
+				std.aex* node = _Ptr;
+				_Ptr = *(std.aex**)_Ptr;
+				gcf((std.adq*)_Rootnode, node);
+			}
+			while (*(sbyte*)(checked((nint)_Ptr) + 13L) == 0);
+		}
+	}
+
+	internal unsafe static void FreeNode(std.adq* _Al, std.aex* _Ptr)
+	{
+		delete((void*)_Ptr, 64u);
+	}
+
+	internal unsafe static std.adr* Forward(std.adr* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static std._Zero_then_variadic_args_t* Forward(std._Zero_then_variadic_args_t* _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static void ConstructPointer(std.aex** _Obj, std.aex** _Val)
+	{
+		*(std.aex**)_Obj = *_Val;
+	}
+
+	/// <summary>
+	/// Same limit as AllocateNodes, so the byte count never wraps; for example, 3 nodes give 192
+	/// bytes.
+	/// </summary>
+	internal static uint GetNodeBytes(uint _Count)
+	{
+		if (_Count > 67108863)
+		{
+			dvx();
+		}
+
+		return _Count * 64;
+	}
+
+	internal unsafe static std.ex* TreeValue_Construct(std.ex* self)
+	{
+		*(std.aex**)self = null;
+		*(int*)(checked((nint)self) + 4L) = 0;
+		return self;
+	}
+
+	internal unsafe static std.adq* Allocator_Construct(std.adq* self)
+	{
+		return self;
+	}
+
+	internal unsafe static std.aex* Exchange(std.aex** _Val, std.aex** _New_val)
+	{
+		std.aex* result = *(std.aex**)_Val;
+		*(std.aex**)_Val = *_New_val;
+		return result;
+	}
+
+	internal unsafe static void DestroyPointer(std.aex** _Obj)
+	{
+	}
+
+	internal unsafe static std.aex** AddressOf(std.aex** _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void* ToVoidPointer(std.aex** _It)
+	{
+		return _It;
+	}
+
+	internal unsafe static std.aex** Forward(std.aex** _Arg)
+	{
+		return _Arg;
+	}
+
+	internal unsafe static std.afp* Forward(std.afp* _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void RegisterAtExitCleanup()
+	{
+		_atexit_m((delegate*<void>)(&gcr));
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool Str_IsSpace(sbyte ch)
+	{
+		if (ch >= 0 && ch < 128)
+		{
+			int isSpace;
+			if (isspace(ch) == 0)
+			{
+				isSpace = 0;
+			}
+			else
+			{
+				isSpace = 1;
+			}
+
+			return isSpace != 0;
+		}
+
+		return false;
+	}
+
+	internal unsafe static CFileStatus* CFileStatus_Construct(CFileStatus* self)
+	{
+		*(long*)self = 0L;
+		*(long*)(int)(checked((nint)self) + 8L) = 0L;
+		*(long*)(int)(checked((nint)self) + 16L) = 0L;
+		return self;
+	}
+
+	internal unsafe static void delete(void* pointer, void* place, bh.__clr_placement_new_t tag)
+	{
+	}
+
+	internal unsafe static void* @new(uint size, void* place, bh.__clr_placement_new_t tag)
+	{
+		return place;
+	}
+
+	internal unsafe static ATL.CTime* CTime_Construct(ATL.CTime* self)
+	{
+		*(int*)self = 0;
+		*(int*)(int)(checked((nint)self) + 4L) = 0;
+		return self;
+	}
+
+	internal unsafe static void CException_Construct(CException* self)
+	{
+	}
+
+	internal unsafe static long Time64(long* _Time)
+	{
+		return _time64(_Time);
+	}
+
+	internal unsafe static void AfxExceptionLink_Destruct(AFX_EXCEPTION_LINK* self)
+	{
+		AfxTryCleanup();
+	}
+
+	internal unsafe static void CustomMsgBoxDlg_DoDataExchange(CCustomMsgBoxDlg* self, CDataExchange* pDX)
+	{
+		DDX_Control(pDX, 1152, (CWnd*)(int)(checked((nint)self) + 168L));
+		DDX_Control(pDX, 1151, (CWnd*)(int)(checked((nint)self) + 296L));
+		DDX_Control(pDX, 1, (CWnd*)(int)(checked((nint)self) + 424L));
+		DDX_Control(pDX, 1150, (CWnd*)(int)(checked((nint)self) + 552L));
+	}
+
+	internal unsafe static AFX_MSGMAP* CustomMsgBoxDlg_GetMessageMap(CCustomMsgBoxDlg* self)
+	{
+		return gjc();
+	}
+
+	internal unsafe static HBRUSH__* CustomMsgBoxDlg_OnCtlColor(CCustomMsgBoxDlg* self, CDC* pDC, CWnd* pWnd, uint nCtlColor)
+	{
+		HBRUSH__* result = hhf((CWnd*)self, pDC, pWnd, nCtlColor);
+		hhe(pWnd);
+		return result;
+	}
+
+	internal unsafe static void CustomMsgBoxDlg_OnDrawItem(CCustomMsgBoxDlg* self, int nIDCtl, tagDRAWITEMSTRUCT* lpDrawItemStruct)
+	{
+	}
+
+	internal unsafe static void CustomMsgBoxDlg_OnDestroy(CCustomMsgBoxDlg* self)
+	{
+		hhd((CWnd*)self);
+		hcv((CGdiObject*)(int)(checked((nint)self) + 680L));
+	}
+
+	internal unsafe static void EditTempImgDlg_DoDataExchange(CEditTempImgDlg* self, CDataExchange* pDX)
+	{
+		DDX_Control(pDX, 1125, (CWnd*)(int)(checked((nint)self) + 168L));
+		DDX_Control(pDX, 1157, (CWnd*)(int)(checked((nint)self) + 296L));
+		DDX_Control(pDX, 1094, (CWnd*)(int)(checked((nint)self) + 424L));
+		DDX_Control(pDX, 1055, (CWnd*)(int)(checked((nint)self) + 552L));
+		DDX_Control(pDX, 1090, (CWnd*)(int)(checked((nint)self) + 680L));
+		DDX_Control(pDX, 1089, (CWnd*)(int)(checked((nint)self) + 808L));
+		DDX_Control(pDX, 1084, (CWnd*)(int)(checked((nint)self) + 936L));
+		DDX_Control(pDX, 1088, (CWnd*)(int)(checked((nint)self) + 1136L));
+		DDX_Control(pDX, 1086, (CWnd*)(int)(checked((nint)self) + 1264L));
+		DDX_Control(pDX, 1111, (CWnd*)(int)(checked((nint)self) + 1392L));
+	}
+
+	internal unsafe static AFX_MSGMAP* EditTempImgDlg_GetMessageMap(CEditTempImgDlg* self)
+	{
+		return gjo();
+	}
+
+	internal unsafe static int EditTempImgDlg_PreTranslateMessage(CEditTempImgDlg* self, tagMSG* pMsg)
+	{
+		char key = (char)(*(int*)((nint)pMsg + 8));
+		if (*(int*)((nint)pMsg + 4) == 256)
+		{
+			if (key != 27)
+			{
+				if (key == 13)
+				{
+					return 1;
+				}
+			}
+			else
+			{
+				return 1;
+			}
+		}
+
+		return hhm((CDialog*)self, pMsg);
+	}
+
+	internal unsafe static void EditTempImgDlg_ForwardCommand1(CEditTempImgDlg* self)
+	{
+		SendMessageW(*(HWND__**)((nint)g_CpTextEditTempDlg + 32), 273u, 32774u, 0);
+	}
+
+	internal unsafe static void EditTempImgDlg_ForwardCommand2(CEditTempImgDlg* self)
+	{
+		SendMessageW(*(HWND__**)((nint)g_CpTextEditTempDlg + 32), 273u, 32775u, 0);
+	}
+
+	internal unsafe static void EditTempImgDlg_ForwardCommand3(CEditTempImgDlg* self)
+	{
+		SendMessageW(*(HWND__**)((nint)g_CpTextEditTempDlg + 32), 273u, 32776u, 0);
+	}
+
+	internal unsafe static void EditTempImgDlg_OnComboSelChange(CEditTempImgDlg* self)
+	{
+		int selection = SendMessageW(*(HWND__**)(checked((nint)self) + 1296L), 327u, 0u, 0);
+		gtj(g_CpTextEditTempDlg, selection);
+	}
+
+	internal unsafe static void EditTempImgDlg_OnImageLocationSelChange(CEditTempImgDlg* self)
+	{
+		g_nImageLocationVal = SendMessageW(*(HWND__**)(checked((nint)self) + 1168L), 327u, 0u, 0);
+		gkj(self);
+	}
+
+	internal unsafe static void EditTempImgDlg_OnTransparencyChanged(CEditTempImgDlg* self, tagNMHDR* pNMHDR, int* pResult)
+	{
+		g_nImageTransparencyVal = SendMessageW(*(HWND__**)(checked((nint)self) + 456L), 1024u, 0u, 0);
+		gkj(self);
+		*pResult = 0;
+	}
+
+	internal unsafe static int SliderCtrl_GetPos(CSliderCtrl* self)
+	{
+		return SendMessageW(*(HWND__**)((nint)self + 32), 1024u, 0u, 0);
+	}
+
+	internal unsafe static void delete(void* pointer, void* place, aq.__clr_placement_new_t tag)
+	{
+	}
+
+	internal unsafe static void* @new(uint size, void* place, aq.__clr_placement_new_t tag)
+	{
+		return place;
+	}
+
+	internal unsafe static int ComboBox_GetCurSel(CComboBox* self)
+	{
+		return SendMessageW(*(HWND__**)((nint)self + 32), 327u, 0u, 0);
+	}
+
+	internal unsafe static int CMenu_LoadMenu(CMenu* self, uint nIDResource)
+	{
+		ushort lpMenuName = (ushort)nIDResource;
+		HMENU__* handle = LoadMenuW(AfxFindResourceHandle(lpMenuName, 4u), lpMenuName);
+		return hhl(self, handle);
+	}
+
+	internal unsafe static void SliderCtrl_SetPos(CSliderCtrl* self, int nPos)
+	{
+		// A wParam of 1 makes the slider redraw at the new position.
+		SendMessageW(*(HWND__**)((nint)self + 32), 1029u, 1u, nPos);
+	}
+
+	internal unsafe static int ComboBox_SetCurSel(CComboBox* self, int nSelect)
+	{
+		return SendMessageW(*(HWND__**)((nint)self + 32), 334u, (uint)nSelect, 0);
+	}
+
+	internal unsafe static void ComboBox_ResetContent(CComboBox* self)
+	{
+		SendMessageW(*(HWND__**)((nint)self + 32), 331u, 0u, 0);
+	}
+
+	internal unsafe static void CWnd_SetOwner(CWnd* self, CWnd* pOwnerWnd)
+	{
+		HWND__* hWndOwner;
+		if (pOwnerWnd != null)
+		{
+			hWndOwner = *(HWND__**)(checked((nint)pOwnerWnd) + 32L);
+		}
+		else
+		{
+			hWndOwner = null;
+		}
+
+		*(HWND__**)(int)(checked((nint)self) + 92L) = hWndOwner;
+	}
+
+	internal unsafe static void SpinButtonCtrl_SetRange32(CSpinButtonCtrl* self, int nLower, int nUpper)
+	{
+		SendMessageW(*(HWND__**)((nint)self + 32), 1135u, (uint)nLower, nUpper);
+	}
+
+	internal unsafe static void SliderCtrl_SetTicFreq(CSliderCtrl* self, int nFreq)
+	{
+		SendMessageW(*(HWND__**)((nint)self + 32), 1044u, (uint)nFreq, 0);
+	}
+
+	internal unsafe static int ComboBox_AddString(CComboBox* self, char* lpszString)
+	{
+		return SendMessageW(*(HWND__**)((nint)self + 32), 323u, 0u, lpszString);
+	}
+
+	internal unsafe static int ComboBox_DeleteString(CComboBox* self, uint nIndex)
+	{
+		return SendMessageW(*(HWND__**)((nint)self + 32), 324u, nIndex, 0);
+	}
+
+	internal unsafe static int ComboBox_GetCount(CComboBox* self)
+	{
+		return SendMessageW(*(HWND__**)((nint)self + 32), 326u, 0u, 0);
+	}
+
+	internal unsafe static void EditTemplateDlg_DoDataExchange(CEditTemplateDlg* self, CDataExchange* pDX)
+	{
+		DDX_Control(pDX, 1125, (CWnd*)(int)(checked((nint)self) + 168L));
+		DDX_Control(pDX, 1027, (CWnd*)(int)(checked((nint)self) + 296L));
+	}
+
+	internal unsafe static AFX_MSGMAP* EditTemplateDlg_GetMessageMap(CEditTemplateDlg* self)
+	{
+		return glf();
+	}
+
+	internal unsafe static HBRUSH__* EditTemplateDlg_OnCtlColor(CEditTemplateDlg* self, CDC* pDC, CWnd* pWnd, uint nCtlColor)
+	{
+		HBRUSH__* result = hhf((CWnd*)self, pDC, pWnd, nCtlColor);
+		DoWatermark(null, 0, 0, 0);
+		return result;
+	}
+
+	internal unsafe static void EditTemplateDlg_OnTabSelChange(CEditTemplateDlg* self, tagNMHDR* pNMHDR, int* pResult)
+	{
+		int selection = SendMessageW(*(HWND__**)(checked((nint)self) + 328L), 4875u, 0u, 0);
+		if (selection == 0)
+		{
+			gll(self);
+			hhr((CWnd*)g_CpTextEditTempDlg, 5);
+			hhr((CWnd*)g_CpImgEditTempDlg, 0);
+		}
+		else if (selection == 1)
+		{
+			glm(self);
+			hhr((CWnd*)g_CpTextEditTempDlg, 0);
+			hhr((CWnd*)g_CpImgEditTempDlg, 5);
+		}
+
+		*pResult = 0;
+	}
+
+	internal unsafe static int TabCtrl_GetCurSel(CTabCtrl* self)
+	{
+		return SendMessageW(*(HWND__**)((nint)self + 32), 4875u, 0u, 0);
+	}
+
+	internal unsafe static int TabCtrl_InsertItem(CTabCtrl* self, int nItem, char* lpszItem, int nImage)
+	{
+		return glo(self, 3u, nItem, lpszItem, nImage, 0);
+	}
+
+	internal static void InitIsNT()
+	{
+		g_bNT = ((~((int)GetVersion() >> 31) & 1) != 0);
+	}
+
+	internal unsafe static AFX_MSGMAP* App_GetMessageMap(CStarPDFWatermarkApp* self)
+	{
+		return glu();
+	}
+
+	internal unsafe static void App_Destruct(CStarPDFWatermarkApp* self)
+	{
+		hhw((CWinApp*)self);
+	}
+
+	internal unsafe static uint WinApp_GetApplicationRecoveryPingInterval(CWinApp* self)
+	{
+		return 5000u;
+	}
+
+	internal unsafe static void* WinApp_GetApplicationRecoveryParameter(CWinApp* self)
+	{
+		return null;
+	}
+
+	internal unsafe static uint WinApp_GetApplicationRestartFlags(CWinApp* self)
+	{
+		return 0u;
+	}
+
+	internal unsafe static int WinApp_SupportsApplicationRecovery(CWinApp* self)
+	{
+		return *(int*)((nint)self + 172) & 0x20;
+	}
+
+	internal unsafe static int WinApp_RestoreAutosavedFilesAtRestart(CWinApp* self)
+	{
+		return *(int*)((nint)self + 172) & 0x10;
+	}
+
+	internal unsafe static int WinApp_ReopenPreviousFilesAtRestart(CWinApp* self)
+	{
+		return *(int*)((nint)self + 172) & 8;
+	}
+
+	internal unsafe static int WinApp_SupportsAutosaveAtInterval(CWinApp* self)
+	{
+		return *(int*)((nint)self + 172) & 4;
+	}
+
+	internal unsafe static int WinApp_SupportsAutosaveAtRestart(CWinApp* self)
+	{
+		return *(int*)((nint)self + 172) & 2;
+	}
+
+	internal unsafe static int WinApp_SupportsRestartManager(CWinApp* self)
+	{
+		return *(int*)((nint)self + 172) & 1;
+	}
+
+	internal unsafe static int WinApp_AlwaysTrue(CWinApp* self)
+	{
+		return 1;
+	}
+
+	internal static int ReadGlobalValue()
+	{
+		return bdd;
+	}
+
+	internal unsafe static void MainDlg_DoDataExchange(CStarPdfWatermarkDlg* self, CDataExchange* pDX)
+	{
+		DDX_Control(pDX, 1159, (CWnd*)(int)(checked((nint)self) + 168L));
+		DDX_Control(pDX, 1004, (CWnd*)(int)(checked((nint)self) + 3216L));
+	}
+
+	internal unsafe static AFX_MSGMAP* MainDlg_GetMessageMap(CStarPdfWatermarkDlg* self)
+	{
+		return gna();
+	}
+
+	internal unsafe static void MainDlg_OnSysCommand(CStarPdfWatermarkDlg* self, uint nID, int lParam)
+	{
+		if ((nID & 0xFFF0u) != 16)
+		{
+			hcn((CWnd*)self);
+		}
+	}
+
+	internal unsafe static int MainDlg_OnEraseBkgnd(CStarPdfWatermarkDlg* self, CDC* pDC)
+	{
+		return 1;
+	}
+
+	internal unsafe static HICON__* MainDlg_OnQueryDragIcon(CStarPdfWatermarkDlg* self)
+	{
+		return *(HICON__**)((nint)self + 6264);
+	}
+
+	internal unsafe static uint DelayedPostProc(void* pParameter)
+	{
+		Sleep(1000u);
+		PostMessageW(*(HWND__**)(checked((nint)pParameter) + 32L), 5037u, 0u, 0);
+		return 0u;
+	}
+
+	internal unsafe static int MainDlg_OnUiCommand(CStarPdfWatermarkDlg* self, uint wp, int lp)
+	{
+		if (wp == 21)
+		{
+			enx(g_pMainDlgUI);
+		}
+
+		return 0;
+	}
+
+	internal unsafe static int MainDlg_OnUiEnd(CStarPdfWatermarkDlg* self, uint wp, int lp)
+	{
+		end(g_pMainDlgUI);
+		return 0;
+	}
+
+	internal unsafe static int MainDlg_OnProcessMessage(CStarPdfWatermarkDlg* self, uint wp, int lp)
+	{
+		if (wp != 13)
+		{
+			if (wp == 14)
+			{
+				SetEvent(*(void**)(checked((nint)self) + 6288L));
+			}
+		}
+		else
+		{
+			gnv(self);
+		}
+
+		return 0;
+	}
+
+	internal unsafe static uint ProcessWatermarkProc(void* pParameter)
+	{
+		gnu((CStarPdfWatermarkDlg*)pParameter);
+		return 0u;
+	}
+
+	internal unsafe static void MainDlg_OnSize(CStarPdfWatermarkDlg* self, uint nType, int cx, int cy)
+	{
+		hcn((CWnd*)self);
+	}
+
+	internal unsafe static void MainDlg_OnGetMinMaxInfo(CStarPdfWatermarkDlg* self, tagMINMAXINFO* lpMMI)
+	{
+		hcn((CWnd*)self);
+	}
+
+	internal unsafe static void Wnd_OnDropFiles(CWnd* self, HDROP__* hDropInfo)
+	{
+		hcn(self);
+	}
+
+	internal unsafe static void Wnd_OnGetMinMaxInfo(CWnd* self, tagMINMAXINFO* lpMMI)
+	{
+		hcn(self);
+	}
+
+	internal unsafe static int Wnd_PostMessage(CWnd* self, uint message, uint wParam, int lParam)
+	{
+		return PostMessageW(*(HWND__**)(checked((nint)self) + 32L), message, wParam, lParam);
+	}
+
+	internal unsafe static void delete(void* pointer, void* place, j.__clr_placement_new_t tag)
+	{
+	}
+
+	internal unsafe static void* @new(uint size, void* place, j.__clr_placement_new_t tag)
+	{
+		return place;
+	}
+
+	internal unsafe static int DC_DrawIcon(CDC* self, int x, int y, HICON__* hIcon)
+	{
+		return DrawIcon(*(HDC__**)(checked((nint)self) + 4L), x, y, hIcon);
+	}
+
+	internal unsafe static int Wnd_IsIconic(CWnd* self)
+	{
+		return IsIconic(*(HWND__**)(checked((nint)self) + 32L));
+	}
+
+	internal unsafe static void Wnd_OnSysCommand(CWnd* self, uint nID, int lParam)
+	{
+		hcn(self);
+	}
+
+	internal unsafe static HICON__* Wnd_SetIcon(CWnd* self, HICON__* hIcon, int bBigIcon)
+	{
+		return SendMessageW(*(HWND__**)(checked((nint)self) + 32L), 128u, (uint)bBigIcon, hIcon);
+	}
+
+	internal unsafe static int CMenu_AppendMenu(CMenu* self, uint nFlags, uint nIDNewItem, char* lpszNewItem)
+	{
+		return AppendMenuW(*(HMENU__**)(checked((nint)self) + 4L), nFlags, nIDNewItem, lpszNewItem);
+	}
+
+	internal unsafe static CMenu* Wnd_GetSystemMenu(CWnd* self, int bRevert)
+	{
+		return hgf(GetSystemMenu(*(HWND__**)(checked((nint)self) + 32L), bRevert));
+	}
+
+	internal unsafe static HICON__* WinApp_LoadIcon(CWinApp* self, uint nIDResource)
+	{
+		ushort lpIconName = (ushort)nIDResource;
+		return LoadIconW(AfxFindResourceHandle(lpIconName, 14u), lpIconName);
+	}
+
+	internal unsafe static void* @new(uint size, void* place, ad.__clr_placement_new_t tag)
+	{
+		return place;
+	}
+
+	internal unsafe static void delete(void* pointer, void* place, ad.__clr_placement_new_t tag)
+	{
+	}
+
+	internal unsafe static ATL.CTime* CTime_GetCurrentTime(ATL.CTime* self)
+	{
+		*(long*)self = _time64(null);
+		return self;
+	}
+}

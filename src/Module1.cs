@@ -1,0 +1,1287 @@
+using ClrServices = System.Runtime.CompilerServices;
+
+internal unsafe partial class Module1
+{
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static bool WStringEqualsCStr(std.ep* self, char* _Ptr)
+    {
+        char* end = _Ptr;
+        if (*(short*)_Ptr != 0)
+        {
+            do
+            {
+                // sizeof(char) is 2 in C#, so this step is exactly one character.
+                end += 2 / sizeof(char);
+            }
+            while (*(short*)end != 0);
+        }
+        // Length in characters, not counting the terminator. An empty _Ptr gives 0.
+        int length = (int)(end - _Ptr);
+        char* data = (char*)self;
+        // A wide string keeps its text inline at offset 0 while the capacity at offset 20 is below
+        // 8. Once the capacity reaches 8, offset 0 holds a heap pointer instead. The size is at
+        // offset 16. Every wide-string accessor below repeats this test.
+        bool isHeap = 8u <= *(uint*)((byte*)self + 20);
+        if (isHeap)
+        {
+            data = *(char**)self;
+        }
+        uint size = *(uint*)((byte*)self + 16);
+        bool equal;
+        // Sizes are compared first, so WCharCompare never reads past the shorter buffer.
+        if ((int)size == length && WCharCompare(data, _Ptr, size) == 0)
+        {
+            equal = true;
+        }
+        else
+        {
+            equal = false;
+        }
+        return equal;
+    }
+
+    internal static sbyte* CharFind(sbyte* _First, uint _Count, sbyte* _Ch)
+    {
+        sbyte* found = null;
+        // A zero count returns null without reading _Ch or _First.
+        if (_Count != 0u)
+        {
+            sbyte wanted = *_Ch;
+            sbyte* ptr = _First;
+            uint remaining = _Count;
+            while (*ptr != wanted)
+            {
+                // The search stops after _Count chars, so the buffer need not be terminated.
+                if (remaining == 1u)
+                {
+                    return null;
+                }
+                remaining -= 1u;
+                ptr++;
+            }
+            found = ptr;
+        }
+        return found;
+    }
+
+    internal static char* WCharFind(char* _First, uint _Count, char* _Ch)
+    {
+        if (0u < _Count)
+        {
+            ushort wanted = *(ushort*)_Ch;
+            char* ptr = _First;
+            uint remaining = _Count;
+            do
+            {
+                if (*(ushort*)ptr == wanted)
+                {
+                    return ptr;
+                }
+                ptr += 2 / sizeof(char);
+                remaining -= 1u;
+            }
+            while (0u < remaining);
+        }
+        return null;
+    }
+
+    internal static int WCharCompare(char* _First1, char* _First2, uint _Count)
+    {
+        char* left = _First1;
+        char* right = _First2;
+        uint remaining = _Count;
+        while (0u < remaining)
+        {
+            if (*(ushort*)left != *(ushort*)right)
+            {
+                // Returns -1 or 1 rather than the difference, comparing unsigned 16-bit values.
+                int order = -1;
+                if (*(ushort*)left >= *(ushort*)right)
+                {
+                    order = -order;
+                }
+                return order;
+            }
+            left += 2 / sizeof(char);
+            right += 2 / sizeof(char);
+            remaining -= 1u;
+        }
+        return 0;
+    }
+
+    internal static void VerifyWStringIteratorRange(std.jm* _First, std.jm* _Last)
+    {
+    }
+
+    internal static void SeekWStringIterator(std.jm* _It, char** _UIt)
+    {
+        *(char**)_It = *_UIt;
+    }
+
+    internal static char* WCharValueConstructN(char* _First, uint _Count, std.fc* _Al)
+    {
+        char* last = _First + _Count;
+        ebo(_First, last);
+        return last;
+    }
+
+    internal static sbyte* CharValueConstructN(sbyte* _First, uint _Count, std.je* _Al)
+    {
+        sbyte* last = _First + _Count;
+        ebt(_First, last);
+        return last;
+    }
+
+    internal static uint WCharFindFirstNotOf(char* _Haystack, uint _Hay_size, uint _Start_at, char* _Needle, uint _Needle_size)
+    {
+        // Returns uint.MaxValue when _Start_at is at or past the end, or when every remaining char
+        // appears in the needle. An empty needle matches nothing, so _Start_at itself comes back.
+        // For example, haystack "  ab" with start 0 and needle " " gives 2.
+        if (_Start_at < _Hay_size)
+        {
+            char* haystackEnd = _Haystack + _Hay_size;
+            for (char* ptr = _Haystack + _Start_at; ptr < haystackEnd; ptr++)
+            {
+                uint remaining = _Needle_size;
+                char* needle = _Needle;
+                bool inNeedle = false;
+                while (0u < remaining)
+                {
+                    if (*(ushort*)needle == *(ushort*)ptr)
+                    {
+                        inNeedle = true;
+                        break;
+                    }
+                    needle += 2 / sizeof(char);
+                    remaining -= 1u;
+                }
+                if (!inNeedle)
+                {
+                    return (uint)(ptr - _Haystack);
+                }
+            }
+        }
+        return uint.MaxValue;
+    }
+
+    internal static char* UnfancyWChar(char* _Ptr)
+    {
+        return _Ptr;
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static bool WCharTraitsEqual(char* _Left, uint _Left_size, char* _Right, uint _Right_size)
+    {
+        bool equal;
+        // The size test comes first, so WCharCompare only runs over equal lengths.
+        if (_Left_size == _Right_size && WCharCompare(_Left, _Right, _Left_size) == 0)
+            equal = true;
+        else
+            equal = false;
+        return equal;
+    }
+
+    internal static sbyte* ReleaseCharBackout(std.kd* self)
+    {
+        // Making first equal to last leaves nothing in the guarded range.
+        sbyte* last = *(sbyte**)((byte*)self + 4);
+        *(sbyte**)self = last;
+        return last;
+    }
+
+    internal static void DestroyCharBackout(std.kd* self)
+    {
+    }
+
+    internal static std.kd* InitCharBackout(std.kd* self, sbyte* _Dest, std.je* _Al_)
+    {
+        *(sbyte**)self = _Dest;
+        *(sbyte**)((byte*)self + 4) = _Dest;
+        *(std.je**)((byte*)self + 8) = _Al_;
+        return self;
+    }
+
+    internal static char* ReleaseWCharBackout(std.ke* self)
+    {
+        // Making first equal to last leaves nothing in the guarded range.
+        char* last = *(char**)((byte*)self + 4);
+        *(char**)self = last;
+        return last;
+    }
+
+    internal static void DestroyWCharBackout(std.ke* self)
+    {
+    }
+
+    internal static std.ke* InitWCharBackout(std.ke* self, char* _Dest, std.fc* _Al_)
+    {
+        *(char**)self = _Dest;
+        *(char**)((byte*)self + 4) = _Dest;
+        *(std.fc**)((byte*)self + 8) = _Al_;
+        return self;
+    }
+
+    internal static uint CalculateWCharVectorGrowth(std.jq* self, uint _Newsize)
+    {
+        uint capacity = (uint)(*(char**)((byte*)self + 8) - *(char**)self);
+        uint half = capacity >> 1;
+        // The 1.5x step is only computed when capacity + capacity / 2 cannot exceed 2147483647.
+        // Otherwise the cap itself is returned.
+        if (capacity > 2147483647u - half)
+        {
+            return 2147483647u;
+        }
+        // Grows by half again but never less than requested. Capacity 10 gives 15, so _Newsize 12
+        // yields 15 and _Newsize 20 yields 20.
+        uint geometric = half + capacity;
+        uint growth;
+        if (geometric >= _Newsize)
+            growth = geometric;
+        else
+            growth = _Newsize;
+        return growth;
+    }
+
+    internal static uint WCharVectorMaxSize(std.jq* self)
+    {
+        return 2147483647u;
+    }
+
+    internal static uint CalculateCharVectorGrowth(std.jp* self, uint _Newsize)
+    {
+        uint capacity = (uint)(*(sbyte**)((byte*)self + 8) - *(sbyte**)self);
+        uint half = capacity >> 1;
+        if (capacity > 2147483647u - half)
+        {
+            return 2147483647u;
+        }
+        // Same rule as the wide version. Capacity 10 gives 15 unless more is requested.
+        uint geometric = half + capacity;
+        uint growth;
+        if (geometric >= _Newsize)
+            growth = geometric;
+        else
+            growth = _Newsize;
+        return growth;
+    }
+
+    internal static uint CharVectorMaxSize(std.jp* self)
+    {
+        return 2147483647u;
+    }
+
+    internal static void SeekWStringConstIterator(std.dn* self, char* _It)
+    {
+        *(char**)self = _It;
+    }
+
+    internal static unsafe std.fc* GetWCharVectorAllocator(std.jq* self)
+    {
+        return (std.fc*)self;
+    }
+
+    internal static unsafe uint WCharVectorCapacity(std.jq* self)
+    {
+        return (uint)(*(char**)((byte*)self + 8) - *(char**)self);
+    }
+
+    internal static unsafe std.je* GetCharVectorAllocator(std.jp* self)
+    {
+        return (std.je*)self;
+    }
+
+    internal static unsafe uint CharVectorCapacity(std.jp* self)
+    {
+        return (uint)(*(sbyte**)((byte*)self + 8) - *(sbyte**)self);
+    }
+
+    internal static unsafe std.fc* GetWCharValuesAllocator(std.jw* self)
+    {
+        return (std.fc*)self;
+    }
+
+    internal static unsafe std.je* GetCharValuesAllocator(std.jx* self)
+    {
+        return (std.je*)self;
+    }
+
+    internal static unsafe char* WCharUninitializedMove(char* _First, char* _Last, char* _Dest, std.fc* _Al)
+    {
+        WCharCopyMemmove(_First, _Last, _Dest);
+        // Returns the end of the moved range in _Dest.
+        return _Dest + (_Last - _First);
+    }
+
+    internal static unsafe char* UnwrapWCharIterator(char** _It)
+    {
+        return *_It;
+    }
+
+    internal static unsafe char* MoveWCharPointer(char** _Val)
+    {
+        return *_Val;
+    }
+
+    internal static unsafe sbyte* CharUninitializedMove(sbyte* _First, sbyte* _Last, sbyte* _Dest, std.je* _Al)
+    {
+        CharCopyMemmove(_First, _Last, _Dest);
+        return _Dest + (_Last - _First);
+    }
+
+    internal static unsafe sbyte* UnwrapCharIterator(sbyte** _It)
+    {
+        return *_It;
+    }
+
+    internal static unsafe sbyte* MoveCharPointer(sbyte** _Val)
+    {
+        return *_Val;
+    }
+
+    internal static unsafe char* UnwrapWCharPointer(char* _Ptr)
+    {
+        return _Ptr;
+    }
+
+    internal static unsafe char* AddressOfWChar(char* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal static unsafe char* WCharCopyMemmove(char* _First, char* _Last, char* _Dest)
+    {
+        uint byteCount = (uint)((byte*)_Last - (byte*)_First);
+        // memmove allows the ranges to overlap. The count is in bytes, so 3 chars move 6 bytes.
+        memmove(_Dest, _First, byteCount);
+        return (char*)((byte*)_Dest + byteCount);
+    }
+
+    internal static unsafe sbyte* AddressOfChar(sbyte* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal static unsafe sbyte* CharCopyMemmove(sbyte* _First, sbyte* _Last, sbyte* _Dest)
+    {
+        uint byteCount = (uint)(_Last - _First);
+        memmove(_Dest, _First, byteCount);
+        return _Dest + byteCount;
+    }
+
+    internal static unsafe char* ForwardWChar(char* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal static unsafe void ConstructWChar(std.fc* allocator, char* _Ptr, char* value)
+    {
+        *(ushort*)_Ptr = *(ushort*)value;
+    }
+
+    internal static unsafe void* VoidifyWChar(char* _It)
+    {
+        return _It;
+    }
+
+    internal static unsafe sbyte* ForwardChar(sbyte* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal static unsafe void ConstructChar(std.je* allocator, sbyte* _Ptr, sbyte* value)
+    {
+        *_Ptr = *value;
+    }
+
+    internal unsafe static void* VoidifyChar(sbyte* _It)
+    {
+        return _It;
+    }
+
+    internal static int wmemcmp(char* _S1, char* _S2, uint _N)
+    {
+        while (0u < _N)
+        {
+            if (*(ushort*)_S1 != *(ushort*)_S2)
+            {
+                int order = -1;
+                if (*(ushort*)_S1 >= *(ushort*)_S2)
+                    order = -order;
+                return order;
+            }
+            _S1 += 2 / sizeof(char);
+            _S2 += 2 / sizeof(char);
+            _N -= 1u;
+        }
+        return 0;
+    }
+
+    internal static char* wmemchr(char* _S, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U2)] char _C, uint _N)
+    {
+        // A zero count returns null without reading _S.
+        while (0u < _N)
+        {
+            if (*(ushort*)_S == _C)
+            {
+                return _S;
+            }
+            _S += 2 / sizeof(char);
+            _N -= 1u;
+        }
+        return null;
+    }
+
+    internal static int CharCompare(sbyte* _First1, sbyte* _First2, uint _Count)
+    {
+        int result = 0;
+        if (_Count != 0u)
+        {
+            uint remaining = _Count;
+            sbyte* ptr = _First2;
+            // _First1 is reached as ptr + offset, so only one pointer has to advance.
+            int offset = (int)(_First1 - _First2);
+            // Bytes are compared as unsigned even though the buffers are sbyte, so values from
+            // 0x80 upward sort after 0x7F.
+            byte left = *(byte*)_First1;
+            byte right = *(byte*)_First2;
+            // The result is only ever -1, 0 or 1. A zero count returns 0 without reading either
+            // buffer.
+            result = -1;
+            while (left >= right)
+            {
+                if (left > right)
+                {
+                    result = 1;
+                    break;
+                }
+                if (remaining == 1u)
+                {
+                    result = 0;
+                    break;
+                }
+                remaining -= 1u;
+                ptr++;
+                left = *(byte*)(ptr + offset);
+                right = *(byte*)ptr;
+            }
+        }
+        return result;
+    }
+
+    internal static std.ep* ForwardWString(std.ep* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal static sbyte* CharStringValPtr(std.fd* self)
+    {
+        sbyte* ptr = (sbyte*)self;
+        // Narrow strings switch to the heap pointer at capacity 16, not 8, so a capacity of 15
+        // still means inline storage.
+        bool isHeap = 16u <= *(uint*)((byte*)self + 20);
+        if (isHeap)
+        {
+            ptr = *(sbyte**)self;
+        }
+        return ptr;
+    }
+
+    internal static void CheckCharStringOffset(std.fd* self, uint _Off)
+    {
+        // An offset equal to the size is accepted. Only offsets past the end reach eco.
+        if (*(uint*)((byte*)self + 16) < _Off)
+        {
+            eco();
+        }
+    }
+
+    internal static uint WStringSize(std.ep* self)
+    {
+        return *(uint*)((byte*)self + 16);
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U2)]
+    internal unsafe static char WCharToCharType(ushort* _Meta)
+    {
+        return (char)(*_Meta);
+    }
+
+    internal static unsafe ushort WCharToIntType(char* _Ch)
+    {
+        return *(ushort*)_Ch;
+    }
+
+    internal unsafe static std.je* PassCharAllocator(std.je* self)
+    {
+        return self;
+    }
+
+    internal unsafe static uint CharLength(sbyte* _First)
+    {
+        sbyte* ptr = _First;
+        if (*_First != 0)
+        {
+            do
+            {
+                ptr++;
+            }
+            while (*(sbyte*)ptr != 0);
+        }
+        // Counts bytes before the terminator. An empty string gives 0.
+        return (uint)(int)((nint)ptr - (nint)_First);
+    }
+
+    internal static int DeleteFile(char* lpFileName)
+    {
+        return DeleteFileW(lpFileName);
+    }
+
+    internal static void CheckStringValOffset(std.iy* self, uint _Off)
+    {
+        if (*(uint*)((byte*)self + 16) < _Off)
+        {
+            ecy();
+        }
+    }
+
+    /// <summary>
+    /// The terminator is written at data[_New_size] without a bounds check, so the caller must keep
+    /// _New_size within capacity.
+    /// </summary>
+    internal static void WStringSetEnd(std.ep* self, uint _New_size)
+    {
+        *(uint*)((byte*)self + 16) = _New_size;
+        char* data = (char*)self;
+        bool isHeap = 8u <= *(uint*)((byte*)self + 20);
+        if (isHeap)
+        {
+            data = *(char**)self;
+        }
+        *(short*)(data + _New_size) = 0;
+    }
+
+    internal static std.ep* WStringErase(std.ep* self, uint _Off)
+    {
+        // _Off equal to the size is accepted and only rewrites the terminator. Larger offsets
+        // reach ecy before anything is written.
+        if (*(uint*)((byte*)self + 16) < _Off)
+        {
+            ecy();
+        }
+        *(uint*)((byte*)self + 16) = _Off;
+        char* data = (char*)self;
+        bool isHeap = 8u <= *(uint*)((byte*)self + 20);
+        if (isHeap)
+        {
+            data = *(char**)self;
+        }
+        *(short*)(data + _Off) = 0;
+        return self;
+    }
+
+    internal static tm* LocalTime64(long* _Time)
+    {
+        return _localtime64(_Time);
+    }
+
+    internal static std.jm* WStringEnd(std.ep* self, std.jm* iterator)
+    {
+        char* data = (char*)self;
+        bool isHeap = 8u <= *(uint*)((byte*)self + 20);
+        if (isHeap)
+        {
+            data = *(char**)self;
+        }
+        *(char**)iterator = data + *(int*)((byte*)self + 16);
+        return iterator;
+    }
+
+    internal static void AdoptIterator(std._Iterator_base0* self, void* container)
+    {
+    }
+
+    internal static unsafe std.dn* InitWStringConstIterator(std.dn* self, char* _Parg, std._Container_base0* _Pstring)
+    {
+        *(char**)self = _Parg;
+        return self;
+    }
+
+    internal static unsafe std.jm* InitWStringIterator(std.jm* self, char* position, std._Container_base0* container)
+    {
+        *(char**)self = position;
+        return self;
+    }
+
+    internal static unsafe char* PassWCharPointer(char* _Ptr)
+    {
+        return _Ptr;
+    }
+
+    internal static unsafe std.jm* WStringBegin(std.ep* self, std.jm* iterator)
+    {
+        char* data = (char*)self;
+        bool isHeap = 8u <= *(uint*)((byte*)self + 20);
+        if (isHeap)
+        {
+            data = *(char**)self;
+        }
+        *(char**)iterator = data;
+        return iterator;
+    }
+
+    internal static unsafe std.ep* AssignWString(std.ep* self, std.ep* _Right)
+    {
+        char* ptr = (char*)_Right;
+        bool isHeap = 8u <= *(uint*)((byte*)_Right + 20);
+        if (isHeap)
+        {
+            ptr = *(char**)_Right;
+        }
+        return dyl(self, ptr, *(uint*)((byte*)_Right + 16));
+    }
+
+    internal static unsafe std.ep* CopyAssignWString(std.ep* self, std.ep* _Right)
+    {
+        char* ptr = (char*)_Right;
+        bool isHeap = 8u <= *(uint*)((byte*)_Right + 20);
+        if (isHeap)
+        {
+            ptr = *(char**)_Right;
+        }
+        return dyl(self, ptr, *(uint*)((byte*)_Right + 16));
+    }
+
+    internal static unsafe int CreateDirectory(char* lpPathName, _SECURITY_ATTRIBUTES* lpSecurityAttributes)
+    {
+        return CreateDirectoryW(lpPathName, lpSecurityAttributes);
+    }
+
+    internal static char* WStringCStr(std.ep* self)
+    {
+        char* ptr = (char*)self;
+        bool isHeap = 8u <= *(uint*)((byte*)self + 20);
+        if (isHeap)
+        {
+            ptr = *(char**)self;
+        }
+        return ptr;
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static bool WStringEmpty(std.ep* self)
+    {
+        return *(uint*)((byte*)self + 16) == 0;
+    }
+
+    internal static std.ep* MoveWString(std.ep* _Val)
+    {
+        return _Val;
+    }
+
+    internal static void PropagateWCharAllocator(std.fc* _Left, std.fc* _Right)
+    {
+    }
+
+    internal static unsafe std.ep* MoveAssignWString(std.ep* self, std.ep* _Right)
+    {
+        // This check keeps dtl and dtc from running on one object as both target and source.
+        if (self == _Right)
+            return self;
+        dtl(self);
+        dtc(self, _Right);
+        return self;
+    }
+
+    internal static unsafe std.je* ForwardCharAllocator(std.je* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal static unsafe std.fd* MoveCharString(std.fd* _Val)
+    {
+        return _Val;
+    }
+
+    internal static unsafe std.fd* ForwardCharString(std.fd* _Val)
+    {
+        return _Val;
+    }
+
+    internal static unsafe sbyte** AddressOfCharPointer(sbyte** _Arg)
+    {
+        return _Arg;
+    }
+
+    internal static unsafe void ConstructCharPointer(sbyte** _Obj, sbyte** value)
+    {
+        *_Obj = *value;
+    }
+
+    internal static unsafe void SwapCharStringProxy(std.fa* self, std.fa* _Right)
+    {
+    }
+
+    internal static unsafe void InitEmptyCharString(std.fa* self)
+    {
+        *(uint*)((byte*)self + 16) = 0;
+        *(uint*)((byte*)self + 20) = 15;
+        *(sbyte*)self = 0;
+    }
+
+    internal static unsafe void DestroyCharPointer(sbyte** _Obj)
+    {
+    }
+
+    internal static unsafe void OrphanCharStringIterators(std.fd* self)
+    {
+    }
+
+    internal static unsafe void AssignChar(sbyte* _Left, sbyte* _Right)
+    {
+        *_Left = *_Right;
+    }
+
+    internal static unsafe DuiLib.CPaintManagerUI* GetAboutPaintManager(CAboutDlgUI* self)
+    {
+        // The paint manager is embedded at offset 24, so the pointer lives only as long as the
+        // dialog.
+        return (DuiLib.CPaintManagerUI*)((byte*)self + 24);
+    }
+
+    internal static unsafe void OnAboutDialogFinalMessage(CAboutDlgUI* self)
+    {
+    }
+
+    internal static uint GetBaseDialogClassStyle(CBaseDlgUI* self)
+    {
+        return 8u;
+    }
+
+    internal static unsafe int HandleBaseDialogMessage(CBaseDlgUI* self, uint uMsg, uint wParam, int lParam, int* bHandled)
+    {
+        // While the window is iconic, bHandled is cleared. The return value depends only on
+        // whether wParam is 0.
+        if (IsIconic(hag((DuiLib.CWindowWnd*)self)) != 0)
+        {
+            *bHandled = 0;
+        }
+        return (wParam == 0u) ? 1 : 0;
+    }
+
+    internal static unsafe uint ShowBaseDialogModal(CBaseDlgUI* self)
+    {
+        haa(*(int*)((byte*)self + 16), gzz());
+        gzy((DuiLib.CWindowWnd*)self);
+        return gzx((DuiLib.CWindowWnd*)self);
+    }
+
+    internal static CRect* CopyRectFrom(CRect* self, tagRECT* srcRect)
+    {
+        CopyRect((tagRECT*)self, srcRect);
+        return self;
+    }
+
+    internal static unsafe void OnEditTemplateFinalMessage(CEditTemplateUI* self, HWND__* window)
+    {
+    }
+
+    internal static unsafe int OnEditTemplateCreate(CEditTemplateUI* self, uint uMsg, uint wParam, int lParam, int* bHandled)
+    {
+        // Timer 1012 fires every 100 ms on the handle at offset 4. The message then goes on to
+        // hbp, and its result is returned.
+        SetTimer(*(int*)((byte*)self + 4), 1012u, 100u, null);
+        return hbp((DuiLib.WindowImplBase*)self, uMsg, wParam, lParam, bHandled);
+    }
+
+    internal unsafe static void ResetEditTemplateTick()
+    {
+        bay = GetTickCount64();
+    }
+
+    internal static void ThrottleEditTemplateRefresh(CEditTemplateUI* self)
+    {
+        // The refresh runs at most once per 500 ms. bay is static, so every edit-template window
+        // shares one clock. ResetEditTemplateTick restarts the wait.
+        if (GetTickCount64() - bay > 500ul)
+        {
+            efz(self);
+            bay = GetTickCount64();
+        }
+    }
+
+    internal static unsafe void SetButtonColors(CEditTemplateUI* self, DuiLib.CButtonUI* pCtrl, uint dwColor)
+    {
+        // Turns a COLORREF laid out as 0x00BBGGRR into 0xFFRRGGBB. Red and blue swap places, alpha
+        // is forced to 0xFF and the top byte of dwColor is dropped. For example, 0x00112233
+        // becomes 0xFF332211.
+        uint value = (((byte)dwColor | 4294967040u) << 8 | (byte)((ushort)dwColor >> 8)) << 8 | (byte)(dwColor >> 16);
+        // All three setters get the same converted value.
+        haq((DuiLib.CControlUI*)pCtrl, value);
+        hap(pCtrl, value);
+        hao(pCtrl, value);
+    }
+
+    internal static unsafe std.ep* DerefWStringVectorConstIterator(std.lj* self)
+    {
+        return *(std.ep**)self;
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal static unsafe bool WStringVectorIteratorNotEqual(std.lk* self, std.lk* _Right)
+    {
+        return *(std.ep**)self != *(std.ep**)_Right;
+    }
+
+    internal unsafe static uint WStringVectorSize(std.li* self)
+    {
+        // The vector holds first, last and capacity pointers at offsets 0, 4 and 8. Size is (last
+        // - first) / 24, so 72 bytes means 3 strings.
+        long byteCount = *(byte**)((byte*)self + 4) - *(byte**)self;
+        return (uint)(byteCount / 24);
+    }
+
+    internal unsafe static std.lj* WStringVectorEnd(std.li* self, std.lj* iterator)
+    {
+        *(std.ep**)iterator = *(std.ep**)((byte*)self + 4);
+        return iterator;
+    }
+
+    internal unsafe static std.lj* WStringVectorBegin(std.li* self, std.lj* iterator)
+    {
+        *(std.ep**)iterator = *(std.ep**)self;
+        return iterator;
+    }
+
+    internal unsafe static std.li* AssignWStringVector(std.li* self, std.li* _Right)
+    {
+        // On self-assignment, ehf is never called with the object's own storage as the source.
+        if (self == _Right)
+            return self;
+        std.ep* first = *(std.ep**)_Right;
+        std.ep* last = *(std.ep**)((byte*)_Right + 4);
+        ehf(self, first, (uint)(((byte*)last - (byte*)first) / 24));
+        return self;
+    }
+
+    internal unsafe static void PushBackWString(std.li* self, std.ep* _Val)
+    {
+        EmplaceBackWString(self, _Val);
+    }
+
+    internal static void TidyWStringVector(std.li* self)
+    {
+        egy(self);
+    }
+
+    /// <summary>
+    /// Three null pointers make an empty vector with no storage. Size and capacity both compute to
+    /// 0.
+    /// </summary>
+    internal unsafe static std.li* InitWStringVector(std.li* self)
+    {
+        *(nint*)self = 0;
+        *(nint*)((byte*)self + 4) = 0;
+        *(nint*)((byte*)self + 8) = 0;
+        return self;
+    }
+
+    internal static std.lj* InitWStringVectorConstIterator(std.lj* self, std.ep* position, std._Container_base0* container)
+    {
+        *(std.ep**)self = position;
+        return self;
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal unsafe static bool WStringVectorIteratorEqual(std.lk* self, std.lk* _Right)
+    {
+        return *(std.ep**)self == *(std.ep**)_Right;
+    }
+
+    internal unsafe static std.lk* AdvanceWStringVectorIterator(std.lk* self)
+    {
+        *(nint*)self += 24;
+        return self;
+    }
+
+    internal unsafe static std.ep* DerefWStringVectorIterator(std.lk* self)
+    {
+        return *(std.ep**)self;
+    }
+
+    internal unsafe static std.lk* InitWStringVectorIterator(std.lk* self, std.ep* _Parg, std._Container_base0* _Pvector)
+    {
+        *(std.ep**)self = _Parg;
+        return self;
+    }
+
+    internal unsafe static std.ll* GetWStringVectorAllocator(std.li* self)
+    {
+        return (std.ll*)self;
+    }
+
+    internal unsafe static std.ll* GetWStringVectorAllocatorConst(std.li* self)
+    {
+        return (std.ll*)self;
+    }
+
+    internal unsafe static void VerifyWStringVectorIterators(std.lk* self, std.lk* _Right)
+    {
+    }
+
+    internal static unsafe std.ll* GetWStringVectorPairAllocator(std.lm* self)
+    {
+        return (std.ll*)self;
+    }
+
+    internal static unsafe std.ll* GetWStringVectorPairAllocatorConst(std.lm* self)
+    {
+        return (std.ll*)self;
+    }
+
+    internal static unsafe std.ln* ForwardWStringVectorValues(std.ln* _Val)
+    {
+        return _Val;
+    }
+
+    internal static unsafe std.li* ForwardWStringVector(std.li* _Val)
+    {
+        return _Val;
+    }
+
+    internal static unsafe void PropagateWStringAllocator(std.ll* _Left, std.ll* _Right)
+    {
+    }
+
+    internal unsafe static std.ep* EmplaceBackWString(std.li* vector, std.ep* value)
+    {
+        std.ep** lastSlot = (std.ep**)((byte*)vector + 4);
+        std.ep* last = *lastSlot;
+        // When spare capacity remains, the element is constructed in place. Otherwise, ehz handles
+        // the full-storage case.
+        if (last != *(std.ep**)((byte*)vector + 8))
+        {
+            dra(last, value);
+            std.ep* result = *lastSlot;
+            *lastSlot = (std.ep*)((byte*)result + 24);
+            return result;
+        }
+        return ehz(vector, last, value);
+    }
+
+    internal unsafe static std.lm* InitWStringVectorPair(std.lm* self, std._Zero_then_variadic_args_t tag)
+    {
+        *(nint*)self = 0;
+        *(nint*)((byte*)self + 4) = 0;
+        *(nint*)((byte*)self + 8) = 0;
+        return self;
+    }
+
+    internal unsafe static std.ln* InitWStringVectorValues(std.ln* self)
+    {
+        *(nint*)self = 0;
+        *(nint*)((byte*)self + 4) = 0;
+        *(nint*)((byte*)self + 8) = 0;
+        return self;
+    }
+
+    internal unsafe static std.ll* PassWStringAllocator(std.ll* self)
+    {
+        return self;
+    }
+
+    internal unsafe static void BuyWStringVector(std.li* self, uint _Newcapacity)
+    {
+        // Afterwards the vector is empty but has _Newcapacity slots. First and last both point at
+        // buffer, and the capacity pointer is at buffer + _Newcapacity * 24.
+        std.ep* buffer = AllocateWStrings((std.ll*)self, _Newcapacity);
+        *(std.ep**)self = buffer;
+        *(std.ep**)((byte*)self + 4) = buffer;
+        *(std.ep**)((byte*)self + 8) = (std.ep*)((byte*)buffer + _Newcapacity * 24u);
+    }
+
+    internal unsafe static uint CalculateWStringVectorGrowth(std.li* self, uint _Newsize)
+    {
+        long byteCount = *(byte**)((byte*)self + 8) - *(byte**)self;
+        uint capacity = (uint)(byteCount / 24);
+        uint half = capacity >> 1;
+        // 178956970 is the largest count whose size in 24-byte elements still fits a 32-bit uint
+        // (178956970 * 24 = 4294967280).
+        if (capacity > 178956970u - half)
+        {
+            return 178956970u;
+        }
+        // Capacity 4 gives 6, or _Newsize if that is larger.
+        uint geometric = half + capacity;
+        uint growth;
+        if (geometric >= _Newsize)
+            growth = geometric;
+        else
+            growth = _Newsize;
+        return growth;
+    }
+
+    internal unsafe static uint WStringVectorMaxSize(std.li* self)
+    {
+        return 178956970u;
+    }
+
+    internal unsafe static uint WStringVectorCapacity(std.li* self)
+    {
+        long byteCount = *(byte**)((byte*)self + 8) - *(byte**)self;
+        return (uint)(byteCount / 24);
+    }
+
+    internal unsafe static uint WStringAllocatorMaxSize(std.ll* allocator)
+    {
+        return 178956970u;
+    }
+
+    internal unsafe static std.ep* AllocateWStrings(std.ll* self, uint _Count)
+    {
+        // Counts above the maximum are handed to dvx before the byte size is computed.
+        if (_Count > 178956970u)
+        {
+            dvx();
+        }
+        uint byteCount = _Count * 24u;
+        void* result;
+        // Blocks of 4096 bytes or more go through dvy and smaller ones through @new. A zero count
+        // allocates nothing and returns null.
+        if (byteCount >= 4096u)
+        {
+            result = dvy(byteCount);
+        }
+        else if (byteCount != 0u)
+        {
+            result = @new(byteCount);
+        }
+        else
+        {
+            result = null;
+        }
+        return (std.ep*)result;
+    }
+
+    internal static unsafe std.ep** AddressOfWStringPointer(std.ep** _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static std.ep* UnwrapWStringIterator(std.ep** _It)
+    {
+        return *_It;
+    }
+
+    internal unsafe static std.ep* UninitializedCopyWStrings(std.ep* _First, uint _Count, std.ep* _Dest)
+    {
+        if (_Count != 0u)
+        {
+            // The source is reached as _Dest + offset, so only _Dest needs advancing. Returns one
+            // past the last element constructed, or _Dest unchanged for a zero count.
+            int offset = (int)((byte*)_First - (byte*)_Dest);
+            do
+            {
+                dxr(_Dest, (std.ep*)((byte*)_Dest + offset));
+                _Dest = (std.ep*)((byte*)_Dest + 24);
+                _Count -= 1u;
+            }
+            while (_Count != 0u);
+        }
+        return _Dest;
+    }
+
+    internal unsafe static std.ep* ForwardWStringPointer(std.ep* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static std.ep* EmplaceBackWStringWithCapacity(std.li* vector, std.ep* value)
+    {
+        // There is no capacity check here. Callers must ensure the end pointer is still below the
+        // capacity pointer at offset 8.
+        dra(*(std.ep**)((byte*)vector + 4), value);
+        std.ep* result = *(std.ep**)((byte*)vector + 4);
+        *(std.ep**)((byte*)vector + 4) = (std.ep*)((byte*)result + 24);
+        return result;
+    }
+
+    internal unsafe static std.ep* UnfancyWString(std.ep* _Ptr)
+    {
+        return _Ptr;
+    }
+
+    internal unsafe static uint GetWStringBytes(uint _Count)
+    {
+        if (_Count > 178956970u)
+        {
+            dvx();
+        }
+        return _Count * 24u;
+    }
+
+    internal unsafe static std.ep* ReleaseWStringBackout(std.lq* self)
+    {
+        // Making first equal to last leaves nothing in the guarded range. The end of what was
+        // built is returned.
+        std.ep* last = *(std.ep**)((byte*)self + 4);
+        *(std.ep**)self = last;
+        return last;
+    }
+
+    /// <summary>
+    /// The guarded range starts empty at _Dest.
+    /// </summary>
+    internal unsafe static std.lq* InitWStringBackout(std.lq* self, std.ep* _Dest, std.ll* _Al_)
+    {
+        *(std.ep**)self = _Dest;
+        *(std.ep**)((byte*)self + 4) = _Dest;
+        *(std.ll**)((byte*)self + 8) = _Al_;
+        return self;
+    }
+
+    internal unsafe static void OrphanWStringRange(std.li* self, std.ep* first, std.ep* last)
+    {
+    }
+
+    internal unsafe static void EmplaceBackWStringBackout(std.lq* self, std.ep* value)
+    {
+        // Each emplacement extends the guarded range by one 24-byte element.
+        dra(*(std.ep**)((byte*)self + 4), value);
+        *(nint*)((byte*)self + 4) += 24;
+    }
+
+    internal unsafe static void ConstructWString(std.ll* allocator, std.ep* _Ptr, std.ep* value)
+    {
+        dra(_Ptr, value);
+    }
+
+    internal unsafe static std.ep* UnwrapWStringPointer(std.ep** _It)
+    {
+        return *_It;
+    }
+
+    internal unsafe static std.ep* AddressOfWString(std.ep* _Arg)
+    {
+        return _Arg;
+    }
+
+    internal unsafe static void ConstructWStringCopy(std.ll* allocator, std.ep* _Ptr, std.ep* value)
+    {
+        dra(_Ptr, value);
+    }
+
+    internal unsafe static void* VoidifyWString(std.ep* _It)
+    {
+        return _It;
+    }
+
+    internal unsafe static std.ep* PassWString(std.ep* _Arg)
+    {
+        return _Arg;
+    }
+
+    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal unsafe static bool SetCurrentMarkupValue(CXMarkup* self, int nValue)
+    {
+        // Passes the position held at offset 12 of the markup object together with nValue.
+        return fck(self, *(int*)((byte*)self + 12), nValue);
+    }
+
+    internal unsafe static MCD_CSTR* InitMarkupString(MCD_CSTR* self, char* p)
+    {
+        *(char**)self = p;
+        return self;
+    }
+
+    internal unsafe static char* GetMarkupStringPointer(MCD_CSTR* self)
+    {
+        return *(char**)self;
+    }
+
+    internal static uint GetDefaultMarkupMode()
+    {
+        return 3u;
+    }
+
+    internal unsafe static MCD_CSTR* InitMarkupString(MCD_CSTR* self, ATL.kz* s)
+    {
+        *(char**)self = hbs((ATL.la*)s);
+        return self;
+    }
+
+    internal static unsafe sbyte* CharStringPtr(std.fa* self)
+    {
+        sbyte* ptr = (sbyte*)self;
+        bool isHeap = 16u <= *(uint*)((byte*)self + 20);
+        if (isHeap)
+        {
+            ptr = *(sbyte**)self;
+        }
+        return ptr;
+    }
+
+    internal unsafe static void DeletePointer(void* p)
+    {
+        delete(p);
+    }
+
+    internal unsafe static void SerializeObject(CObject* self, CArchive* ar)
+    {
+    }
+
+    internal unsafe static void AssertObjectValid(CObject* self)
+    {
+    }
+
+    internal unsafe static void DumpObject(CObject* self, CDumpContext* dc)
+    {
+    }
+
+    internal unsafe static void DoDataExchange(CWnd* self, CDataExchange* pDX)
+    {
+    }
+
+    internal unsafe static void DisableControlWindow(CWnd* self)
+    {
+        // The window handle is read from offset 32 of the CWnd.
+        EnableWindow(*(int*)((byte*)self + 32), 0);
+    }
+
+    internal unsafe static void EnableControlWindow(CWnd* self)
+    {
+        EnableWindow(*(int*)((byte*)self + 32), 1);
+    }
+
+    internal unsafe static int CreateDialogFromTemplateId(CDialog* self, uint nIDTemplate, CWnd* pParentWnd)
+    {
+        // The template id is cut to 16 bits, so 0x10065 arrives as 0x65.
+        return ejj(self, (ushort)nIDTemplate, pParentWnd);
+    }
+
+    internal static void delete(void* _Obj, void* _Where, ClrServices.__clr_placement_new_t placement)
+    {
+    }
+
+    internal static void* @new(uint _Size, void* _Where, ClrServices.__clr_placement_new_t placement)
+    {
+        // Placement form: nothing is allocated and _Where is returned as is. The matching delete
+        // does nothing.
+        return _Where;
+    }
+
+    internal static unsafe char* TokenizeWString(char* _String, char* _Delimiter)
+    {
+        return wcstok(_String, _Delimiter, null);
+    }
+
+    internal static unsafe DuiLib.CPaintManagerUI* GetEvaluationPaintManager(CEvalutionDlgUI* self)
+    {
+        // The paint manager is embedded at offset 24, so the pointer lives only as long as the
+        // dialog.
+        return (DuiLib.CPaintManagerUI*)((byte*)self + 24);
+    }
+
+    internal static unsafe void OnEvaluationDialogFinalMessage(CEvalutionDlgUI* self)
+    {
+    }
+}
