@@ -362,14 +362,14 @@ internal partial class Module1
 	internal unsafe static void MainDlgStartTimer(CMainDlgUI* self)
 	{
 		*(int*)((nint)self + 1912) = 0;
-		SetTimer(hak((DuiLib.CWindowWnd*)g_pMainDlgUI), 1002u, 600u, 0);
+		SetTimer(hag((DuiLib.CWindowWnd*)g_pMainDlgUI), 1002u, 600u, 0);
 	}
 
 	internal unsafe static void MainDlgStopTimer(CMainDlgUI* self, int wm_res)
 	{
 		// The id must match the one passed to SetTimer in MainDlgStartTimer, or the timer keeps
 		// running.
-		KillTimer(hak((DuiLib.CWindowWnd*)g_pMainDlgUI), 1002u);
+		KillTimer(hag((DuiLib.CWindowWnd*)g_pMainDlgUI), 1002u);
 		enq(self, wm_res);
 		*(int*)((nint)self + 1912) = 0;
 	}

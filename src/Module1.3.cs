@@ -938,10 +938,10 @@ internal unsafe partial class Module1
 
     internal static void InitializeButtons(CCoolButtonBar* bar, int nMaxButtons, _COOLBUTTONBAR_DATA* pData, int* nBitmapID, sbyte* resDllFile)
     {
-        gap((CBitmap*)At(bar, CoolBarNormalBitmapOffset), (uint)nBitmapID[0]);
-        gap((CBitmap*)At(bar, CoolBarPressedBitmapOffset), (uint)nBitmapID[1]);
-        gap((CBitmap*)At(bar, CoolBarDisabledBitmapOffset), (uint)nBitmapID[2]);
-        gap((CBitmap*)At(bar, CoolBarHotBitmapOffset), (uint)nBitmapID[3]);
+        LoadBitmap((CBitmap*)At(bar, CoolBarNormalBitmapOffset), (uint)nBitmapID[0]);
+        LoadBitmap((CBitmap*)At(bar, CoolBarPressedBitmapOffset), (uint)nBitmapID[1]);
+        LoadBitmap((CBitmap*)At(bar, CoolBarDisabledBitmapOffset), (uint)nBitmapID[2]);
+        LoadBitmap((CBitmap*)At(bar, CoolBarHotBitmapOffset), (uint)nBitmapID[3]);
         for (int index = 0; index < 4; index++)
         {
             SetField(bar, CoolBarBitmapResourceIdsOffset + index * 4, nBitmapID[index]);
@@ -1028,14 +1028,14 @@ internal unsafe partial class Module1
 
     internal static int ReloadBitmaps(CCoolButtonBar* bar, uint wp, int lp)
     {
-        hcf((CGdiObject*)At(bar, CoolBarNormalBitmapOffset));
-        hcf((CGdiObject*)At(bar, CoolBarPressedBitmapOffset));
-        hcf((CGdiObject*)At(bar, CoolBarDisabledBitmapOffset));
-        hcf((CGdiObject*)At(bar, CoolBarHotBitmapOffset));
-        gap((CBitmap*)At(bar, CoolBarNormalBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset));
-        gap((CBitmap*)At(bar, CoolBarPressedBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset + 4));
-        gap((CBitmap*)At(bar, CoolBarDisabledBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset + 8));
-        gap((CBitmap*)At(bar, CoolBarHotBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset + 12));
+        hcv((CGdiObject*)At(bar, CoolBarNormalBitmapOffset));
+        hcv((CGdiObject*)At(bar, CoolBarPressedBitmapOffset));
+        hcv((CGdiObject*)At(bar, CoolBarDisabledBitmapOffset));
+        hcv((CGdiObject*)At(bar, CoolBarHotBitmapOffset));
+        LoadBitmap((CBitmap*)At(bar, CoolBarNormalBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset));
+        LoadBitmap((CBitmap*)At(bar, CoolBarPressedBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset + 4));
+        LoadBitmap((CBitmap*)At(bar, CoolBarDisabledBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset + 8));
+        LoadBitmap((CBitmap*)At(bar, CoolBarHotBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset + 12));
         SetField(bar, CoolBarCustomBitmapsOffset, 1);
         ReadBitmapInfo(bar);
         if (GetField(bar, CoolBarToolTipOffset) != 0)

@@ -615,7 +615,7 @@ internal partial class Module1
 				Tree_EraseSubtree(_Al, (std.adq*)_Rootnode, *(std.aex**)(checked((nint)_Ptr) + 8L));
 				std.aex* node = _Ptr;
 				_Ptr = *(std.aex**)_Ptr;
-				gcf((std.adq*)_Rootnode, node);
+				FreeNode((std.adq*)_Rootnode, node);
 			}
 			while (*(sbyte*)(checked((nint)_Ptr) + 13L) == 0);
 		}

@@ -1081,7 +1081,7 @@ internal unsafe partial class Module1
             int offset = (int)((byte*)_First - (byte*)_Dest);
             do
             {
-                dxr(_Dest, (std.ep*)((byte*)_Dest + offset));
+                dra(_Dest, (std.ep*)((byte*)_Dest + offset));
                 _Dest = (std.ep*)((byte*)_Dest + 24);
                 _Count -= 1u;
             }

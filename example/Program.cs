@@ -1,0 +1,4 @@
+internal static class Example
+{
+	private static int Main(string[] args) => 0;
+}
