@@ -6,6 +6,8 @@ using System;
 
 internal static unsafe class Kernel
 {
+	internal static uint GetLastError() => Handles.LastError;
+
 	internal static int CopyFileW(char* existingFileName, char* newFileName, int failIfExists) => throw new NotImplementedException();
 	internal static int DeleteFileW(char* fileName) => throw new NotImplementedException();
 	internal static int CreateDirectoryW(char* pathName, _SECURITY_ATTRIBUTES* securityAttributes) => throw new NotImplementedException();
@@ -17,7 +19,6 @@ internal static unsafe class Kernel
 	internal static tm* _localtime64(long* time) => throw new NotImplementedException();
 	internal static uint GetVersion() => throw new NotImplementedException();
 	internal static uint GetCurrentThreadId() => throw new NotImplementedException();
-	internal static uint GetLastError() => throw new NotImplementedException();
 	internal static uint WaitForSingleObject(int handle, uint milliseconds) => throw new NotImplementedException();
 	internal static int SetEvent(int handle) => throw new NotImplementedException();
 	internal static int SetEvent(void* handle) => throw new NotImplementedException();
