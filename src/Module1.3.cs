@@ -472,7 +472,7 @@ internal unsafe partial class Module1
 
     internal static int DcGetOutputTextMetrics(CDC* dc, tagTEXTMETRICW* lpMetrics)
     {
-        return GetTextMetricsW((HDC__*)GetField(dc, AttribDcHandleOffset), lpMetrics);
+        return GetTextMetricsW((HDC__*)GetField(dc, DcHandleOffset), lpMetrics);
     }
 
     internal static CDC* GetWindowDeviceContext(CWnd* window)
