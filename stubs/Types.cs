@@ -77,19 +77,20 @@ internal struct CPoint
 	public int x, y;
 	public static implicit operator tagPOINT(CPoint point) => new tagPOINT { x = point.x, y = point.y };
 }
+// Function-pointer fields are void*: the 32-bit Mono crashes on structs with delegate* fields.
 [StructLayout(LayoutKind.Sequential)]
 internal unsafe struct CRuntimeClass
 {
 	public sbyte* m_lpszClassName;
 	public int m_nObjectSize;
 	public uint m_wSchema;
-	public delegate*<CObject*> m_pfnCreateObject;
+	public void* m_pfnCreateObject;
 	public CRuntimeClass* m_pBaseClass;
 }
 [StructLayout(LayoutKind.Sequential)]
 internal unsafe struct AFX_MSGMAP_ENTRY { public uint nMessage, nCode, nID, nLastID; public int nSig; public void* pfn; }
 [StructLayout(LayoutKind.Sequential)]
-internal unsafe struct AFX_MSGMAP { public delegate*<AFX_MSGMAP*> pfnGetBaseMap; public AFX_MSGMAP_ENTRY* lpEntries; }
+internal unsafe struct AFX_MSGMAP { public void* pfnGetBaseMap; public AFX_MSGMAP_ENTRY* lpEntries; }
 
 // Markup (CMarkup): the current position at +12.
 [StructLayout(LayoutKind.Sequential, Size = 32)] internal struct CXMarkup { }
