@@ -4,24 +4,157 @@ using System;
 internal unsafe partial class Module1
 {
 	internal static CRuntimeClass* cpk;
+	private static CRuntimeClass* hoverClass, editClass, registryClass;
+	private static AFX_MSGMAP* hoverMap, bmpMap, editMap, linkMap, barMap;
 
-	internal static CRuntimeClass* hco() => throw new NotImplementedException();
-	internal static CRuntimeClass* hei() => throw new NotImplementedException();
-	internal static CRuntimeClass* hft() => throw new NotImplementedException();
-	internal static CRuntimeClass* fso() => throw new NotImplementedException();
-	internal static AFX_MSGMAP* ekr() => throw new NotImplementedException();
-	internal static AFX_MSGMAP* fnj() => throw new NotImplementedException();
-	internal static AFX_MSGMAP* fop() => throw new NotImplementedException();
-	internal static AFX_MSGMAP* frb() => throw new NotImplementedException();
-	internal static AFX_MSGMAP* fub() => throw new NotImplementedException();
-	internal static void ekv(CHoverButton* self) => throw new NotImplementedException();
-	internal static void fov(CEditWithButton* self) => throw new NotImplementedException();
-	internal static int fsa(CHyperLink* self, char* url, int showCmd) => throw new NotImplementedException();
-	internal static void frz(CHyperLink* self, int error) => throw new NotImplementedException();
-	internal static void frx(CHyperLink* self) => throw new NotImplementedException();
-	internal static void frw(CHyperLink* self) => throw new NotImplementedException();
-	internal static CARRegistry* fsq(CARRegistry* self) => throw new NotImplementedException();
-	internal static void ejb(void* self) => throw new NotImplementedException();
-	internal static void fud(CCoolButtonBar* self, _COOLBUTTONBAR_DATA* data) => throw new NotImplementedException();
-	internal static void fuu(CCoolButtonBar* self) => throw new NotImplementedException();
+	// A class made once in native memory; none has a base class here (CWnd and CObject are outside).
+	private static CRuntimeClass* RuntimeClass(string name, int size, delegate*<CObject*> create)
+	{
+		var runtimeClass = (CRuntimeClass*)@new((uint)sizeof(CRuntimeClass));
+		var ansi = (sbyte*)@new((uint)name.Length + 1);
+		for (int i = 0; i <= name.Length; i++)
+			ansi[i] = (sbyte)(i < name.Length ? name[i] : 0);
+		*runtimeClass = new CRuntimeClass { m_lpszClassName = ansi, m_nObjectSize = size, m_wSchema = 0xFFFF, m_pfnCreateObject = create };
+		return runtimeClass;
+	}
+
+	internal static CRuntimeClass* hco() => hoverClass != null ? hoverClass : hoverClass = RuntimeClass("CHoverButton", sizeof(CHoverButton), null);
+	internal static CRuntimeClass* hei() => editClass != null ? editClass : editClass = RuntimeClass("CEditWithButton", sizeof(CEditWithButton), null);
+	internal static CRuntimeClass* hft() => registryClass != null ? registryClass : registryClass = RuntimeClass("CARRegistry", sizeof(CARRegistry), &CreateRegistryObject);
+	internal static CRuntimeClass* fso() => hft();
+
+	// A map of (message, handler) pairs, ending with a zero entry; CWnd's base map is outside (null).
+	// nSig only marks a live entry: a zero nSig ends the map.
+	private static AFX_MSGMAP* MessageMap(uint[] messages, params void*[] handlers)
+	{
+		var entries = (AFX_MSGMAP_ENTRY*)@new((uint)(sizeof(AFX_MSGMAP_ENTRY) * (messages.Length + 1)));
+		for (int i = 0; i <= messages.Length; i++)
+			entries[i] = i < messages.Length ? new AFX_MSGMAP_ENTRY { nMessage = messages[i], nSig = 1, pfn = handlers[i] } : default;
+		var map = (AFX_MSGMAP*)@new((uint)sizeof(AFX_MSGMAP));
+		*map = new AFX_MSGMAP { lpEntries = entries };
+		return map;
+	}
+
+	// WM_MOUSEHOVER, WM_MOUSELEAVE, WM_LBUTTONDOWN, WM_LBUTTONUP.
+	internal static AFX_MSGMAP* ekr() => hoverMap != null ? hoverMap : hoverMap = MessageMap(new uint[] { 0x2A1, 0x2A3, 0x201, 0x202 },
+		(delegate*<CHoverButton*, uint, int, int>)&HoverButtonOnMouseHover, (delegate*<CHoverButton*, uint, int, int>)&HoverButtonOnMouseLeave,
+		(delegate*<CHoverButton*, int>)&HoverButtonOnLButtonDown, (delegate*<CHoverButton*, int>)&HoverButtonOnLButtonUp);
+
+	// WM_MOUSEMOVE, WM_LBUTTONDOWN, WM_MOUSELEAVE, WM_ERASEBKGND.
+	internal static AFX_MSGMAP* fnj() => bmpMap != null ? bmpMap : bmpMap = MessageMap(new uint[] { 0x200, 0x201, 0x2A3, 0x14 },
+		(delegate*<CBmpButton*, uint, CPoint, void>)&OnBmpButtonMouseMove, (delegate*<CBmpButton*, uint, CPoint, void>)&OnBmpButtonLButtonDown,
+		(delegate*<CBmpButton*, uint, int, int>)&OnBmpButtonMouseLeave, (delegate*<CBmpButton*, CDC*, int>)&OnBmpButtonEraseBkgnd);
+
+	// WM_CHAR, WM_LBUTTONUP, WM_CREATE, WM_SIZE.
+	internal static AFX_MSGMAP* fop() => editMap != null ? editMap : editMap = MessageMap(new uint[] { 0x102, 0x202, 0x1, 0x5 },
+		(delegate*<CEditWithButton*, uint, uint, uint, void>)&EditWithButtonOnChar, (delegate*<CEditWithButton*, uint, CPoint, void>)&EditWithButtonOnLButtonUp,
+		(delegate*<CEditWithButton*, tagCREATESTRUCTW*, int>)&EditWithButtonOnCreate, (delegate*<CEditWithButton*, uint, int, int, void>)&EditWithButtonOnSize);
+
+	// WM_MOUSEMOVE, WM_SETCURSOR, WM_DESTROY, and BN_CLICKED (code 0) reflected: WM_REFLECT_BASE + WM_COMMAND.
+	internal static AFX_MSGMAP* frb() => linkMap != null ? linkMap : linkMap = MessageMap(new uint[] { 0x200, 0x20, 0x2, 0xBC00 + 0x111 },
+		(delegate*<CHyperLink*, uint, CPoint, void>)&HyperLinkOnMouseMove, (delegate*<CHyperLink*, CWnd*, uint, uint, int>)&HyperLinkOnSetCursor,
+		(delegate*<CHyperLink*, int>)&HyperLinkOnDestroy, (delegate*<CHyperLink*, void>)&HyperLinkOnClicked);
+
+	// WM_ERASEBKGND, and the reload on WM_SYSCOLORCHANGE.
+	internal static AFX_MSGMAP* fub() => barMap != null ? barMap : barMap = MessageMap(new uint[] { 0x14, 0x15 },
+		(delegate*<CCoolButtonBar*, CDC*, int>)&CoolButtonBarOnEraseBkgnd, (delegate*<CCoolButtonBar*, uint, int, int>)&ReloadBitmaps);
+
+	// The tooltip (CToolTipCtrl at +192, its HWND at +224) is made inactive and without tools.
+	internal static void ekv(CHoverButton* self)
+	{
+		if (GetField(self, 224) != 0)
+			return;
+		int tip = User32.CreateWindowExW(0, "tooltips_class32", "", 0, 0, 0, 0, 0, GetField(self, WindowHandleOffset), 0);
+		SetField(self, 224, tip);
+		if (tip == 0)
+			return;
+		Handles.Get<User32.Window>(tip).Object = (IntPtr)At(self, 192);
+		SendMessageW(tip, 1025u, 0u, 0);
+	}
+
+	internal static void fov(CEditWithButton* self)
+	{
+		tagRECT client = default;
+		GetClientRect(GetField(self, WindowHandleOffset), &client);
+		var button = (tagRECT*)At(self, EditButtonRectOffset);
+		*button = client;
+		button->left = client.right = client.right - (client.bottom - client.top);
+		SetEditRect((CEdit*)self, &client);
+	}
+
+	internal static int fsa(CHyperLink* self, char* url, int showCmd) => (int)ShellExecuteW(null, null, url, null, null, showCmd);
+
+	internal static void frz(CHyperLink* self, int error)
+	{
+		string reason = error switch
+		{
+			0 => "The system is out of memory or resources.",
+			2 => "The file was not found.",
+			3 => "The path was not found.",
+			5 => "Access was denied.",
+			8 => "There was not enough memory.",
+			11 => "The program file is invalid.",
+			26 => "A sharing violation occurred.",
+			27 => "The file association is incomplete.",
+			28 or 29 or 30 => "The DDE transaction failed.",
+			31 => "No program is associated with this file type.",
+			32 => "A library was not found.",
+			_ => "Unknown error " + error + ".",
+		};
+		fixed (char* text = "Unable to open hyperlink:\n\n" + new string(hbs((ATL.la*)At(self, HyperLinkUrlOffset))) + "\n\n" + reason)
+			AfxMessageBox(text, 0x30u, 0u);
+	}
+
+	internal static void frx(CHyperLink* self) => SetField(self, HyperLinkCursorOffset, (int)LoadCursorW(null, (char*)32649));
+
+	// Only with auto-size set: width = characters * average width, height = the font's height;
+	// the left and top stay.
+	internal static void frw(CHyperLink* self)
+	{
+		User32.Window window = Handles.Get<User32.Window>(GetField(self, WindowHandleOffset));
+		if (window == null || GetField(self, HyperLinkAdjustToFitOffset) == 0)
+			return;
+		HDC__* dc = GetDC(WindowHandle(self));
+		User32.SelectObject((int)dc, SendMessageW(WindowHandle(self), WmGetFont, 0u, 0));
+		tagTEXTMETRICW metrics;
+		GetTextMetricsW(dc, &metrics);
+		ReleaseDC(WindowHandle(self), dc);
+		window.WindowRect.right = window.WindowRect.left + heg((CWnd*)self) * metrics.tmAveCharWidth;
+		window.WindowRect.bottom = window.WindowRect.top + metrics.tmHeight;
+	}
+
+	// The application's root key is HKEY_CURRENT_USER\Software.
+	internal static CARRegistry* fsq(CARRegistry* self)
+	{
+		for (int i = 0; i < sizeof(CARRegistry); i += 4)
+			SetField(self, i, 0);
+		fixed (char* software = "Software")
+			RegCreateKeyExW((HKEY__*)0x80000001u, software, (HKEY__**)At(self, RegistryAppRootOffset));
+		return self;
+	}
+
+	internal static void ejb(void* self) => delete(self);
+
+	internal static void fud(CCoolButtonBar* self, _COOLBUTTONBAR_DATA* data)
+	{
+		int count = Math.Min(GetField(self, CoolBarMaxButtonsOffset), 100);
+		for (int i = 0; i < count; i++)
+			((_COOLBUTTONBAR_DATA*)At(self, CoolBarFirstButtonEnabledOffset))[i] = data[i];
+	}
+
+	// One tool per button, id = command + 100, on the bar's window.
+	internal static void fuu(CCoolButtonBar* self)
+	{
+		var tip = (CToolTipCtrl*)GetField(self, CoolBarToolTipOffset);
+		if (tip == null)
+			return;
+		int* toolInfo = stackalloc int[12];
+		toolInfo[0] = 48;
+		toolInfo[2] = GetField(self, WindowHandleOffset);
+		for (int i = 0; i < GetField(self, CoolBarMaxButtonsOffset); i++)
+		{
+			toolInfo[3] = GetField(self, CoolBarFirstButtonCommandOffset + i * CoolBarButtonEntrySize) + 100;
+			SendMessageW(GetField(tip, WindowHandleOffset), 1074u, 0u, (int)toolInfo);
+		}
+	}
 }

@@ -1,6 +1,4 @@
-using System;
-
-// The program's own screen state and the steps that join its handlers.
+// The program's own screen state, message maps and the steps that join its handlers.
 internal unsafe partial class Module1
 {
 	internal static CMainDlgUI* g_pMainDlgUI;
@@ -11,19 +9,91 @@ internal unsafe partial class Module1
 	internal static bool g_bNT;
 	internal static ulong bay;
 	internal static int bdd;
+	private static AFX_MSGMAP* msgBoxMap, imagePageMap, templateMap, appMap, mainMap;
 
-	internal static AFX_MSGMAP* gjc() => throw new NotImplementedException();
-	internal static AFX_MSGMAP* gjo() => throw new NotImplementedException();
-	internal static AFX_MSGMAP* glf() => throw new NotImplementedException();
-	internal static AFX_MSGMAP* glu() => throw new NotImplementedException();
-	internal static AFX_MSGMAP* gna() => throw new NotImplementedException();
-	internal static void efz(CEditTemplateUI* self) => throw new NotImplementedException();
-	internal static void gkj(CEditTempImgDlg* self) => throw new NotImplementedException();
-	internal static void gll(CEditTemplateDlg* self) => throw new NotImplementedException();
-	internal static void glm(CEditTemplateDlg* self) => throw new NotImplementedException();
-	internal static void gtj(CDialog* textPage, int selection) => throw new NotImplementedException();
-	internal static void enx(CMainDlgUI* self) => throw new NotImplementedException();
-	internal static void end(CMainDlgUI* self) => throw new NotImplementedException();
-	internal static void enq(CMainDlgUI* self, int result) => throw new NotImplementedException();
-	internal static void gnv(CStarPdfWatermarkDlg* self) => throw new NotImplementedException();
+	// Messages the screens exchange: the main dialog's UI command, process and end messages (5037 is
+	// what DelayedPostProc posts; the other two sit before it), and the text page's selection
+	// message (WM_APP + 1, the selection in wParam).
+	internal const uint UiCommandMessage = 5035, ProcessMessage = 5036, EndMessage = 5037, SelectionMessage = 0x8001;
+
+	// MessageMap (Controls.cs) with the notification code and control id of the first entries
+	// (WM_COMMAND and WM_NOTIFY ones).
+	private static AFX_MSGMAP* MessageMap(uint[] messages, (uint Code, uint Id)[] controls, params void*[] handlers)
+	{
+		AFX_MSGMAP* map = MessageMap(messages, handlers);
+		for (int i = 0; i < controls.Length; i++)
+		{
+			AFX_MSGMAP_ENTRY* entry = map->lpEntries + i;
+			entry->nCode = controls[i].Code;
+			entry->nID = entry->nLastID = controls[i].Id;
+		}
+		return map;
+	}
+
+	// WM_CTLCOLOR, WM_DRAWITEM, WM_DESTROY.
+	internal static AFX_MSGMAP* gjc() => msgBoxMap != null ? msgBoxMap : msgBoxMap = MessageMap(new uint[] { 0x19, 0x2B, 0x2 },
+		(delegate*<CCustomMsgBoxDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&CustomMsgBoxDlg_OnCtlColor,
+		(delegate*<CCustomMsgBoxDlg*, int, tagDRAWITEMSTRUCT*, void>)&CustomMsgBoxDlg_OnDrawItem, (delegate*<CCustomMsgBoxDlg*, void>)&CustomMsgBoxDlg_OnDestroy);
+
+	// The commands 32774..32776 it forwards, CBN_SELCHANGE (1) of the combo 1086 and the location
+	// combo 1088, and the slider 1094's NM_CUSTOMDRAW (-12), which it sends on each move.
+	internal static AFX_MSGMAP* gjo() => imagePageMap != null ? imagePageMap : imagePageMap = MessageMap(new uint[] { 0x111, 0x111, 0x111, 0x111, 0x111, 0x4E },
+		new[] { (0u, 32774u), (0u, 32775u), (0u, 32776u), (1u, 1086u), (1u, 1088u), (unchecked((uint)-12), 1094u) },
+		(delegate*<CEditTempImgDlg*, void>)&EditTempImgDlg_ForwardCommand1, (delegate*<CEditTempImgDlg*, void>)&EditTempImgDlg_ForwardCommand2,
+		(delegate*<CEditTempImgDlg*, void>)&EditTempImgDlg_ForwardCommand3, (delegate*<CEditTempImgDlg*, void>)&EditTempImgDlg_OnComboSelChange,
+		(delegate*<CEditTempImgDlg*, void>)&EditTempImgDlg_OnImageLocationSelChange, (delegate*<CEditTempImgDlg*, tagNMHDR*, int*, void>)&EditTempImgDlg_OnTransparencyChanged);
+
+	// The tab 1027's TCN_SELCHANGE (-551), WM_CTLCOLOR.
+	internal static AFX_MSGMAP* glf() => templateMap != null ? templateMap : templateMap = MessageMap(new uint[] { 0x4E, 0x19 },
+		new[] { (unchecked((uint)-551), 1027u) },
+		(delegate*<CEditTemplateDlg*, tagNMHDR*, int*, void>)&EditTemplateDlg_OnTabSelChange, (delegate*<CEditTemplateDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&EditTemplateDlg_OnCtlColor);
+
+	// The app has no handlers of its own.
+	internal static AFX_MSGMAP* glu() => appMap != null ? appMap : appMap = MessageMap(new uint[0]);
+
+	// WM_SYSCOMMAND, WM_ERASEBKGND, WM_QUERYDRAGICON, WM_SIZE, WM_GETMINMAXINFO and its own messages.
+	internal static AFX_MSGMAP* gna() => mainMap != null ? mainMap : mainMap = MessageMap(new uint[] { 0x112, 0x14, 0x37, 0x5, 0x24, UiCommandMessage, ProcessMessage, EndMessage },
+		(delegate*<CStarPdfWatermarkDlg*, uint, int, void>)&MainDlg_OnSysCommand, (delegate*<CStarPdfWatermarkDlg*, CDC*, int>)&MainDlg_OnEraseBkgnd,
+		(delegate*<CStarPdfWatermarkDlg*, HICON__*>)&MainDlg_OnQueryDragIcon, (delegate*<CStarPdfWatermarkDlg*, uint, int, int, void>)&MainDlg_OnSize,
+		(delegate*<CStarPdfWatermarkDlg*, tagMINMAXINFO*, void>)&MainDlg_OnGetMinMaxInfo, (delegate*<CStarPdfWatermarkDlg*, uint, int, int>)&MainDlg_OnUiCommand,
+		(delegate*<CStarPdfWatermarkDlg*, uint, int, int>)&MainDlg_OnProcessMessage, (delegate*<CStarPdfWatermarkDlg*, uint, int, int>)&MainDlg_OnUiEnd);
+
+	internal static void efz(CEditTemplateUI* self) => InvalidateRect(*(int*)((byte*)self + 4), 0, 0);
+
+	internal static void gkj(CEditTempImgDlg* self) => WndInvalidate((CWnd*)g_CpTextEditTempDlg, 1);
+
+	internal static void gll(CEditTemplateDlg* self) => PlacePage(self, (CWnd*)g_CpTextEditTempDlg);
+
+	internal static void glm(CEditTemplateDlg* self) => PlacePage(self, (CWnd*)g_CpImgEditTempDlg);
+
+	// A page covers the tab control (+296, HWND at +328) below its 24-px row of items.
+	private static void PlacePage(CEditTemplateDlg* self, CWnd* page)
+	{
+		tagRECT rect;
+		User32.Window window = Handles.Get<User32.Window>(*(int*)((byte*)page + 32));
+		if (window != null && GetWindowRect(*(HWND__**)((byte*)self + 328), &rect) != 0)
+		{
+			rect.top += 24;
+			window.WindowRect = rect;
+		}
+	}
+
+	internal static void gtj(CDialog* textPage, int selection) => SendMessageW(*(int*)((byte*)textPage + 32), SelectionMessage, (uint)selection, 0);
+
+	internal static void enx(CMainDlgUI* self) => MainDlgStartTimer(self);
+
+	// The end message carries no result: the run's end is result 0.
+	internal static void end(CMainDlgUI* self) => MainDlgStopTimer(self, 0);
+
+	// The main UI's window gets the end message with the result in wParam.
+	internal static void enq(CMainDlgUI* self, int result) => PostMessageW(hag((DuiLib.CWindowWnd*)self), EndMessage, (uint)result, 0);
+
+	// The run's event is at +6288; the thread's handle is not kept.
+	internal static void gnv(CStarPdfWatermarkDlg* self)
+	{
+		void** runEvent = (void**)((byte*)self + 6288);
+		if (*runEvent == null)
+			*runEvent = CreateEventW(null, 0, 0, null);
+		CloseHandle((uint)CreateThread(null, 0, &ProcessWatermarkProc, self, 0, null));
+	}
 }

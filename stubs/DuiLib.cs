@@ -1,21 +1,54 @@
 // Stand-in for the DuiLib UI library the program's screens are built on: a window's handle, the
 // paint manager's DPI, centring and modal runs, the base create handling, control colours and
-// delegates. Windows themselves come from the user32 stand-in.
+// delegates. Windows themselves are the user32 stand-in's; the blocks it keeps state in are:
+// CWindowWnd: HWND at +4. CPaintManagerUI: its DPI at +0. CControlUI / CButtonUI: background
+// colour at +4, hot colour at +8, pushed colour at +12. CDelegateBase: 8 bytes, cleared by its destructor.
 global using static DuiLibHost;
-using System;
 using DuiLib;
 
 internal static unsafe class DuiLibHost
 {
-	internal static HWND__* hag(CWindowWnd* self) => throw new NotImplementedException();
-	internal static void haa(CPaintManagerUI* self, int dpi) => throw new NotImplementedException();
-	internal static void haa(int paintManager, int dpi) => throw new NotImplementedException();
-	internal static int gzz() => throw new NotImplementedException();
-	internal static void gzy(CWindowWnd* self) => throw new NotImplementedException();
-	internal static uint gzx(CWindowWnd* self) => throw new NotImplementedException();
-	internal static int hbp(WindowImplBase* self, uint msg, uint wParam, int lParam, int* handled) => throw new NotImplementedException();
-	internal static void haq(CControlUI* self, uint color) => throw new NotImplementedException();
-	internal static void hap(CButtonUI* self, uint color) => throw new NotImplementedException();
-	internal static void hao(CButtonUI* self, uint color) => throw new NotImplementedException();
-	internal static void hgh(CDelegateBase* self) => throw new NotImplementedException();
+	// The DPI in use (the host may set another) and the result the host closes a modal window with.
+	internal static int Dpi = 96;
+	internal static uint ModalResult = 1;
+
+	private static User32.Window WindowOf(CWindowWnd* self) => Handles.Get<User32.Window>((int)hag(self));
+
+	internal static HWND__* hag(CWindowWnd* self) => *(HWND__**)((byte*)self + 4);
+	internal static void haa(CPaintManagerUI* self, int dpi) => *(int*)self = dpi;
+	internal static void haa(int paintManager, int dpi) => haa((CPaintManagerUI*)paintManager, dpi);
+	internal static int gzz() => Dpi;
+
+	// CenterWindow: on the parent's rect, or on a 1920x1080 screen without a parent.
+	internal static void gzy(CWindowWnd* self)
+	{
+		User32.Window window = WindowOf(self);
+		if (window == null)
+			return;
+		tagRECT r = window.WindowRect, area = Handles.Get<User32.Window>(window.Parent)?.WindowRect ?? new tagRECT { right = 1920, bottom = 1080 };
+		int width = r.right - r.left, height = r.bottom - r.top;
+		int x = (area.left + area.right - width) / 2, y = (area.top + area.bottom - height) / 2;
+		window.WindowRect = new tagRECT { left = x, top = y, right = x + width, bottom = y + height };
+	}
+
+	// ShowModal: shows the window and answers the result it was closed with (-1 for no window).
+	internal static uint gzx(CWindowWnd* self)
+	{
+		User32.Window window = WindowOf(self);
+		if (window == null)
+			return uint.MaxValue;
+		window.Visible = true;
+		return ModalResult;
+	}
+
+	internal static int hbp(WindowImplBase* self, uint msg, uint wParam, int lParam, int* handled)
+	{
+		*handled = 1;
+		return 0;
+	}
+
+	internal static void haq(CControlUI* self, uint color) => *(uint*)((byte*)self + 4) = color;
+	internal static void hap(CButtonUI* self, uint color) => *(uint*)((byte*)self + 8) = color;
+	internal static void hao(CButtonUI* self, uint color) => *(uint*)((byte*)self + 12) = color;
+	internal static void hgh(CDelegateBase* self) => *(long*)self = 0;
 }
