@@ -297,6 +297,13 @@ public unsafe class ControlsTests
 		DCSelectBitmap(mem, a);
 		Assert.True(DCSelectBitmap(mem, b) == a);
 		Assert.Equal((24, 16), (BitmapGetBitmap(a, bm), bm->bmWidth));
+		var tm = n.New<tagTEXTMETRICW>();
+		SelectObject(F(mem, 4), F(f, 4));
+		S(mem, 8, F(dc, 4));
+		DcGetOutputTextMetrics(mem, tm);
+		int output = tm->tmHeight;
+		DcGetTextMetrics(mem, tm);
+		Assert.Equal((12, 16), (output, tm->tmHeight));
 		Assert.Equal((1, 1, 1, 0), (DCBitBlt(dc, 0, 0, 8, 8, mem, 0, 0, 0xCC0020), DcStretchBlt(dc, 0, 0, 8, 8, mem, 0, 0, 4, 4, 0xCC0020), ReleaseWindowDC(w, dc), ReleaseWindowDC(w, dc)));
 		var icon = LoadIconW(null, 1);
 		Wnd_SetIcon(w, icon, 1);
