@@ -152,8 +152,6 @@ internal static unsafe class MfcCollections
 
 	// Objects: the first word (MFC's vtable pointer) holds the object's CRuntimeClass*; the archive
 	// keeps that pointer (0 for no object). CObject::Serialize writes nothing, so no data follows.
-	// CRuntimeClass fields are read by offset (create function +12, base class +16): the 32-bit Mono
-	// JIT crashes on any field access to a struct that holds a function-pointer field.
 	internal static CObject* hex(CArchive* ar, CRuntimeClass* requested)
 	{
 		CRuntimeClass* type;
@@ -162,7 +160,7 @@ internal static unsafe class MfcCollections
 			return null;
 		if (requested != null && hev(type, requested) == 0)
 			AfxThrowArchiveException(6, null);
-		CObject* obj = ((delegate*<CObject*>)((void**)type)[3])();
+		CObject* obj = ((delegate*<CObject*>)type->m_pfnCreateObject)();
 		*(CRuntimeClass**)obj = type;
 		return obj;
 	}
@@ -174,7 +172,7 @@ internal static unsafe class MfcCollections
 
 	internal static int hev(CRuntimeClass* self, CRuntimeClass* baseClass)
 	{
-		for (CRuntimeClass* c = self; c != null; c = ((CRuntimeClass**)c)[4])
+		for (CRuntimeClass* c = self; c != null; c = c->m_pBaseClass)
 			if (c == baseClass)
 				return 1;
 		return 0;
