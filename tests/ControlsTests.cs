@@ -322,6 +322,36 @@ public unsafe class ControlsTests
 	}
 
 	[Fact]
+	public void MenusPensFontsCaptureAndIcons()
+	{
+		using var n = new Native();
+		int h = Win(), other = Win();
+		var w = (CWnd*)Ctl(n, 128, h);
+		CMenu* menu = (CMenu*)n.Zeroed(8), sub = (CMenu*)n.Zeroed(8);
+		Assert.Equal(1, CMenu_LoadMenu(menu, 7) & CMenu_LoadMenu(sub, 8));
+		CMenu_AppendMenu(menu, 0x10, (uint)F(sub, 4), n.Str("File"));
+		CMenu_AppendMenu(sub, 0, 200, n.Str("Open"));
+		Assert.True(CMenu_GetSubMenu(menu, 0) == sub);
+		Assert.Equal(1, CMenu_ModifyMenu(menu, 200, 0, 201, n.Str("Close")));
+		Assert.Equal((201u, 0x110u, 0), (CMenu_GetMenuItemID(sub, 0), GetMenuItemState(menu, 0, 0x400), CMenu_ModifyMenu(menu, 200, 0, 202, null)));
+		var pen = (CPen*)n.Zeroed(8);
+		int* logPen = (int*)n.Zeroed(16);
+		CreatePenObject(pen, 2, 3, 0xFF);
+		Assert.Equal((16, 2, 3, 0xFF), (GetGdiObject((CGdiObject*)pen, 16, logPen), logPen[0], logPen[1], logPen[3]));
+		var font = (CFont*)n.Zeroed(8);
+		var lf = n.New<tagLOGFONTW>();
+		lf->lfHeight = -20;
+		Assert.Equal(1, CreateFontObjectIndirect(font, lf));
+		Assert.True(FontFromHandle((HFONT__*)F(font, 4)) == font);
+		SetWindowCapture((CWnd*)Ctl(n, 128, other));
+		Assert.Equal(other, F(SetWindowCapture(w), 32));
+		SetCapture(null);
+		CDC* dc = GetWindowDeviceContext(w);
+		Assert.Equal((1, 0), (DC_DrawIcon(dc, 0, 0, LoadIconW(null, 3)), DC_DrawIcon(dc, 0, 0, (HICON__*)F(pen, 4))));
+		ReleaseWindowDC(w, dc);
+	}
+
+	[Fact]
 	public void DialogControlWrappers()
 	{
 		using var n = new Native();

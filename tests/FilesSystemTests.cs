@@ -42,6 +42,9 @@ public unsafe class FilesSystemTests : IDisposable
 		long from = 0x1122334455667788, to = 0;
 		FileTimeSpanCopy((CFileTimeSpan*)&to, (CFileTimeSpan*)&from);
 		Assert.Equal(from, to);
+		var dialog = (CFileDialog*)n.Zeroed(256);
+		*(char**)((byte*)Mfc.hde(dialog) + 28) = b;
+		Assert.True(FileDialogGetStartPosition(dialog) == b);
 	}
 
 	[Fact]
