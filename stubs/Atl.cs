@@ -52,7 +52,7 @@ internal static unsafe class Atl
 	internal static void ReleaseCString(kz* self) => Release(*(char**)self);
 
 	// A block from the string manager: header, then the characters; empty text is the nil string.
-	private static char* NewData(char* text, int length)
+	internal static char* NewData(char* text, int length)
 	{
 		fxs();
 		if (length == 0)
@@ -67,7 +67,7 @@ internal static unsafe class Atl
 		return chars;
 	}
 
-	private static void Release(char* chars)
+	internal static void Release(char* chars)
 	{
 		int* header = (int*)chars - 4;
 		if ((byte*)header != manager + 8 && --header[3] <= 0)

@@ -24,7 +24,7 @@ internal static unsafe class MfcCollections
 			f[4] = growBy;
 		byte* data = (byte*)f[1];
 		for (int i = newSize; strings && i < f[2]; i++)
-			Release(((char**)data)[i]);
+			Atl.Release(((char**)data)[i]);
 		if (newSize == 0)
 		{
 			Marshal.FreeHGlobal((IntPtr)data);
@@ -40,34 +40,12 @@ internal static unsafe class MfcCollections
 			f[1] = (int)(data = block);
 			f[3] = max;
 		}
-		char none = '\0';
 		for (int i = f[2] * elementSize; i < newSize * elementSize; i += strings ? 4 : 1)
 			if (strings)
-				*(char**)(data + i) = NewString(&none);
+				*(char**)(data + i) = Atl.NewData(null, 0);
 			else
 				data[i] = 0;
 		f[2] = newSize;
-	}
-
-	// A CString of its own: manager -16 (none), length -12, allocated length -8, references -4.
-	private static char* NewString(char* text)
-	{
-		int n = 0;
-		while (text[n] != '\0')
-			n++;
-		int* header = (int*)Marshal.AllocHGlobal(18 + n * 2);
-		header[0] = 0;
-		header[1] = header[2] = n;
-		header[3] = 1;
-		Buffer.MemoryCopy(text, header + 4, n * 2 + 2, n * 2 + 2);
-		return (char*)(header + 4);
-	}
-
-	private static void Release(char* text)
-	{
-		int* header = (int*)text - 4;
-		if (--header[3] == 0)
-			Marshal.FreeHGlobal((IntPtr)header);
 	}
 
 	internal static void hew(CStringArray* array, int index, char* text)
@@ -77,8 +55,8 @@ internal static unsafe class MfcCollections
 		if (index >= ((int*)array)[2])
 			SetSize(array, index + 1, -1, 4, true);
 		char** slot = (char**)((int*)array)[1] + index;
-		Release(*slot);
-		*slot = NewString(text);
+		Atl.Release(*slot);
+		*slot = Atl.NewData(text, new string(text).Length);
 	}
 
 	internal static void hfa(CStringArray* array, int newSize, int growBy) => SetSize(array, newSize, growBy, 4, true);
