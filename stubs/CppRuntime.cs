@@ -173,12 +173,14 @@ internal static unsafe class CppRuntime
 	// std.em, the wide string buffer: +4 start of the text, +8 next to read, +12 end of the get
 	// area, +16 start of the put area, +20 next to write, +24 end of the put area, +56 end of the
 	// text, +60 state flags: 1 text allocated, 2 constant (no put area), 4 no get area, 8 append
-	// and 16 at end (writing starts at the end of the text).
+	// and 16 at end (writing starts at the end of the text). The text starts at the get area's
+	// start, or at the put area's where there is no get area.
 	internal static void dyg(em* self)
 	{
 		char** p = (char**)self;
+		char* start = p[1] != null ? p[1] : p[4];
 		if ((*(int*)((byte*)self + 60) & 1) != 0)
-			Deallocate(p[1], (uint)((byte*)p[14] - (byte*)p[1]));
+			Deallocate(start, (uint)((byte*)p[14] - (byte*)start));
 		Zero(p + 1, p + 7);
 		p[14] = null;
 		*(int*)((byte*)self + 60) &= ~1;

@@ -164,13 +164,18 @@ public unsafe class StringsAndContainersTests
 	public void StringAssignReplacesTheStreamText()
 	{
 		using var n = new Native();
-		eo* stream = (eo*)n.Zeroed(72);
 		ep* text = W(n, "second text");
-		M.StringAssign(stream, W(n, "first"));
-		M.StringAssign(stream, text);
-		char** buf = (char**)((byte*)stream + 4);
-		Assert.Equal("second text", new string(buf[1], 0, (int)(buf[14] - buf[1])));
-		Assert.True(buf[1] != M.WStringCStr(text) && buf[2] == buf[1] && buf[5] == buf[1]);
+		// State 0 reads and writes; state 4 (a write-only stream) has no get area.
+		foreach (int state in new[] { 4, 0 })
+		{
+			eo* stream = (eo*)n.Zeroed(72);
+			*(int*)((byte*)stream + 64) = state;
+			M.StringAssign(stream, W(n, "first"));
+			M.StringAssign(stream, text);
+			char** buf = (char**)((byte*)stream + 4);
+			Assert.Equal("second text", new string(buf[4], 0, (int)(buf[14] - buf[4])));
+			Assert.True(buf[4] != M.WStringCStr(text) && buf[2] == buf[1] && buf[5] == buf[4] && (buf[1] == buf[4]) == (state == 0));
+		}
 	}
 
 	[Fact]
