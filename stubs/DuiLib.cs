@@ -8,9 +8,10 @@ using DuiLib;
 
 internal static unsafe class DuiLibHost
 {
-	// The DPI in use (the host may set another) and the result the host closes a modal window with.
+	// The DPI in use (the host may set another) and the result a modal window is closed with: with
+	// no user, the user closing it (IDCANCEL); only a test sets another answer.
 	internal static int Dpi = 96;
-	internal static uint ModalResult = 1;
+	internal static uint ModalResult = 2;
 
 	private static User32.Window WindowOf(CWindowWnd* self) => Handles.Get<User32.Window>((int)hag(self));
 

@@ -36,7 +36,6 @@ public unsafe class ScreensTests : IDisposable
 		g_bNT = false;
 		bay = 0;
 		DuiLibHost.Dpi = 96;
-		DuiLibHost.ModalResult = 1;
 		n.Dispose();
 	}
 
@@ -188,7 +187,6 @@ public unsafe class ScreensTests : IDisposable
 		Assert.Equal(8u, GetBaseDialogClassStyle(dlg));
 		BaseDlgSetPaintManager(dlg, pm);
 		DuiLibHost.Dpi = 120;
-		DuiLibHost.ModalResult = 2;
 		Assert.Equal(2u, ShowBaseDialogModal(dlg));
 		Assert.Equal((120, true), (*(int*)pm, W(h).Visible));
 		Assert.Equal(new tagRECT { left = 180, top = 140, right = 220, bottom = 160 }, W(h).WindowRect);
