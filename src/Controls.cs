@@ -62,14 +62,8 @@ internal unsafe partial class Module1
 	// The tooltip (CToolTipCtrl at +192, its HWND at +224) is made inactive and without tools.
 	internal static void ekv(CHoverButton* self)
 	{
-		if (GetField(self, 224) != 0)
-			return;
-		int tip = User32.CreateWindowExW(0, "tooltips_class32", "", 0, 0, 0, 0, 0, GetField(self, WindowHandleOffset), 0);
-		SetField(self, 224, tip);
-		if (tip == 0)
-			return;
-		Handles.Get<User32.Window>(tip).Object = (IntPtr)At(self, 192);
-		SendMessageW(tip, 1025u, 0u, 0);
+		if (GetField(self, 224) == 0 && ToolTipCtrl_Create((CToolTipCtrl*)At(self, 192), (CWnd*)self, 0u) != 0)
+			SendMessageW(GetField(self, 224), 1025u, 0u, 0);
 	}
 
 	internal static void fov(CEditWithButton* self)
@@ -111,16 +105,14 @@ internal unsafe partial class Module1
 	// the left and top stay.
 	internal static void frw(CHyperLink* self)
 	{
-		User32.Window window = Handles.Get<User32.Window>(GetField(self, WindowHandleOffset));
-		if (window == null || GetField(self, HyperLinkAdjustToFitOffset) == 0)
+		if (GetField(self, HyperLinkAdjustToFitOffset) == 0)
 			return;
 		HDC__* dc = GetDC(WindowHandle(self));
 		User32.SelectObject((int)dc, SendMessageW(WindowHandle(self), WmGetFont, 0u, 0));
 		tagTEXTMETRICW metrics;
 		GetTextMetricsW(dc, &metrics);
 		ReleaseDC(WindowHandle(self), dc);
-		window.WindowRect.right = window.WindowRect.left + heg((CWnd*)self) * metrics.tmAveCharWidth;
-		window.WindowRect.bottom = window.WindowRect.top + metrics.tmHeight;
+		SetWindowPos(WindowHandle(self), null, 0, 0, heg((CWnd*)self) * metrics.tmAveCharWidth, metrics.tmHeight, 6u);
 	}
 
 	// The application's root key is HKEY_CURRENT_USER\Software.

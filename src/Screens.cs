@@ -70,11 +70,11 @@ internal unsafe partial class Module1
 	private static void PlacePage(CEditTemplateDlg* self, CWnd* page)
 	{
 		tagRECT rect;
-		User32.Window window = Handles.Get<User32.Window>(*(int*)((byte*)page + 32));
-		if (window != null && GetWindowRect(*(HWND__**)((byte*)self + 328), &rect) != 0)
+		HWND__* window = *(HWND__**)((byte*)page + 32);
+		if (GetWindowRect(*(HWND__**)((byte*)self + 328), &rect) != 0)
 		{
-			rect.top += 24;
-			window.WindowRect = rect;
+			ScreenToClient(GetParent(window), (tagPOINT*)&rect);
+			SetWindowPos(window, null, rect.left, rect.top + 24, rect.right - rect.left, rect.bottom - rect.top - 24, 4u);
 		}
 	}
 

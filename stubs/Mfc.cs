@@ -190,16 +190,19 @@ internal static unsafe class Mfc
 		return SendMessageW(*(int*)((byte*)self + 32), 4926u, (uint)item, (int)tcItem);
 	}
 
-	// There are no dialog templates: the dialog's window is made here, with the template id as its id.
-	internal static int ejj(CDialog* self, ushort templateId, CWnd* parent)
+	// The window object's HWND (+32) and the window's object; non-zero when there is a window.
+	private static int Bind(void* wnd, int hWnd)
 	{
-		int hWnd = User32.CreateWindowExW(0, "#32770", "", 0, 0, 0, 400, 300, parent == null ? 0 : *(int*)((byte*)parent + 32), templateId);
 		if (hWnd == 0)
 			return 0;
-		*(int*)((byte*)self + 32) = hWnd;
-		Handles.Get<User32.Window>(hWnd).Object = (IntPtr)self;
+		*(int*)((byte*)wnd + 32) = hWnd;
+		Handles.Get<User32.Window>(hWnd).Object = (IntPtr)wnd;
 		return 1;
 	}
+
+	// There are no dialog templates: the dialog's window is made here, with the template id as its id.
+	internal static int ejj(CDialog* self, ushort templateId, CWnd* parent) =>
+		Bind(self, User32.CreateWindowExW(0, "#32770", "", 0, 0, 0, 400, 300, parent == null ? 0 : *(int*)((byte*)parent + 32), templateId));
 
 	// Binds the dialog's child with that id to the control object, making the child if there is none.
 	internal static void DDX_Control(CDataExchange* dx, int id, CWnd* control)
@@ -210,12 +213,15 @@ internal static unsafe class Mfc
 		int child = (int)GetDlgItem((HWND__*)dialog, id);
 		if (child == 0)
 			child = User32.CreateWindowExW(0, "", "", 0x50000000u, 0, 0, 100, 20, dialog, id);
-		*(int*)((byte*)control + 32) = child;
-		Handles.Get<User32.Window>(child).Object = (IntPtr)control;
+		Bind(control, child);
 	}
 
 	// The dialog's OPENFILENAMEW lies after the CDialog part, at +168.
 	internal static void* hde(CFileDialog* self) => (byte*)self + 168;
+
+	// CToolTipCtrl::Create: the tooltip's window, owned by the parent.
+	internal static int ToolTipCtrl_Create(CToolTipCtrl* self, CWnd* parent, uint style) =>
+		Bind(self, User32.CreateWindowExW(0, "tooltips_class32", "", style, 0, 0, 0, 0, *(int*)((byte*)parent + 32), 0));
 
 	internal static int hfu(CToolTipCtrl* self, CWnd* window, uint toolId)
 	{

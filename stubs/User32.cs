@@ -153,6 +153,20 @@ internal static unsafe class User32
 		return 1;
 	}
 
+	// The place (relative to the parent, as at creation) and size; SWP_NOMOVE (2) keeps the place.
+	// There is no z-order here.
+	internal static int SetWindowPos(HWND__* hWnd, HWND__* insertAfter, int x, int y, int width, int height, uint flags)
+	{
+		Window window = Find((int)hWnd);
+		if (window == null)
+			return 0;
+		Window owner = Handles.Get<Window>(window.Parent);
+		int left = (flags & 2u) != 0 ? window.WindowRect.left : x + (owner?.WindowRect.left ?? 0);
+		int top = (flags & 2u) != 0 ? window.WindowRect.top : y + (owner?.WindowRect.top ?? 0);
+		window.WindowRect = new tagRECT { left = left, top = top, right = left + width, bottom = top + height };
+		return 1;
+	}
+
 	internal static int InvalidateRect(int hWnd, int rect, int erase) => InvalidateRect((HWND__*)hWnd, (tagRECT*)rect, erase);
 
 	internal static int InvalidateRect(HWND__* hWnd, tagRECT* rect, int erase)
