@@ -603,7 +603,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// Recurses into the link at +8, then moves along the link at +0 in a loop, freeing each node
-	/// with gcf. It continues only while the byte at +13 is zero, so it never frees the head node
+	/// with FreeNode. It continues only while the byte at +13 is zero, so it never frees the head node
 	/// made by Tree_BuyHeadNode.
 	/// </summary>
 	internal unsafe static void Tree_EraseSubtree(std.ex* _Al, std.adq* _Rootnode, std.aex* _Ptr)
