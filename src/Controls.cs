@@ -23,40 +23,40 @@ internal unsafe partial class Module1
 	internal static CRuntimeClass* hft() => registryClass != null ? registryClass : registryClass = RuntimeClass("CARRegistry", sizeof(CARRegistry), &CreateRegistryObject);
 	internal static CRuntimeClass* fso() => hft();
 
-	// A map of (message, handler) pairs, ending with a zero entry; CWnd's base map is outside (null).
-	// nSig only marks a live entry: a zero nSig ends the map.
-	private static AFX_MSGMAP* MessageMap(uint[] messages, params void*[] handlers)
+	// A map of (message, handler's form, handler) entries ending with a zero entry, on the map of
+	// the MFC base classes (CWnd, CDialog, CWinApp), which are outside.
+	private static AFX_MSGMAP* MessageMap((uint Message, AfxSig Form)[] messages, params void*[] handlers)
 	{
 		var entries = (AFX_MSGMAP_ENTRY*)@new((uint)(sizeof(AFX_MSGMAP_ENTRY) * (messages.Length + 1)));
 		for (int i = 0; i <= messages.Length; i++)
-			entries[i] = i < messages.Length ? new AFX_MSGMAP_ENTRY { nMessage = messages[i], nSig = 1, pfn = handlers[i] } : default;
+			entries[i] = i < messages.Length ? new AFX_MSGMAP_ENTRY { nMessage = messages[i].Message, nSig = (int)messages[i].Form, pfn = handlers[i] } : default;
 		var map = (AFX_MSGMAP*)@new((uint)sizeof(AFX_MSGMAP));
-		*map = new AFX_MSGMAP { lpEntries = entries };
+		*map = new AFX_MSGMAP { pfnGetBaseMap = (delegate*<AFX_MSGMAP*>)&GetBaseMessageMap, lpEntries = entries };
 		return map;
 	}
 
 	// WM_MOUSEHOVER, WM_MOUSELEAVE, WM_LBUTTONDOWN, WM_LBUTTONUP.
-	internal static AFX_MSGMAP* ekr() => hoverMap != null ? hoverMap : hoverMap = MessageMap(new uint[] { 0x2A1, 0x2A3, 0x201, 0x202 },
+	internal static AFX_MSGMAP* ekr() => hoverMap != null ? hoverMap : hoverMap = MessageMap(new[] { (0x2A1u, AfxSig.WParamLParam), (0x2A3u, AfxSig.WParamLParam), (0x201u, AfxSig.Int), (0x202u, AfxSig.Int) },
 		(delegate*<CHoverButton*, uint, int, int>)&HoverButtonOnMouseHover, (delegate*<CHoverButton*, uint, int, int>)&HoverButtonOnMouseLeave,
 		(delegate*<CHoverButton*, int>)&HoverButtonOnLButtonDown, (delegate*<CHoverButton*, int>)&HoverButtonOnLButtonUp);
 
 	// WM_MOUSEMOVE, WM_LBUTTONDOWN, WM_MOUSELEAVE, WM_ERASEBKGND.
-	internal static AFX_MSGMAP* fnj() => bmpMap != null ? bmpMap : bmpMap = MessageMap(new uint[] { 0x200, 0x201, 0x2A3, 0x14 },
+	internal static AFX_MSGMAP* fnj() => bmpMap != null ? bmpMap : bmpMap = MessageMap(new[] { (0x200u, AfxSig.FlagsPoint), (0x201u, AfxSig.FlagsPoint), (0x2A3u, AfxSig.WParamLParam), (0x14u, AfxSig.Dc) },
 		(delegate*<CBmpButton*, uint, CPoint, void>)&OnBmpButtonMouseMove, (delegate*<CBmpButton*, uint, CPoint, void>)&OnBmpButtonLButtonDown,
 		(delegate*<CBmpButton*, uint, int, int>)&OnBmpButtonMouseLeave, (delegate*<CBmpButton*, CDC*, int>)&OnBmpButtonEraseBkgnd);
 
 	// WM_CHAR, WM_LBUTTONUP, WM_CREATE, WM_SIZE.
-	internal static AFX_MSGMAP* fop() => editMap != null ? editMap : editMap = MessageMap(new uint[] { 0x102, 0x202, 0x1, 0x5 },
+	internal static AFX_MSGMAP* fop() => editMap != null ? editMap : editMap = MessageMap(new[] { (0x102u, AfxSig.Char), (0x202u, AfxSig.FlagsPoint), (0x1u, AfxSig.Create), (0x5u, AfxSig.Size) },
 		(delegate*<CEditWithButton*, uint, uint, uint, void>)&EditWithButtonOnChar, (delegate*<CEditWithButton*, uint, CPoint, void>)&EditWithButtonOnLButtonUp,
 		(delegate*<CEditWithButton*, tagCREATESTRUCTW*, int>)&EditWithButtonOnCreate, (delegate*<CEditWithButton*, uint, int, int, void>)&EditWithButtonOnSize);
 
 	// WM_MOUSEMOVE, WM_SETCURSOR, WM_DESTROY, and BN_CLICKED (code 0) reflected: WM_REFLECT_BASE + WM_COMMAND.
-	internal static AFX_MSGMAP* frb() => linkMap != null ? linkMap : linkMap = MessageMap(new uint[] { 0x200, 0x20, 0x2, 0xBC00 + 0x111 },
+	internal static AFX_MSGMAP* frb() => linkMap != null ? linkMap : linkMap = MessageMap(new[] { (0x200u, AfxSig.FlagsPoint), (0x20u, AfxSig.SetCursor), (0x2u, AfxSig.Int), (0xBC00u + 0x111u, AfxSig.Void) },
 		(delegate*<CHyperLink*, uint, CPoint, void>)&HyperLinkOnMouseMove, (delegate*<CHyperLink*, CWnd*, uint, uint, int>)&HyperLinkOnSetCursor,
 		(delegate*<CHyperLink*, int>)&HyperLinkOnDestroy, (delegate*<CHyperLink*, void>)&HyperLinkOnClicked);
 
 	// WM_ERASEBKGND, and the reload on WM_SYSCOLORCHANGE.
-	internal static AFX_MSGMAP* fub() => barMap != null ? barMap : barMap = MessageMap(new uint[] { 0x14, 0x15 },
+	internal static AFX_MSGMAP* fub() => barMap != null ? barMap : barMap = MessageMap(new[] { (0x14u, AfxSig.Dc), (0x15u, AfxSig.WParamLParam) },
 		(delegate*<CCoolButtonBar*, CDC*, int>)&CoolButtonBarOnEraseBkgnd, (delegate*<CCoolButtonBar*, uint, int, int>)&ReloadBitmaps);
 
 	// The tooltip (CToolTipCtrl at +192, its HWND at +224) is made inactive and without tools.

@@ -16,9 +16,9 @@ internal unsafe partial class Module1
 	// message (WM_APP + 1, the selection in wParam).
 	internal const uint UiCommandMessage = 5035, ProcessMessage = 5036, EndMessage = 5037, SelectionMessage = 0x8001;
 
-	// MessageMap (Controls.cs) with the notification code and control id of the first entries
-	// (WM_COMMAND and WM_NOTIFY ones).
-	private static AFX_MSGMAP* MessageMap(uint[] messages, (uint Code, uint Id)[] controls, params void*[] handlers)
+	// MessageMap (Controls.cs) with the notification code (16 bits, as MFC compares it) and control
+	// id of the first entries (WM_COMMAND and WM_NOTIFY ones).
+	private static AFX_MSGMAP* MessageMap((uint, AfxSig)[] messages, (uint Code, uint Id)[] controls, params void*[] handlers)
 	{
 		AFX_MSGMAP* map = MessageMap(messages, handlers);
 		for (int i = 0; i < controls.Length; i++)
@@ -31,28 +31,31 @@ internal unsafe partial class Module1
 	}
 
 	// WM_CTLCOLOR, WM_DRAWITEM, WM_DESTROY.
-	internal static AFX_MSGMAP* gjc() => msgBoxMap != null ? msgBoxMap : msgBoxMap = MessageMap(new uint[] { 0x19, 0x2B, 0x2 },
+	internal static AFX_MSGMAP* gjc() => msgBoxMap != null ? msgBoxMap : msgBoxMap = MessageMap(new[] { (0x19u, AfxSig.CtlColor), (0x2Bu, AfxSig.DrawItem), (0x2u, AfxSig.Void) },
 		(delegate*<CCustomMsgBoxDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&CustomMsgBoxDlg_OnCtlColor,
 		(delegate*<CCustomMsgBoxDlg*, int, tagDRAWITEMSTRUCT*, void>)&CustomMsgBoxDlg_OnDrawItem, (delegate*<CCustomMsgBoxDlg*, void>)&CustomMsgBoxDlg_OnDestroy);
 
 	// The commands 32774..32776 it forwards, CBN_SELCHANGE (1) of the combo 1086 and the location
-	// combo 1088, and the slider 1094's NM_CUSTOMDRAW (-12), which it sends on each move.
-	internal static AFX_MSGMAP* gjo() => imagePageMap != null ? imagePageMap : imagePageMap = MessageMap(new uint[] { 0x111, 0x111, 0x111, 0x111, 0x111, 0x4E },
-		new[] { (0u, 32774u), (0u, 32775u), (0u, 32776u), (1u, 1086u), (1u, 1088u), (unchecked((uint)-12), 1094u) },
+	// combo 1088, and the slider 1094's NM_CUSTOMDRAW (0xFFF4), which it sends on each move.
+	internal static AFX_MSGMAP* gjo() => imagePageMap != null ? imagePageMap : imagePageMap = MessageMap(
+		new[] { (0x111u, AfxSig.Void), (0x111u, AfxSig.Void), (0x111u, AfxSig.Void), (0x111u, AfxSig.Void), (0x111u, AfxSig.Void), (0x4Eu, AfxSig.Notify) },
+		new[] { (0u, 32774u), (0u, 32775u), (0u, 32776u), (1u, 1086u), (1u, 1088u), (0xFFF4u, 1094u) },
 		(delegate*<CEditTempImgDlg*, void>)&EditTempImgDlg_ForwardCommand1, (delegate*<CEditTempImgDlg*, void>)&EditTempImgDlg_ForwardCommand2,
 		(delegate*<CEditTempImgDlg*, void>)&EditTempImgDlg_ForwardCommand3, (delegate*<CEditTempImgDlg*, void>)&EditTempImgDlg_OnComboSelChange,
 		(delegate*<CEditTempImgDlg*, void>)&EditTempImgDlg_OnImageLocationSelChange, (delegate*<CEditTempImgDlg*, tagNMHDR*, int*, void>)&EditTempImgDlg_OnTransparencyChanged);
 
-	// The tab 1027's TCN_SELCHANGE (-551), WM_CTLCOLOR.
-	internal static AFX_MSGMAP* glf() => templateMap != null ? templateMap : templateMap = MessageMap(new uint[] { 0x4E, 0x19 },
-		new[] { (unchecked((uint)-551), 1027u) },
+	// The tab 1027's TCN_SELCHANGE (0xFDD9), WM_CTLCOLOR.
+	internal static AFX_MSGMAP* glf() => templateMap != null ? templateMap : templateMap = MessageMap(new[] { (0x4Eu, AfxSig.Notify), (0x19u, AfxSig.CtlColor) },
+		new[] { (0xFDD9u, 1027u) },
 		(delegate*<CEditTemplateDlg*, tagNMHDR*, int*, void>)&EditTemplateDlg_OnTabSelChange, (delegate*<CEditTemplateDlg*, CDC*, CWnd*, uint, HBRUSH__*>)&EditTemplateDlg_OnCtlColor);
 
 	// The app has no handlers of its own.
-	internal static AFX_MSGMAP* glu() => appMap != null ? appMap : appMap = MessageMap(new uint[0]);
+	internal static AFX_MSGMAP* glu() => appMap != null ? appMap : appMap = MessageMap(new (uint, AfxSig)[0]);
 
 	// WM_SYSCOMMAND, WM_ERASEBKGND, WM_QUERYDRAGICON, WM_SIZE, WM_GETMINMAXINFO and its own messages.
-	internal static AFX_MSGMAP* gna() => mainMap != null ? mainMap : mainMap = MessageMap(new uint[] { 0x112, 0x14, 0x37, 0x5, 0x24, UiCommandMessage, ProcessMessage, EndMessage },
+	internal static AFX_MSGMAP* gna() => mainMap != null ? mainMap : mainMap = MessageMap(
+		new[] { (0x112u, AfxSig.SysCommand), (0x14u, AfxSig.Dc), (0x37u, AfxSig.Icon), (0x5u, AfxSig.Size), (0x24u, AfxSig.MinMaxInfo),
+			(UiCommandMessage, AfxSig.WParamLParam), (ProcessMessage, AfxSig.WParamLParam), (EndMessage, AfxSig.WParamLParam) },
 		(delegate*<CStarPdfWatermarkDlg*, uint, int, void>)&MainDlg_OnSysCommand, (delegate*<CStarPdfWatermarkDlg*, CDC*, int>)&MainDlg_OnEraseBkgnd,
 		(delegate*<CStarPdfWatermarkDlg*, HICON__*>)&MainDlg_OnQueryDragIcon, (delegate*<CStarPdfWatermarkDlg*, uint, int, int, void>)&MainDlg_OnSize,
 		(delegate*<CStarPdfWatermarkDlg*, tagMINMAXINFO*, void>)&MainDlg_OnGetMinMaxInfo, (delegate*<CStarPdfWatermarkDlg*, uint, int, int>)&MainDlg_OnUiCommand,

@@ -1,6 +1,6 @@
-// Stand-in for the DuiLib UI library the program's screens are built on: a window's handle, the
-// paint manager's DPI, centring and modal runs, the base create handling, control colours and
-// delegates. Windows themselves are the user32 stand-in's; the blocks it keeps state in are:
+// Stand-in for the DuiLib UI library the program's screens are built on: a window's creation and
+// handle, the paint manager's DPI, centring and modal runs, the base create handling, control
+// colours and delegates. Windows themselves are the user32 stand-in's; the blocks it keeps state in are:
 // CWindowWnd: HWND at +4. CPaintManagerUI: its DPI at +0. CControlUI / CButtonUI: background
 // colour at +4, hot colour at +8, pushed colour at +12. CDelegateBase: 8 bytes, cleared by its destructor.
 global using static DuiLibHost;
@@ -40,6 +40,14 @@ internal static unsafe class DuiLibHost
 			return uint.MaxValue;
 		window.Visible = true;
 		return ModalResult;
+	}
+
+	// CWindowWnd::Create: the window, its HWND kept at +4.
+	internal static HWND__* WindowWnd_Create(CWindowWnd* self, HWND__* parent, uint style, tagRECT rect)
+	{
+		int hWnd = User32.CreateWindowExW(0, "", "", style, rect.left, rect.top, rect.right - rect.left, rect.bottom - rect.top, (int)parent, 0);
+		*(int*)((byte*)self + 4) = hWnd;
+		return (HWND__*)hWnd;
 	}
 
 	internal static int hbp(WindowImplBase* self, uint msg, uint wParam, int lParam, int* handled)

@@ -1,7 +1,8 @@
 // Stand-in for MFC's window plumbing: the module state, handle maps (FromHandle), Attach and
-// DeleteObject, default message processing, dialog creation and DDX, and the few CWnd, CDialog,
-// CTabCtrl, CToolTipCtrl and CFileDialog members the program calls. Windows, GDI objects and
-// menus are the user32 stand-in's.
+// DeleteObject, message maps (the base classes' root map and the lookup), the dialog's modal loop
+// with default message processing, dialog creation and DDX, and the few CWnd, CDialog, CTabCtrl,
+// CToolTipCtrl and CFileDialog members the program calls. Windows, GDI objects and menus are the
+// user32 stand-in's.
 global using static Mfc;
 using System;
 using System.Collections.Generic;
@@ -10,6 +11,10 @@ using System.Runtime.InteropServices;
 internal static unsafe class Mfc
 {
 	private static byte* moduleState;
+	private static AFX_MSGMAP* baseMap;
+	private static int modalWindow;
+	[ThreadStatic]
+	private static tagMSG current;
 	private static readonly Dictionary<int, IntPtr> wrappers = new Dictionary<int, IntPtr>();
 	private static readonly Dictionary<int, int> brushes = new Dictionary<int, int>();
 
@@ -42,9 +47,106 @@ internal static unsafe class Mfc
 	internal static HINSTANCE__* AfxFindResourceHandle(char* name, char* type) => *(HINSTANCE__**)((byte*)AfxGetModuleState() + 8);
 	internal static HINSTANCE__* AfxFindResourceHandle(ushort name, uint type) => *(HINSTANCE__**)((byte*)AfxGetModuleState() + 8);
 
-	internal static int hcn(CWnd* self) => 0;
+	// CWnd::Default: the default processing of the message being handled (there is none outside
+	// the modal loop): SC_CLOSE posts WM_CLOSE, and WM_CLOSE ends the modal dialog.
+	internal static int hcn(CWnd* self)
+	{
+		if (current.message == 0x112u && (current.wParam & 0xFFF0u) == 0xF060u)
+			PostMessageW((HWND__*)current.hwnd, 0x10u, 0u, 0);
+		else if (current.message == 0x10u && current.hwnd == modalWindow)
+			modalWindow = 0;
+		return 0;
+	}
+
 	internal static int hcu(CWnd* self, tagMSG* msg) => 0;
 	internal static int hhm(CDialog* self, tagMSG* msg) => 0;
+
+	// The map of the MFC classes the program's classes derive from (CWnd, CDialog, CWinApp): their
+	// own handlers are outside, so it is empty, and it is the root (no base map).
+	internal static AFX_MSGMAP* GetBaseMessageMap()
+	{
+		if (baseMap == null)
+		{
+			baseMap = (AFX_MSGMAP*)Allocate(sizeof(AFX_MSGMAP) + sizeof(AFX_MSGMAP_ENTRY));
+			baseMap->lpEntries = (AFX_MSGMAP_ENTRY*)(baseMap + 1);
+		}
+		return baseMap;
+	}
+
+	// The entry for a message, searched as MFC searches: each map's entries up to the end entry,
+	// along the base-map chain; a map without a base map is the root, which is not searched.
+	internal static AFX_MSGMAP_ENTRY* FindMessageEntry(AFX_MSGMAP* map, uint message, uint code, uint id)
+	{
+		for (; map->pfnGetBaseMap != null; map = ((delegate*<AFX_MSGMAP*>)map->pfnGetBaseMap)())
+			for (AFX_MSGMAP_ENTRY* entry = map->lpEntries; entry->nSig != 0; entry++)
+				if (entry->nMessage == message && entry->nCode == code && id >= entry->nID && id <= entry->nLastID)
+					return entry;
+		return null;
+	}
+
+	// The dialog's modal loop: it takes the messages posted to the program's windows in the order they
+	// were posted, writes each to standard output as "hwnd message wParam lParam" (the only trace of
+	// what a screen would show) and hands the dialog's own to its window procedure. WM_CLOSE's default
+	// processing ends it, with IDCANCEL.
+	internal static int RunModalLoop(CWnd* dialog, AFX_MSGMAP* map)
+	{
+		int hWnd = *(int*)((byte*)dialog + 32);
+		hhr(dialog, 5);
+		SetActiveWindow((HWND__*)hWnd);
+		tagMSG msg;
+		for (modalWindow = hWnd; modalWindow == hWnd && GetMessageW(&msg, null, 0u, 0u) != 0;)
+		{
+			Console.WriteLine($"{msg.hwnd} {msg.message} {msg.wParam} {msg.lParam}");
+			if (msg.hwnd == hWnd)
+				WindowProc(dialog, map, msg);
+		}
+		return 2;
+	}
+
+	// WM_COMMAND goes to the entry of its notification code and control id, WM_NOTIFY to that of its
+	// header's, both codes in 16 bits; a message with no entry gets the default processing.
+	private static void WindowProc(CWnd* self, AFX_MSGMAP* map, tagMSG msg)
+	{
+		uint code = 0, id = 0;
+		if (msg.message == 0x111u)
+			(code, id) = (msg.wParam >> 16, msg.wParam & 0xFFFFu);
+		else if (msg.message == 0x4Eu)
+			(code, id) = (((tagNMHDR*)msg.lParam)->code & 0xFFFFu, ((tagNMHDR*)msg.lParam)->idFrom);
+		tagMSG previous = current;
+		current = msg;
+		AFX_MSGMAP_ENTRY* entry = FindMessageEntry(map, msg.message, code, id);
+		if (entry == null)
+			hcn(self);
+		else
+			Call(self, (AfxSig)entry->nSig, entry->pfn, msg.wParam, msg.lParam);
+		current = previous;
+	}
+
+	// The handler called in its form, with the message's parameters taken apart as Windows packs them
+	// (WM_CTLCOLOR as the 16-bit message: the control's HWND in the low word, its kind in the high).
+	private static void Call(CWnd* self, AfxSig form, void* pfn, uint wParam, int lParam)
+	{
+		uint low = (uint)lParam & 0xFFFFu, high = (uint)lParam >> 16;
+		int result = 0;
+		switch (form)
+		{
+			case AfxSig.Void: ((delegate*<CWnd*, void>)pfn)(self); break;
+			case AfxSig.Int: ((delegate*<CWnd*, int>)pfn)(self); break;
+			case AfxSig.Icon: ((delegate*<CWnd*, HICON__*>)pfn)(self); break;
+			case AfxSig.WParamLParam: ((delegate*<CWnd*, uint, int, int>)pfn)(self, wParam, lParam); break;
+			case AfxSig.Dc: ((delegate*<CWnd*, CDC*, int>)pfn)(self, hcj((HDC__*)wParam)); break;
+			case AfxSig.SysCommand: ((delegate*<CWnd*, uint, int, void>)pfn)(self, wParam, lParam); break;
+			case AfxSig.MinMaxInfo: ((delegate*<CWnd*, tagMINMAXINFO*, void>)pfn)(self, (tagMINMAXINFO*)lParam); break;
+			case AfxSig.Notify: ((delegate*<CWnd*, tagNMHDR*, int*, void>)pfn)(self, (tagNMHDR*)lParam, &result); break;
+			case AfxSig.CtlColor: ((delegate*<CWnd*, CDC*, CWnd*, uint, HBRUSH__*>)pfn)(self, hcj((HDC__*)wParam), hdx((HWND__*)low), high); break;
+			case AfxSig.DrawItem: ((delegate*<CWnd*, int, tagDRAWITEMSTRUCT*, void>)pfn)(self, (int)wParam, (tagDRAWITEMSTRUCT*)lParam); break;
+			case AfxSig.FlagsPoint: ((delegate*<CWnd*, uint, CPoint, void>)pfn)(self, wParam, new CPoint { x = (short)low, y = (short)high }); break;
+			case AfxSig.Size: ((delegate*<CWnd*, uint, int, int, void>)pfn)(self, wParam, (int)low, (int)high); break;
+			case AfxSig.Char: ((delegate*<CWnd*, uint, uint, uint, void>)pfn)(self, wParam, low, high); break;
+			case AfxSig.Create: ((delegate*<CWnd*, tagCREATESTRUCTW*, int>)pfn)(self, (tagCREATESTRUCTW*)lParam); break;
+			case AfxSig.SetCursor: ((delegate*<CWnd*, CWnd*, uint, uint, int>)pfn)(self, hdx((HWND__*)wParam), low, high); break;
+		}
+	}
 
 	// One wrapper object per handle: the object attached to it, else a wrapper of that size made once.
 	private static void* Wrapper(int handle, int size, int offset)

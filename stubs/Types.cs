@@ -87,6 +87,17 @@ internal unsafe struct CRuntimeClass
 	public void* m_pfnCreateObject;
 	public CRuntimeClass* m_pBaseClass;
 }
+// The form a message-map entry's handler takes after self (its nSig); End (0) ends a map.
+// Void, Int, Icon: () returning nothing, an int, an HICON; WParamLParam: (wParam, lParam) -> LRESULT;
+// Dc: (CDC*) -> BOOL; SysCommand: (nID, lParam); MinMaxInfo: (MINMAXINFO*); Notify: (NMHDR*, LRESULT*);
+// CtlColor: (CDC*, CWnd*, nCtlColor) -> HBRUSH; DrawItem: (nIDCtl, DRAWITEMSTRUCT*); FlagsPoint:
+// (nFlags, CPoint); Size: (nType, cx, cy); Char: (nChar, nRepCnt, nFlags); Create: (CREATESTRUCT*) -> int;
+// SetCursor: (CWnd*, nHitTest, message) -> BOOL.
+internal enum AfxSig
+{
+	End, Void, Int, Icon, WParamLParam, Dc, SysCommand, MinMaxInfo, Notify, CtlColor, DrawItem,
+	FlagsPoint, Size, Char, Create, SetCursor,
+}
 [StructLayout(LayoutKind.Sequential)]
 internal unsafe struct AFX_MSGMAP_ENTRY { public uint nMessage, nCode, nID, nLastID; public int nSig; public void* pfn; }
 [StructLayout(LayoutKind.Sequential)]

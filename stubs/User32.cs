@@ -3,10 +3,16 @@
 // tooltip tools and a log of the messages they do not handle), GDI objects that keep what they
 // were made with, and menus that keep their items. Drawing is a renderer: the calls check their
 // handles and answer, drawing nothing. No .rc resources exist: bitmaps are blank placeholders.
+// Posted messages also wait in one queue, in the order they were posted, for GetMessageW. No mouse
+// or keyboard exists here: the user's actions come from standard input, one line "message wParam
+// lParam" (decimal) each, posted to the active window; the end of the input is the user closing
+// that window (WM_CLOSE posted).
 global using static User32;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
+using System.Threading;
 
 internal static unsafe class User32
 {
@@ -45,7 +51,9 @@ internal static unsafe class User32
 	internal const int BitmapObject = 7, FontObject = 6, PenObject = 1, BrushObject = 2;
 	private static readonly List<int> windows = new List<int>();
 	private static readonly Dictionary<int, int> loadedIcons = new Dictionary<int, int>();
-	private static int capture, cursor;
+	private static int capture, cursor, active;
+	private static readonly Queue<tagMSG> posted = new Queue<tagMSG>();
+	private static TextReader input;
 	internal static uint LastBeep;
 
 	private static Window Find(int hWnd)
@@ -150,7 +158,49 @@ internal static unsafe class User32
 			return 0;
 		lock (window.Messages)
 			window.Messages.Add((msg, wParam, lParam, true));
+		lock (posted)
+		{
+			posted.Enqueue(new tagMSG { hwnd = (int)hWnd, message = msg, wParam = wParam, lParam = lParam });
+			Monitor.PulseAll(posted);
+		}
 		return 1;
+	}
+
+	// Waits for the next posted message (of any window: no filter is kept). The first call on a new
+	// standard input starts taking the user's actions from it.
+	internal static int GetMessageW(tagMSG* msg, HWND__* hWnd, uint filterMin, uint filterMax)
+	{
+		lock (posted)
+		{
+			if (input != Console.In)
+			{
+				TextReader actions = input = Console.In;
+				new Thread(() => ReadUserInput(actions)) { IsBackground = true }.Start();
+			}
+			while (posted.Count == 0)
+				Monitor.Wait(posted);
+			*msg = posted.Dequeue();
+		}
+		return 1;
+	}
+
+	// A line that is not three numbers is no action.
+	private static void ReadUserInput(TextReader actions)
+	{
+		for (string line; (line = actions.ReadLine()) != null;)
+		{
+			string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 3 && uint.TryParse(parts[0], out uint msg) && uint.TryParse(parts[1], out uint wParam) && int.TryParse(parts[2], out int lParam))
+				PostMessageW((HWND__*)active, msg, wParam, lParam);
+		}
+		PostMessageW((HWND__*)active, 16u, 0u, 0);
+	}
+
+	internal static HWND__* SetActiveWindow(HWND__* hWnd)
+	{
+		int previous = active;
+		active = (int)hWnd;
+		return (HWND__*)previous;
 	}
 
 	// The place (relative to the parent, as at creation) and size; SWP_NOMOVE (2) keeps the place.

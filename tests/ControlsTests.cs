@@ -247,13 +247,7 @@ public unsafe class ControlsTests
 		using var n = new Native();
 		int h = Win();
 		byte* p = Ctl(n, 3048, h);
-		void* Pfn(AFX_MSGMAP* map, uint message)
-		{
-			for (var e = map->lpEntries; e->nSig != 0; e++)
-				if (e->nMessage == message)
-					return e->pfn;
-			return null;
-		}
+		void* Pfn(AFX_MSGMAP* map, uint message) => Mfc.FindMessageEntry(map, message, 0, 0)->pfn;
 		S(p, 176, 5);
 		Assert.Equal(1, ((delegate*<CHyperLink*, CWnd*, uint, uint, int>)Pfn(GetHyperLinkMessageMap(null), 0x20))((CHyperLink*)p, null, 0, 0));
 		((delegate*<CHoverButton*, int>)Pfn(HoverButtonGetMessageMap(null), 0x201))((CHoverButton*)p);

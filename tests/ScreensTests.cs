@@ -252,13 +252,7 @@ public unsafe class ScreensTests : IDisposable
 		Assert.Equal(3u, GetDefaultMarkupMode());
 	}
 
-	static void* Find(AFX_MSGMAP* map, uint message, uint code, uint id)
-	{
-		for (var e = map->lpEntries; e->nSig != 0; e++)
-			if (e->nMessage == message && e->nCode == code && e->nID == id)
-				return e->pfn;
-		return null;
-	}
+	static void* Find(AFX_MSGMAP* map, uint message, uint code, uint id) => Mfc.FindMessageEntry(map, message, code, id)->pfn;
 
 	[Fact]
 	public void MessageMapsRouteToTheHandlers()
@@ -269,7 +263,37 @@ public unsafe class ScreensTests : IDisposable
 		Assert.Equal(32775u, W(H(text)).Messages.Single().WParam);
 		var dlg = n.New<CStarPdfWatermarkDlg>();
 		Assert.Equal(1, ((delegate*<CStarPdfWatermarkDlg*, CDC*, int>)Find(MainDlg_GetMessageMap(dlg), 20, 0, 0))(dlg, null));
-		Assert.True(Find(EditTemplateDlg_GetMessageMap(null), 78, unchecked((uint)-551), 1027) != null);
+		Assert.True(Find(EditTemplateDlg_GetMessageMap(null), 78, 0xFDD9, 1027) != null);
 		Assert.True(Find(CustomMsgBoxDlg_GetMessageMap(null), 2, 0, 0) != null);
+	}
+
+	// The user gives the UI command, then, once the UI's timer runs, the run's end, then closes the window.
+	sealed class UserInput : System.IO.TextReader
+	{
+		int line;
+		static User32.Window Ui() => g_pMainDlgUI == null ? null : W(H(g_pMainDlgUI, 4));
+		public override string ReadLine() => ++line == 1 ? "5035 21 0"
+			: line == 2 && SpinWait.SpinUntil(() => Ui()?.Timers.Count > 0, 5000) && Ui().Timers.ContainsKey(1002) ? "5037 0 0" : null;
+	}
+
+	[Fact]
+	public void MainRunsTheDialogUntilTheUserClosesIt()
+	{
+		var (stdin, stdout, output) = (Console.In, Console.Out, new System.IO.StringWriter());
+		Console.SetIn(new UserInput());
+		Console.SetOut(output);
+		try
+		{
+			Assert.Equal(0, Main());
+		}
+		finally
+		{
+			Console.SetIn(stdin);
+			Console.SetOut(stdout);
+		}
+		int ui = H(g_pMainDlgUI, 4);
+		Assert.Empty(W(ui).Timers);
+		Assert.Contains((5037u, 0u, 0, true), W(ui).Messages);
+		Assert.Equal($"{W(ui).Parent} 16 0 0", output.ToString().TrimEnd().Split('\n').Last());
 	}
 }
