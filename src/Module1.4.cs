@@ -140,6 +140,10 @@ internal partial class Module1
 	[SpecialName]
 	internal unsafe static ATL.CHandle* CHandle_Assign(ATL.CHandle* self, ATL.CHandle* h)
 	{
+		if (self != h && *(void**)self != null)
+		{
+			CloseHandle((uint)*(void**)self);
+		}
 		void* result = *(void**)h;
 		*(void**)h = null;
 		*(void**)self = result;
@@ -171,6 +175,10 @@ internal partial class Module1
 	[SpecialName]
 	internal unsafe static ATL.CRegKey* CRegKey_Assign(ATL.CRegKey* self, ATL.CRegKey* key)
 	{
+		if (self != key && *(HKEY__**)self != null)
+		{
+			RegCloseKey(*(HKEY__**)self);
+		}
 		HKEY__* result = *(HKEY__**)key;
 		uint options = (uint)(*(int*)(checked((nint)key) + 4L));
 		ATL.CAtlTransactionManager* value = *(ATL.CAtlTransactionManager**)(checked((nint)key) + 8L);

@@ -320,6 +320,8 @@ internal static unsafe class Kernel
 		return 0;
 	}
 
+	internal static int RegCloseKey(HKEY__* key) => (uint)key == 0x80000001u || Open(key) != null && Handles.Remove((int)key) ? 0 : 6;
+
 	internal static int RegDeleteValueW(HKEY__* key, char* valueName)
 	{
 		Key current = Open(key);
