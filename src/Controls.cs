@@ -95,7 +95,7 @@ internal unsafe partial class Module1
 			32 => "A library was not found.",
 			_ => "Unknown error " + error + ".",
 		};
-		fixed (char* text = "Unable to open hyperlink:\n\n" + new string(hbs((ATL.la*)At(self, HyperLinkUrlOffset))) + "\n\n" + reason)
+		fixed (char* text = "Unable to open hyperlink:\n\n" + new string(hbs((ATL.CSimpleStringT*)At(self, HyperLinkUrlOffset))) + "\n\n" + reason)
 			AfxMessageBox(text, 0x30u, 0u);
 	}
 

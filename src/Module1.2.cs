@@ -13,18 +13,18 @@ internal partial class Module1
 	/// index 2 gives 12. No digits, or digits that add up to zero such as "000", give -1. Callers
 	/// therefore cannot tell a literal zero from a missing number.
 	/// </summary>
-	internal unsafe static int GetInt(kz* sTemp, int iBegin)
+	internal unsafe static int GetInt(CStringT* sTemp, int iBegin)
 	{
 		int next;
 		int i;
 		int value = 0;
-		for (i = iBegin; i < hbz((la*)sTemp); i = next)
+		for (i = iBegin; i < hbz((CSimpleStringT*)sTemp); i = next)
 		{
-			if (isdigit(hby((la*)sTemp, i)) == 0)
+			if (isdigit(hby((CSimpleStringT*)sTemp, i)) == 0)
 			{
 				break;
 			}
-			value = value * 10 + hby((la*)sTemp, i) - 48;
+			value = value * 10 + hby((CSimpleStringT*)sTemp, i) - 48;
 			next = i + 1;
 		}
 		int result;
@@ -333,13 +333,13 @@ internal partial class Module1
 		*(int*)((nint)self + 16) = (int)pPaintMgr;
 	}
 
-	internal unsafe static nl* SrcFileIteratorInit(nl* self)
+	internal unsafe static src_file_iterator* SrcFileIteratorInit(src_file_iterator* self)
 	{
 		*(int*)self = 0;
 		return self;
 	}
 
-	internal unsafe static nm* TemplateIteratorInit(nm* self)
+	internal unsafe static template_iterator* TemplateIteratorInit(template_iterator* self)
 	{
 		*(int*)self = 0;
 		return self;
@@ -374,43 +374,43 @@ internal partial class Module1
 		*(int*)((nint)self + 1912) = 0;
 	}
 
-	internal unsafe static TemplateInfo** TemplateIteratorGet(nm* self)
+	internal unsafe static TemplateInfo** TemplateIteratorGet(template_iterator* self)
 	{
 		return (TemplateInfo**)(*(int*)self);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool TemplateConstIteratorNotEqual([In] ms* self, [In] ms* _Right)
+	internal unsafe static bool TemplateConstIteratorNotEqual([In] template_const_iterator* self, [In] template_const_iterator* _Right)
 	{
 		return (byte)(((byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) == 0) ? 1u : 0u) != 0;
 	}
 
-	internal unsafe static ms* TemplateConstIteratorInit(ms* self)
+	internal unsafe static template_const_iterator* TemplateConstIteratorInit(template_const_iterator* self)
 	{
 		*(int*)self = 0;
 		return self;
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileIteratorGet(nl* self)
+	internal unsafe static SrcFileInfo** SrcFileIteratorGet(src_file_iterator* self)
 	{
 		return (SrcFileInfo**)(*(int*)self);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool SrcFileConstIteratorNotEqual([In] mr* self, [In] mr* _Right)
+	internal unsafe static bool SrcFileConstIteratorNotEqual([In] src_file_const_iterator* self, [In] src_file_const_iterator* _Right)
 	{
 		return (byte)(((byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) == 0) ? 1u : 0u) != 0;
 	}
 
-	internal unsafe static mr* SrcFileConstIteratorInit(mr* self)
+	internal unsafe static src_file_const_iterator* SrcFileConstIteratorInit(src_file_const_iterator* self)
 	{
 		*(int*)self = 0;
 		return self;
 	}
 
-	internal unsafe static void StringAssign(eo* self, ep* _Newstr)
+	internal unsafe static void StringAssign(wstringstream* self, wstring* _Newstr)
 	{
-		StringAssignFrom((em*)((nint)self + 4), _Newstr);
+		StringAssignFrom((wstringbuf*)((nint)self + 4), _Newstr);
 	}
 
 	/// <summary>
@@ -418,7 +418,7 @@ internal partial class Module1
 	/// is a 4-byte pointer, so 12 bytes between first and last means 3 elements. An index equal to
 	/// or above the size goes to eqi before the address is formed.
 	/// </summary>
-	internal unsafe static TemplateInfo** TemplateListAt([In] nn* self, [In] uint _Pos)
+	internal unsafe static TemplateInfo** TemplateListAt([In] template_list* self, [In] uint _Pos)
 	{
 		int begin = *(int*)self;
 		if ((uint)((*(int*)((nint)self + 4) - begin) >> 2) <= _Pos)
@@ -428,13 +428,13 @@ internal partial class Module1
 		return (TemplateInfo**)((int)(_Pos * 4) + begin);
 	}
 
-	internal unsafe static nm* TemplateListEnd([In] nn* self, nm* result)
+	internal unsafe static template_iterator* TemplateListEnd([In] template_list* self, template_iterator* result)
 	{
 		*(int*)result = *(int*)((nint)self + 4);
 		return result;
 	}
 
-	internal unsafe static nm* TemplateListBegin([In] nn* self, nm* result)
+	internal unsafe static template_iterator* TemplateListBegin([In] template_list* self, template_iterator* result)
 	{
 		*(int*)result = *(int*)self;
 		return result;
@@ -444,7 +444,7 @@ internal partial class Module1
 	/// Clearing only moves last back to first. The TemplateInfo objects the slots point to are not
 	/// freed here, and capacity is kept.
 	/// </summary>
-	internal unsafe static void TemplateListClear([In][Out] nn* self)
+	internal unsafe static void TemplateListClear([In][Out] template_list* self)
 	{
 		int first = *(int*)self;
 		if (first != *(int*)((nint)self + 4))
@@ -453,17 +453,17 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void TemplateListPushBack(nn* self, TemplateInfo** _Val)
+	internal unsafe static void TemplateListPushBack(template_list* self, TemplateInfo** _Val)
 	{
 		erb(self, _Val);
 	}
 
-	internal unsafe static void TemplateListDestroy(nn* self)
+	internal unsafe static void TemplateListDestroy(template_list* self)
 	{
 		eqj(self);
 	}
 
-	internal unsafe static nn* TemplateListInit(nn* self)
+	internal unsafe static template_list* TemplateListInit(template_list* self)
 	{
 		*(int*)self = 0;
 		*(int*)((nint)self + 4) = 0;
@@ -471,7 +471,7 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileListAt([In] no* self, [In] uint _Pos)
+	internal unsafe static SrcFileInfo** SrcFileListAt([In] src_file_list* self, [In] uint _Pos)
 	{
 		int begin = *(int*)self;
 		if ((uint)((*(int*)((nint)self + 4) - begin) >> 2) <= _Pos)
@@ -481,24 +481,24 @@ internal partial class Module1
 		return (SrcFileInfo**)((int)(_Pos * 4) + begin);
 	}
 
-	internal unsafe static uint SrcFileListSize([In] no* self)
+	internal unsafe static uint SrcFileListSize([In] src_file_list* self)
 	{
 		return (uint)(*(int*)((nint)self + 4) - *(int*)self >> 2);
 	}
 
-	internal unsafe static nl* SrcFileListEnd([In] no* self, nl* result)
+	internal unsafe static src_file_iterator* SrcFileListEnd([In] src_file_list* self, src_file_iterator* result)
 	{
 		*(int*)result = *(int*)((nint)self + 4);
 		return result;
 	}
 
-	internal unsafe static nl* SrcFileListBegin([In] no* self, nl* result)
+	internal unsafe static src_file_iterator* SrcFileListBegin([In] src_file_list* self, src_file_iterator* result)
 	{
 		*(int*)result = *(int*)self;
 		return result;
 	}
 
-	internal unsafe static void SrcFileListClear([In][Out] no* self)
+	internal unsafe static void SrcFileListClear([In][Out] src_file_list* self)
 	{
 		int first = *(int*)self;
 		if (first != *(int*)((nint)self + 4))
@@ -507,17 +507,17 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void SrcFileListPushBack(no* self, SrcFileInfo** _Val)
+	internal unsafe static void SrcFileListPushBack(src_file_list* self, SrcFileInfo** _Val)
 	{
 		eri(self, _Val);
 	}
 
-	internal unsafe static void SrcFileListDestroy(no* self)
+	internal unsafe static void SrcFileListDestroy(src_file_list* self)
 	{
 		eqn(self);
 	}
 
-	internal unsafe static no* SrcFileListInit(no* self)
+	internal unsafe static src_file_list* SrcFileListInit(src_file_list* self)
 	{
 		*(int*)self = 0;
 		*(int*)((nint)self + 4) = 0;
@@ -526,64 +526,64 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool StringEquals([In] kz* str1, [In] kz* str2)
+	internal unsafe static bool StringEquals([In] CStringT* str1, [In] CStringT* str2)
 	{
-		return (byte)((hdb(str1, hbs((la*)str2)) == 0) ? 1u : 0u) != 0;
+		return (byte)((hdb(str1, hbs((CSimpleStringT*)str2)) == 0) ? 1u : 0u) != 0;
 	}
 
-	internal unsafe static nm* TemplateIteratorInit(nm* self, TemplateInfo** pointer, _Container_base0* container)
+	internal unsafe static template_iterator* TemplateIteratorInit(template_iterator* self, TemplateInfo** pointer, _Container_base0* container)
 	{
 		*(int*)self = (int)pointer;
 		return self;
 	}
 
-	internal unsafe static nl* SrcFileIteratorInit(nl* self, SrcFileInfo** pointer, _Container_base0* container)
+	internal unsafe static src_file_iterator* SrcFileIteratorInit(src_file_iterator* self, SrcFileInfo** pointer, _Container_base0* container)
 	{
 		*(int*)self = (int)pointer;
 		return self;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool TemplateConstIteratorEqual([In] ms* self, [In] ms* _Right)
+	internal unsafe static bool TemplateConstIteratorEqual([In] template_const_iterator* self, [In] template_const_iterator* _Right)
 	{
 		return (byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) != 0;
 	}
 
-	internal unsafe static ms* TemplateConstIteratorIncrement(ms* self)
+	internal unsafe static template_const_iterator* TemplateConstIteratorIncrement(template_const_iterator* self)
 	{
 		*(int*)self += 4;
 		return self;
 	}
 
-	internal unsafe static TemplateInfo** TemplateConstIteratorGet(ms* self)
+	internal unsafe static TemplateInfo** TemplateConstIteratorGet(template_const_iterator* self)
 	{
 		return (TemplateInfo**)(*(int*)self);
 	}
 
-	internal unsafe static ms* TemplateConstIteratorInit(ms* self, TemplateInfo** _Parg, _Container_base0* _Pvector)
+	internal unsafe static template_const_iterator* TemplateConstIteratorInit(template_const_iterator* self, TemplateInfo** _Parg, _Container_base0* _Pvector)
 	{
 		*(int*)self = (int)_Parg;
 		return self;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool SrcFileConstIteratorEqual([In] mr* self, [In] mr* _Right)
+	internal unsafe static bool SrcFileConstIteratorEqual([In] src_file_const_iterator* self, [In] src_file_const_iterator* _Right)
 	{
 		return (byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) != 0;
 	}
 
-	internal unsafe static mr* SrcFileConstIteratorIncrement(mr* self)
+	internal unsafe static src_file_const_iterator* SrcFileConstIteratorIncrement(src_file_const_iterator* self)
 	{
 		*(int*)self += 4;
 		return self;
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileConstIteratorGet(mr* self)
+	internal unsafe static SrcFileInfo** SrcFileConstIteratorGet(src_file_const_iterator* self)
 	{
 		return (SrcFileInfo**)(*(int*)self);
 	}
 
-	internal unsafe static mr* SrcFileConstIteratorInit(mr* self, SrcFileInfo** _Parg, _Container_base0* _Pvector)
+	internal unsafe static src_file_const_iterator* SrcFileConstIteratorInit(src_file_const_iterator* self, SrcFileInfo** _Parg, _Container_base0* _Pvector)
 	{
 		*(int*)self = (int)_Parg;
 		return self;
@@ -594,7 +594,7 @@ internal partial class Module1
 	/// heap buffer addressed from +0 otherwise. The length is read from +16. With capacity 7 the
 	/// inline bytes are used; with 8 or more the stored pointer is used.
 	/// </summary>
-	internal unsafe static void StringAssignFrom(em* self, ep* _Newstr)
+	internal unsafe static void StringAssignFrom(wstringbuf* self, wstring* _Newstr)
 	{
 		dyg(self);
 		char* text = (char*)_Newstr;
@@ -605,48 +605,48 @@ internal partial class Module1
 		eqq(self, text, (uint)(*(int*)((nint)_Newstr + 16)), *(int*)((nint)self + 60));
 	}
 
-	internal unsafe static np* TemplateListGetAllocator(nn* self)
+	internal unsafe static template_allocator* TemplateListGetAllocator(template_list* self)
 	{
-		return (np*)self;
+		return (template_allocator*)self;
 	}
 
-	internal unsafe static void TemplateListOrphanRange([In] nn* self, [In][Out] TemplateInfo** first, TemplateInfo** last)
-	{
-	}
-
-	internal unsafe static nq* SrcFileListGetAllocator(no* self)
-	{
-		return (nq*)self;
-	}
-
-	internal unsafe static void SrcFileListOrphanRange([In] no* self, [In][Out] SrcFileInfo** first, SrcFileInfo** last)
+	internal unsafe static void TemplateListOrphanRange([In] template_list* self, [In][Out] TemplateInfo** first, TemplateInfo** last)
 	{
 	}
 
-	internal unsafe static void TemplateIteratorCompat([In][Out] ms* self, [In] ms* _Right)
+	internal unsafe static src_file_allocator* SrcFileListGetAllocator(src_file_list* self)
+	{
+		return (src_file_allocator*)self;
+	}
+
+	internal unsafe static void SrcFileListOrphanRange([In] src_file_list* self, [In][Out] SrcFileInfo** first, SrcFileInfo** last)
 	{
 	}
 
-	internal unsafe static void SrcFileIteratorCompat([In][Out] mr* self, [In] mr* _Right)
+	internal unsafe static void TemplateIteratorCompat([In][Out] template_const_iterator* self, [In] template_const_iterator* _Right)
 	{
 	}
 
-	internal unsafe static np* TemplateValueGetAllocator(nr* self)
+	internal unsafe static void SrcFileIteratorCompat([In][Out] src_file_const_iterator* self, [In] src_file_const_iterator* _Right)
 	{
-		return (np*)self;
 	}
 
-	internal unsafe static nq* SrcFileValueGetAllocator(ns* self)
+	internal unsafe static template_allocator* TemplateValueGetAllocator(template_list_pair* self)
 	{
-		return (nq*)self;
+		return (template_allocator*)self;
 	}
 
-	internal unsafe static nt* TemplateValueForward([In] nt* _Val)
+	internal unsafe static src_file_allocator* SrcFileValueGetAllocator(src_file_list_pair* self)
+	{
+		return (src_file_allocator*)self;
+	}
+
+	internal unsafe static template_list_values* TemplateValueForward([In] template_list_values* _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void TemplateDestroyRange(TemplateInfo** _First, [In] TemplateInfo** _Last, np* _Al)
+	internal unsafe static void TemplateDestroyRange(TemplateInfo** _First, [In] TemplateInfo** _Last, template_allocator* _Al)
 	{
 	}
 
@@ -660,7 +660,7 @@ internal partial class Module1
 		return _Ptr;
 	}
 
-	internal unsafe static void TemplateDestroyElement(np* allocator, [In] TemplateInfo** _Ptr)
+	internal unsafe static void TemplateDestroyElement(template_allocator* allocator, [In] TemplateInfo** _Ptr)
 	{
 	}
 
@@ -668,7 +668,7 @@ internal partial class Module1
 	/// Shrinking just moves last. Growing within capacity value-initializes the new slots in place.
 	/// Growing past capacity is handed to err, which also sets the new size.
 	/// </summary>
-	internal unsafe static void TemplateListResize([In][Out] nn* self, uint _Newsize, [In] _Value_init_tag* _Val)
+	internal unsafe static void TemplateListResize([In][Out] template_list* self, uint _Newsize, [In] _Value_init_tag* _Val)
 	{
 		int last = *(int*)((nint)self + 4);
 		int first = *(int*)self;
@@ -685,11 +685,11 @@ internal partial class Module1
 				return;
 			}
 			TemplateInfo** begin = (TemplateInfo**)last;
-			*(int*)((nint)self + 4) = (int)TemplateValueConstruct(begin, _Newsize - size, (np*)self);
+			*(int*)((nint)self + 4) = (int)TemplateValueConstruct(begin, _Newsize - size, (template_allocator*)self);
 		}
 	}
 
-	internal unsafe static nr* TemplateValueInit(nr* self, _Zero_then_variadic_args_t tag)
+	internal unsafe static template_list_pair* TemplateValueInit(template_list_pair* self, _Zero_then_variadic_args_t tag)
 	{
 		*(int*)self = 0;
 		*(int*)((nint)self + 4) = 0;
@@ -697,12 +697,12 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static nv* SrcFileDataForward([In] nv* _Val)
+	internal unsafe static src_file_list_values* SrcFileDataForward([In] src_file_list_values* _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void SrcFileDestroyRange(SrcFileInfo** _First, [In] SrcFileInfo** _Last, nq* _Al)
+	internal unsafe static void SrcFileDestroyRange(SrcFileInfo** _First, [In] SrcFileInfo** _Last, src_file_allocator* _Al)
 	{
 	}
 
@@ -716,19 +716,11 @@ internal partial class Module1
 		return _Ptr;
 	}
 
-	internal unsafe static void SrcFileDestroyElement(nq* allocator, [In] SrcFileInfo** _Ptr)
+	internal unsafe static void SrcFileDestroyElement(src_file_allocator* allocator, [In] SrcFileInfo** _Ptr)
 	{
 	}
 
-	internal unsafe static ns* SrcFileValueInit(ns* self, _Zero_then_variadic_args_t tag)
-	{
-		*(int*)self = 0;
-		*(int*)((nint)self + 4) = 0;
-		*(int*)((nint)self + 8) = 0;
-		return self;
-	}
-
-	internal unsafe static nt* TemplateDataInit(nt* self)
+	internal unsafe static src_file_list_pair* SrcFileValueInit(src_file_list_pair* self, _Zero_then_variadic_args_t tag)
 	{
 		*(int*)self = 0;
 		*(int*)((nint)self + 4) = 0;
@@ -736,12 +728,7 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static np* TemplateAllocatorInit(np* self)
-	{
-		return self;
-	}
-
-	internal unsafe static nv* SrcFileDataInit(nv* self)
+	internal unsafe static template_list_values* TemplateDataInit(template_list_values* self)
 	{
 		*(int*)self = 0;
 		*(int*)((nint)self + 4) = 0;
@@ -749,7 +736,20 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static nq* SrcFileAllocatorInit(nq* self)
+	internal unsafe static template_allocator* TemplateAllocatorInit(template_allocator* self)
+	{
+		return self;
+	}
+
+	internal unsafe static src_file_list_values* SrcFileDataInit(src_file_list_values* self)
+	{
+		*(int*)self = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
+		return self;
+	}
+
+	internal unsafe static src_file_allocator* SrcFileAllocatorInit(src_file_allocator* self)
 	{
 		return self;
 	}
@@ -775,7 +775,7 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static TemplateInfo** TemplateValueConstruct(TemplateInfo** _First, uint _Count, np* _Al)
+	internal unsafe static TemplateInfo** TemplateValueConstruct(TemplateInfo** _First, uint _Count, template_allocator* _Al)
 	{
 		TemplateInfo** last = (TemplateInfo**)((int)(_Count * 4) + (nint)_First);
 		esv(_First, last);
@@ -813,18 +813,18 @@ internal partial class Module1
 	/// Setting the start equal to the current position marks everything as committed, so the
 	/// guard's teardown has nothing left to undo.
 	/// </summary>
-	internal unsafe static TemplateInfo** TemplateGuardRelease(nx* self)
+	internal unsafe static TemplateInfo** TemplateGuardRelease(template_guard* self)
 	{
 		int current = *(int*)((nint)self + 4);
 		*(int*)self = current;
 		return (TemplateInfo**)current;
 	}
 
-	internal unsafe static void TemplateGuardDestroy(nx* self)
+	internal unsafe static void TemplateGuardDestroy(template_guard* self)
 	{
 	}
 
-	internal unsafe static nx* TemplateGuardInit(nx* self, TemplateInfo** _Dest, np* _Al_)
+	internal unsafe static template_guard* TemplateGuardInit(template_guard* self, TemplateInfo** _Dest, template_allocator* _Al_)
 	{
 		*(int*)self = (int)_Dest;
 		*(int*)((nint)self + 4) = (int)_Dest;
@@ -837,7 +837,7 @@ internal partial class Module1
 	/// as 20, that size is used instead. The comparison against the maximum minus half avoids
 	/// unsigned overflow and clamps at 1073741823 elements.
 	/// </summary>
-	internal unsafe static uint TemplateListCalculateGrowth([In] nn* self, uint _Newsize)
+	internal unsafe static uint TemplateListCalculateGrowth([In] template_list* self, uint _Newsize)
 	{
 		uint capacity = (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
 		uint half = capacity >> 1;
@@ -849,7 +849,7 @@ internal partial class Module1
 		return (grown < _Newsize) ? _Newsize : grown;
 	}
 
-	internal unsafe static uint TemplateListMaxSize([In] nn* self)
+	internal unsafe static uint TemplateListMaxSize([In] template_list* self)
 	{
 		return 1073741823u;
 	}
@@ -859,7 +859,7 @@ internal partial class Module1
 	/// Requests of 4096 bytes or more go through dvy, smaller ones through new, and a zero count
 	/// yields null.
 	/// </summary>
-	internal unsafe static TemplateInfo** TemplateAllocate([In][Out] np* self, uint _Count)
+	internal unsafe static TemplateInfo** TemplateAllocate([In][Out] template_allocator* self, uint _Count)
 	{
 		if (_Count > 1073741823)
 		{
@@ -870,7 +870,7 @@ internal partial class Module1
 		return (TemplateInfo**)result;
 	}
 
-	internal unsafe static uint SrcFileListCalculateGrowth([In] no* self, uint _Newsize)
+	internal unsafe static uint SrcFileListCalculateGrowth([In] src_file_list* self, uint _Newsize)
 	{
 		uint capacity = (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
 		uint half = capacity >> 1;
@@ -882,12 +882,12 @@ internal partial class Module1
 		return (grown < _Newsize) ? _Newsize : grown;
 	}
 
-	internal unsafe static uint SrcFileListMaxSize([In] no* self)
+	internal unsafe static uint SrcFileListMaxSize([In] src_file_list* self)
 	{
 		return 1073741823u;
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileAllocate([In][Out] nq* self, uint _Count)
+	internal unsafe static SrcFileInfo** SrcFileAllocate([In][Out] src_file_allocator* self, uint _Count)
 	{
 		if (_Count > 1073741823)
 		{
@@ -898,47 +898,47 @@ internal partial class Module1
 		return (SrcFileInfo**)result;
 	}
 
-	internal unsafe static np* TemplateListGetAllocatorRef([In] nn* self)
+	internal unsafe static template_allocator* TemplateListGetAllocatorRef([In] template_list* self)
 	{
-		return (np*)self;
+		return (template_allocator*)self;
 	}
 
-	internal unsafe static uint TemplateListCapacity([In] nn* self)
-	{
-		return (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
-	}
-
-	internal unsafe static uint TemplateAllocatorMaxSize([In] np* allocator)
-	{
-		return 1073741823u;
-	}
-
-	internal unsafe static nq* SrcFileListGetAllocatorRef([In] no* self)
-	{
-		return (nq*)self;
-	}
-
-	internal unsafe static uint SrcFileListCapacity([In] no* self)
+	internal unsafe static uint TemplateListCapacity([In] template_list* self)
 	{
 		return (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
 	}
 
-	internal unsafe static uint SrcFileAllocatorMaxSize([In] nq* allocator)
+	internal unsafe static uint TemplateAllocatorMaxSize([In] template_allocator* allocator)
 	{
 		return 1073741823u;
 	}
 
-	internal unsafe static np* TemplateValueGetAllocatorRef(nr* self)
+	internal unsafe static src_file_allocator* SrcFileListGetAllocatorRef([In] src_file_list* self)
 	{
-		return (np*)self;
+		return (src_file_allocator*)self;
 	}
 
-	internal unsafe static nq* SrcFileValueGetAllocatorRef(ns* self)
+	internal unsafe static uint SrcFileListCapacity([In] src_file_list* self)
 	{
-		return (nq*)self;
+		return (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
 	}
 
-	internal unsafe static TemplateInfo** TemplateUninitializedMove(TemplateInfo** _First, TemplateInfo** _Last, TemplateInfo** _Dest, np* _Al)
+	internal unsafe static uint SrcFileAllocatorMaxSize([In] src_file_allocator* allocator)
+	{
+		return 1073741823u;
+	}
+
+	internal unsafe static template_allocator* TemplateValueGetAllocatorRef(template_list_pair* self)
+	{
+		return (template_allocator*)self;
+	}
+
+	internal unsafe static src_file_allocator* SrcFileValueGetAllocatorRef(src_file_list_pair* self)
+	{
+		return (src_file_allocator*)self;
+	}
+
+	internal unsafe static TemplateInfo** TemplateUninitializedMove(TemplateInfo** _First, TemplateInfo** _Last, TemplateInfo** _Dest, template_allocator* _Al)
 	{
 		TemplateCopyMemory(_First, _Last, _Dest);
 		return (TemplateInfo**)((nint)(_Last - _First) * 4 + (nint)_Dest);
@@ -954,7 +954,7 @@ internal partial class Module1
 		*(int*)_Obj = *(int*)source;
 	}
 
-	internal unsafe static void TemplateAllocatorConstruct(np* allocator, TemplateInfo** _Ptr, TemplateInfo** source)
+	internal unsafe static void TemplateAllocatorConstruct(template_allocator* allocator, TemplateInfo** _Ptr, TemplateInfo** source)
 	{
 		*(int*)_Ptr = *(int*)source;
 	}
@@ -964,12 +964,12 @@ internal partial class Module1
 		*(int*)_Obj = *(int*)source;
 	}
 
-	internal unsafe static void SrcFileAllocatorConstruct(nq* allocator, SrcFileInfo** _Ptr, SrcFileInfo** source)
+	internal unsafe static void SrcFileAllocatorConstruct(src_file_allocator* allocator, SrcFileInfo** _Ptr, SrcFileInfo** source)
 	{
 		*(int*)_Ptr = *(int*)source;
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileUninitializedMove(SrcFileInfo** _First, SrcFileInfo** _Last, SrcFileInfo** _Dest, nq* _Al)
+	internal unsafe static SrcFileInfo** SrcFileUninitializedMove(SrcFileInfo** _First, SrcFileInfo** _Last, SrcFileInfo** _Dest, src_file_allocator* _Al)
 	{
 		SrcFileCopyMemory(_First, _Last, _Dest);
 		return (SrcFileInfo**)((nint)(_Last - _First) * 4 + (nint)_Dest);
@@ -980,18 +980,18 @@ internal partial class Module1
 		return (SrcFileInfo**)(*(int*)_It);
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileGuardRelease(ny* self)
+	internal unsafe static SrcFileInfo** SrcFileGuardRelease(src_file_guard* self)
 	{
 		int current = *(int*)((nint)self + 4);
 		*(int*)self = current;
 		return (SrcFileInfo**)current;
 	}
 
-	internal unsafe static void SrcFileGuardDestroy(ny* self)
+	internal unsafe static void SrcFileGuardDestroy(src_file_guard* self)
 	{
 	}
 
-	internal unsafe static ny* SrcFileGuardInit(ny* self, SrcFileInfo** _Dest, nq* _Al_)
+	internal unsafe static src_file_guard* SrcFileGuardInit(src_file_guard* self, SrcFileInfo** _Dest, src_file_allocator* _Al_)
 	{
 		*(int*)self = (int)_Dest;
 		*(int*)((nint)self + 4) = (int)_Dest;
@@ -1024,7 +1024,7 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static void TemplateAllocatorConstructCopy(np* allocator, TemplateInfo** _Ptr, [In] TemplateInfo** source)
+	internal unsafe static void TemplateAllocatorConstructCopy(template_allocator* allocator, TemplateInfo** _Ptr, [In] TemplateInfo** source)
 	{
 		*(int*)_Ptr = *(int*)source;
 	}
@@ -1034,7 +1034,7 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static void SrcFileAllocatorConstructCopy(nq* allocator, SrcFileInfo** _Ptr, [In] SrcFileInfo** source)
+	internal unsafe static void SrcFileAllocatorConstructCopy(src_file_allocator* allocator, SrcFileInfo** _Ptr, [In] SrcFileInfo** source)
 	{
 		*(int*)_Ptr = *(int*)source;
 	}

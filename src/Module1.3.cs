@@ -136,9 +136,9 @@ internal unsafe partial class Module1
         return point;
     }
 
-    internal static void SetTitle(CFolderDlg* dialog, ATL.kz* Title)
+    internal static void SetTitle(CFolderDlg* dialog, ATL.CStringT* Title)
     {
-        hba((ATL.kz*)At(dialog, FolderDialogTitleOffset), Title);
+        hba((ATL.CStringT*)At(dialog, FolderDialogTitleOffset), Title);
     }
 
     internal static HWND__* GetSafeHwnd(CWnd* window)
@@ -532,7 +532,7 @@ internal unsafe partial class Module1
         // The hover flag is cleared before opening, so the link does not stay drawn in its hover
         // state after focus moves to the opened target.
         SetField(link, HyperLinkOverControlOffset, 0);
-        int openResult = fsa(link, hbs((ATL.la*)At(link, HyperLinkUrlOffset)), 5);
+        int openResult = fsa(link, hbs((ATL.CSimpleStringT*)At(link, HyperLinkUrlOffset)), 5);
         int succeeded = openResult > 32 ? 1 : 0;
         SetField(link, HyperLinkVisitedOffset, succeeded);
         if (succeeded == 0)

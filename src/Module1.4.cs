@@ -387,29 +387,29 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static void DestroyTree(std.aaq* self)
+	internal unsafe static void DestroyTree(std.global_tree* self)
 	{
-		gbn((std.ex*)self, (std.adq*)self);
+		gbn((std.tree_val*)self, (std.tree_node_allocator*)self);
 	}
 
-	internal unsafe static std.aaq* ConstructTree(std.aaq* self)
+	internal unsafe static std.global_tree* ConstructTree(std.global_tree* self)
 	{
-		*(std.aex**)self = null;
+		*(std.tree_node**)self = null;
 		*(int*)(checked((nint)self) + 4L) = 0;
-		*(std.aex**)self = Tree_BuyHeadNode((std.adq*)self);
+		*(std.tree_node**)self = Tree_BuyHeadNode((std.tree_node_allocator*)self);
 		return self;
 	}
 
-	internal unsafe static void DestroyTree(std.er* self)
+	internal unsafe static void DestroyTree(std.tree* self)
 	{
-		gbn((std.ex*)self, (std.adq*)self);
+		gbn((std.tree_val*)self, (std.tree_node_allocator*)self);
 	}
 
 	/// <summary>
 	/// Elements are 2 bytes apart and the bound is the count at +4. An index outside 0..count-1
 	/// goes to euj and yields null.
 	/// </summary>
-	internal unsafe static ushort* SimpleArray_ElementAt(ATL.adl* self, int nIndex)
+	internal unsafe static ushort* SimpleArray_ElementAt(ATL.CSimpleArray* self, int nIndex)
 	{
 		if (nIndex >= 0 && nIndex < *(int*)(checked((nint)self) + 4L))
 		{
@@ -424,7 +424,7 @@ internal partial class Module1
 	/// The pointer is set to null after free, so a later RemoveAll or SimpleArray_Destruct on the
 	/// same array does not free it again.
 	/// </summary>
-	internal unsafe static void SimpleArray_RemoveAll(ATL.adl* self)
+	internal unsafe static void SimpleArray_RemoveAll(ATL.CSimpleArray* self)
 	{
 		void* data = *(void**)self;
 		if (data != null)
@@ -437,12 +437,12 @@ internal partial class Module1
 		*(int*)(checked((nint)self) + 8L) = 0;
 	}
 
-	internal unsafe static int SimpleArray_GetSize(ATL.adl* self)
+	internal unsafe static int SimpleArray_GetSize(ATL.CSimpleArray* self)
 	{
 		return *(int*)(checked((nint)self) + 4L);
 	}
 
-	internal unsafe static ATL.adl* SimpleArray_Construct(ATL.adl* self)
+	internal unsafe static ATL.CSimpleArray* SimpleArray_Construct(ATL.CSimpleArray* self)
 	{
 		*(void**)self = null;
 		*(int*)(checked((nint)self) + 4L) = 0;
@@ -450,42 +450,42 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static std.ex* Tree_GetValue(std.er* self)
+	internal unsafe static std.tree_val* Tree_GetValue(std.tree* self)
 	{
-		return (std.ex*)self;
+		return (std.tree_val*)self;
 	}
 
-	internal unsafe static std.adq* Tree_GetAllocator(std.er* self)
+	internal unsafe static std.tree_node_allocator* Tree_GetAllocator(std.tree* self)
 	{
-		return (std.adq*)self;
+		return (std.tree_node_allocator*)self;
 	}
 
-	internal unsafe static std.er* ConstructTree(std.er* self, std.adr* _Parg)
+	internal unsafe static std.tree* ConstructTree(std.tree* self, std.key_compare* _Parg)
 	{
-		*(std.aex**)self = null;
+		*(std.tree_node**)self = null;
 		*(int*)(checked((nint)self) + 4L) = 0;
-		*(std.aex**)self = Tree_BuyHeadNode((std.adq*)self);
+		*(std.tree_node**)self = Tree_BuyHeadNode((std.tree_node_allocator*)self);
 		return self;
 	}
 
 	[SpecialName]
-	internal unsafe static std.je* EmptyAssign(std.je* self, std.je* other)
+	internal unsafe static std.char_allocator* EmptyAssign(std.char_allocator* self, std.char_allocator* other)
 	{
 		return self;
 	}
 
-	internal unsafe static std.adq* Tree_GetAllocator(std.aea* self)
+	internal unsafe static std.tree_node_allocator* Tree_GetAllocator(std.tree_allocator_pair* self)
 	{
-		return (std.adq*)self;
+		return (std.tree_node_allocator*)self;
 	}
 
-	internal unsafe static void Tree_ResetHead(std.er* self)
+	internal unsafe static void Tree_ResetHead(std.tree* self)
 	{
-		*(std.aex**)self = Tree_BuyHeadNode((std.adq*)self);
+		*(std.tree_node**)self = Tree_BuyHeadNode((std.tree_node_allocator*)self);
 	}
 
 	[SpecialName]
-	internal unsafe static std.fc* EmptyAssign(std.fc* self, std.fc* other)
+	internal unsafe static std.wchar_allocator* EmptyAssign(std.wchar_allocator* self, std.wchar_allocator* other)
 	{
 		return self;
 	}
@@ -527,7 +527,7 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal unsafe static void SimpleArray_Destruct(ATL.adl* self)
+	internal unsafe static void SimpleArray_Destruct(ATL.CSimpleArray* self)
 	{
 		SimpleArray_RemoveAll(self);
 	}
@@ -541,14 +541,14 @@ internal partial class Module1
 		return (int)(nAlign + n - 1) & ~(int)((long)nAlign - 1L);
 	}
 
-	internal unsafe static std.ex* Forward(std.ex* _Val)
+	internal unsafe static std.tree_val* Forward(std.tree_val* _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static std.aew* CompressedPair_Construct(std.aew* self, std._One_then_variadic_args_t _Dummy, std.adr* _Val1, std._Zero_then_variadic_args_t* _Val2)
+	internal unsafe static std.tree_compare_pair* CompressedPair_Construct(std.tree_compare_pair* self, std._One_then_variadic_args_t _Dummy, std.key_compare* _Val1, std._Zero_then_variadic_args_t* _Val2)
 	{
-		*(std.aex**)self = null;
+		*(std.tree_node**)self = null;
 		*(int*)(checked((nint)self) + 4L) = 0;
 		return self;
 	}
@@ -558,12 +558,12 @@ internal partial class Module1
 	/// set to 1. Tree_EraseSubtree stops on the flag at +13, so walking into the head ends an
 	/// erase.
 	/// </summary>
-	internal unsafe static std.aex* Tree_BuyHeadNode(std.adq* _Al)
+	internal unsafe static std.tree_node* Tree_BuyHeadNode(std.tree_node_allocator* _Al)
 	{
-		std.aex* ptr = AllocateNodes(_Al, 1u);
-		*(std.aex**)ptr = ptr;
-		*(std.aex**)(checked((nint)ptr) + 4L) = ptr;
-		*(std.aex**)(checked((nint)ptr) + 8L) = ptr;
+		std.tree_node* ptr = AllocateNodes(_Al, 1u);
+		*(std.tree_node**)ptr = ptr;
+		*(std.tree_node**)(checked((nint)ptr) + 4L) = ptr;
+		*(std.tree_node**)(checked((nint)ptr) + 8L) = ptr;
 		*(sbyte*)(checked((nint)ptr) + 12L) = 1;
 		*(sbyte*)(checked((nint)ptr) + 13L) = 1;
 		return ptr;
@@ -575,7 +575,7 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static std.aex* AllocateNodes(std.adq* _Al, uint _Count)
+	internal unsafe static std.tree_node* AllocateNodes(std.tree_node_allocator* _Al, uint _Count)
 	{
 		if (_Count > 67108863)
 		{
@@ -593,18 +593,18 @@ internal partial class Module1
 			if (size == 0)
 			{
 				result = null;
-				return (std.aex*)result;
+				return (std.tree_node*)result;
 			}
 
 			result = @new(size);
 		}
 
-		return (std.aex*)result;
+		return (std.tree_node*)result;
 	}
 
-	internal unsafe static std.aea* CompressedPair_Construct(std.aea* self, std._Zero_then_variadic_args_t tag)
+	internal unsafe static std.tree_allocator_pair* CompressedPair_Construct(std.tree_allocator_pair* self, std._Zero_then_variadic_args_t tag)
 	{
-		*(std.aex**)self = null;
+		*(std.tree_node**)self = null;
 		*(int*)(checked((nint)self) + 4L) = 0;
 		return self;
 	}
@@ -614,27 +614,27 @@ internal partial class Module1
 	/// with FreeNode. It continues only while the byte at +13 is zero, so it never frees the head node
 	/// made by Tree_BuyHeadNode.
 	/// </summary>
-	internal unsafe static void Tree_EraseSubtree(std.ex* _Al, std.adq* _Rootnode, std.aex* _Ptr)
+	internal unsafe static void Tree_EraseSubtree(std.tree_val* _Al, std.tree_node_allocator* _Rootnode, std.tree_node* _Ptr)
 	{
 		if (*(sbyte*)(checked((nint)_Ptr) + 13L) == 0)
 		{
 			do
 			{
-				Tree_EraseSubtree(_Al, (std.adq*)_Rootnode, *(std.aex**)(checked((nint)_Ptr) + 8L));
-				std.aex* node = _Ptr;
-				_Ptr = *(std.aex**)_Ptr;
-				FreeNode((std.adq*)_Rootnode, node);
+				Tree_EraseSubtree(_Al, (std.tree_node_allocator*)_Rootnode, *(std.tree_node**)(checked((nint)_Ptr) + 8L));
+				std.tree_node* node = _Ptr;
+				_Ptr = *(std.tree_node**)_Ptr;
+				FreeNode((std.tree_node_allocator*)_Rootnode, node);
 			}
 			while (*(sbyte*)(checked((nint)_Ptr) + 13L) == 0);
 		}
 	}
 
-	internal unsafe static void FreeNode(std.adq* _Al, std.aex* _Ptr)
+	internal unsafe static void FreeNode(std.tree_node_allocator* _Al, std.tree_node* _Ptr)
 	{
 		delete((void*)_Ptr, 64u);
 	}
 
-	internal unsafe static std.adr* Forward(std.adr* _Arg)
+	internal unsafe static std.key_compare* Forward(std.key_compare* _Arg)
 	{
 		return _Arg;
 	}
@@ -644,9 +644,9 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static void ConstructPointer(std.aex** _Obj, std.aex** _Val)
+	internal unsafe static void ConstructPointer(std.tree_node** _Obj, std.tree_node** _Val)
 	{
-		*(std.aex**)_Obj = *_Val;
+		*(std.tree_node**)_Obj = *_Val;
 	}
 
 	/// <summary>
@@ -663,40 +663,40 @@ internal partial class Module1
 		return _Count * 64;
 	}
 
-	internal unsafe static std.ex* TreeValue_Construct(std.ex* self)
+	internal unsafe static std.tree_val* TreeValue_Construct(std.tree_val* self)
 	{
-		*(std.aex**)self = null;
+		*(std.tree_node**)self = null;
 		*(int*)(checked((nint)self) + 4L) = 0;
 		return self;
 	}
 
-	internal unsafe static std.adq* Allocator_Construct(std.adq* self)
+	internal unsafe static std.tree_node_allocator* Allocator_Construct(std.tree_node_allocator* self)
 	{
 		return self;
 	}
 
-	internal unsafe static std.aex* Exchange(std.aex** _Val, std.aex** _New_val)
+	internal unsafe static std.tree_node* Exchange(std.tree_node** _Val, std.tree_node** _New_val)
 	{
-		std.aex* result = *(std.aex**)_Val;
-		*(std.aex**)_Val = *_New_val;
+		std.tree_node* result = *(std.tree_node**)_Val;
+		*(std.tree_node**)_Val = *_New_val;
 		return result;
 	}
 
-	internal unsafe static void DestroyPointer(std.aex** _Obj)
+	internal unsafe static void DestroyPointer(std.tree_node** _Obj)
 	{
 	}
 
-	internal unsafe static std.aex** AddressOf(std.aex** _Val)
+	internal unsafe static std.tree_node** AddressOf(std.tree_node** _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void* ToVoidPointer(std.aex** _It)
+	internal unsafe static void* ToVoidPointer(std.tree_node** _It)
 	{
 		return _It;
 	}
 
-	internal unsafe static std.aex** Forward(std.aex** _Arg)
+	internal unsafe static std.tree_node** Forward(std.tree_node** _Arg)
 	{
 		return _Arg;
 	}

@@ -3,7 +3,7 @@ using ClrServices = System.Runtime.CompilerServices;
 internal unsafe partial class Module1
 {
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static bool WStringEqualsCStr(std.ep* self, char* _Ptr)
+    internal static bool WStringEqualsCStr(std.wstring* self, char* _Ptr)
     {
         char* end = _Ptr;
         if (*(short*)_Ptr != 0)
@@ -109,23 +109,23 @@ internal unsafe partial class Module1
         return 0;
     }
 
-    internal static void VerifyWStringIteratorRange(std.jm* _First, std.jm* _Last)
+    internal static void VerifyWStringIteratorRange(std.wstring_iterator* _First, std.wstring_iterator* _Last)
     {
     }
 
-    internal static void SeekWStringIterator(std.jm* _It, char** _UIt)
+    internal static void SeekWStringIterator(std.wstring_iterator* _It, char** _UIt)
     {
         *(char**)_It = *_UIt;
     }
 
-    internal static char* WCharValueConstructN(char* _First, uint _Count, std.fc* _Al)
+    internal static char* WCharValueConstructN(char* _First, uint _Count, std.wchar_allocator* _Al)
     {
         char* last = _First + _Count;
         ebo(_First, last);
         return last;
     }
 
-    internal static sbyte* CharValueConstructN(sbyte* _First, uint _Count, std.je* _Al)
+    internal static sbyte* CharValueConstructN(sbyte* _First, uint _Count, std.char_allocator* _Al)
     {
         sbyte* last = _First + _Count;
         ebt(_First, last);
@@ -181,7 +181,7 @@ internal unsafe partial class Module1
         return equal;
     }
 
-    internal static sbyte* ReleaseCharBackout(std.kd* self)
+    internal static sbyte* ReleaseCharBackout(std.char_backout* self)
     {
         // Making first equal to last leaves nothing in the guarded range.
         sbyte* last = *(sbyte**)((byte*)self + 4);
@@ -189,19 +189,19 @@ internal unsafe partial class Module1
         return last;
     }
 
-    internal static void DestroyCharBackout(std.kd* self)
+    internal static void DestroyCharBackout(std.char_backout* self)
     {
     }
 
-    internal static std.kd* InitCharBackout(std.kd* self, sbyte* _Dest, std.je* _Al_)
+    internal static std.char_backout* InitCharBackout(std.char_backout* self, sbyte* _Dest, std.char_allocator* _Al_)
     {
         *(sbyte**)self = _Dest;
         *(sbyte**)((byte*)self + 4) = _Dest;
-        *(std.je**)((byte*)self + 8) = _Al_;
+        *(std.char_allocator**)((byte*)self + 8) = _Al_;
         return self;
     }
 
-    internal static char* ReleaseWCharBackout(std.ke* self)
+    internal static char* ReleaseWCharBackout(std.wchar_backout* self)
     {
         // Making first equal to last leaves nothing in the guarded range.
         char* last = *(char**)((byte*)self + 4);
@@ -209,19 +209,19 @@ internal unsafe partial class Module1
         return last;
     }
 
-    internal static void DestroyWCharBackout(std.ke* self)
+    internal static void DestroyWCharBackout(std.wchar_backout* self)
     {
     }
 
-    internal static std.ke* InitWCharBackout(std.ke* self, char* _Dest, std.fc* _Al_)
+    internal static std.wchar_backout* InitWCharBackout(std.wchar_backout* self, char* _Dest, std.wchar_allocator* _Al_)
     {
         *(char**)self = _Dest;
         *(char**)((byte*)self + 4) = _Dest;
-        *(std.fc**)((byte*)self + 8) = _Al_;
+        *(std.wchar_allocator**)((byte*)self + 8) = _Al_;
         return self;
     }
 
-    internal static uint CalculateWCharVectorGrowth(std.jq* self, uint _Newsize)
+    internal static uint CalculateWCharVectorGrowth(std.wchar_vector* self, uint _Newsize)
     {
         uint capacity = (uint)(*(char**)((byte*)self + 8) - *(char**)self);
         uint half = capacity >> 1;
@@ -242,12 +242,12 @@ internal unsafe partial class Module1
         return growth;
     }
 
-    internal static uint WCharVectorMaxSize(std.jq* self)
+    internal static uint WCharVectorMaxSize(std.wchar_vector* self)
     {
         return 2147483647u;
     }
 
-    internal static uint CalculateCharVectorGrowth(std.jp* self, uint _Newsize)
+    internal static uint CalculateCharVectorGrowth(std.char_vector* self, uint _Newsize)
     {
         uint capacity = (uint)(*(sbyte**)((byte*)self + 8) - *(sbyte**)self);
         uint half = capacity >> 1;
@@ -265,47 +265,47 @@ internal unsafe partial class Module1
         return growth;
     }
 
-    internal static uint CharVectorMaxSize(std.jp* self)
+    internal static uint CharVectorMaxSize(std.char_vector* self)
     {
         return 2147483647u;
     }
 
-    internal static void SeekWStringConstIterator(std.dn* self, char* _It)
+    internal static void SeekWStringConstIterator(std.wstring_const_iterator* self, char* _It)
     {
         *(char**)self = _It;
     }
 
-    internal static unsafe std.fc* GetWCharVectorAllocator(std.jq* self)
+    internal static unsafe std.wchar_allocator* GetWCharVectorAllocator(std.wchar_vector* self)
     {
-        return (std.fc*)self;
+        return (std.wchar_allocator*)self;
     }
 
-    internal static unsafe uint WCharVectorCapacity(std.jq* self)
+    internal static unsafe uint WCharVectorCapacity(std.wchar_vector* self)
     {
         return (uint)(*(char**)((byte*)self + 8) - *(char**)self);
     }
 
-    internal static unsafe std.je* GetCharVectorAllocator(std.jp* self)
+    internal static unsafe std.char_allocator* GetCharVectorAllocator(std.char_vector* self)
     {
-        return (std.je*)self;
+        return (std.char_allocator*)self;
     }
 
-    internal static unsafe uint CharVectorCapacity(std.jp* self)
+    internal static unsafe uint CharVectorCapacity(std.char_vector* self)
     {
         return (uint)(*(sbyte**)((byte*)self + 8) - *(sbyte**)self);
     }
 
-    internal static unsafe std.fc* GetWCharValuesAllocator(std.jw* self)
+    internal static unsafe std.wchar_allocator* GetWCharValuesAllocator(std.wchar_values* self)
     {
-        return (std.fc*)self;
+        return (std.wchar_allocator*)self;
     }
 
-    internal static unsafe std.je* GetCharValuesAllocator(std.jx* self)
+    internal static unsafe std.char_allocator* GetCharValuesAllocator(std.char_values* self)
     {
-        return (std.je*)self;
+        return (std.char_allocator*)self;
     }
 
-    internal static unsafe char* WCharUninitializedMove(char* _First, char* _Last, char* _Dest, std.fc* _Al)
+    internal static unsafe char* WCharUninitializedMove(char* _First, char* _Last, char* _Dest, std.wchar_allocator* _Al)
     {
         WCharCopyMemmove(_First, _Last, _Dest);
         // Returns the end of the moved range in _Dest.
@@ -322,7 +322,7 @@ internal unsafe partial class Module1
         return *_Val;
     }
 
-    internal static unsafe sbyte* CharUninitializedMove(sbyte* _First, sbyte* _Last, sbyte* _Dest, std.je* _Al)
+    internal static unsafe sbyte* CharUninitializedMove(sbyte* _First, sbyte* _Last, sbyte* _Dest, std.char_allocator* _Al)
     {
         CharCopyMemmove(_First, _Last, _Dest);
         return _Dest + (_Last - _First);
@@ -373,7 +373,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static unsafe void ConstructWChar(std.fc* allocator, char* _Ptr, char* value)
+    internal static unsafe void ConstructWChar(std.wchar_allocator* allocator, char* _Ptr, char* value)
     {
         *(ushort*)_Ptr = *(ushort*)value;
     }
@@ -388,7 +388,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static unsafe void ConstructChar(std.je* allocator, sbyte* _Ptr, sbyte* value)
+    internal static unsafe void ConstructChar(std.char_allocator* allocator, sbyte* _Ptr, sbyte* value)
     {
         *_Ptr = *value;
     }
@@ -468,12 +468,12 @@ internal unsafe partial class Module1
         return result;
     }
 
-    internal static std.ep* ForwardWString(std.ep* _Arg)
+    internal static std.wstring* ForwardWString(std.wstring* _Arg)
     {
         return _Arg;
     }
 
-    internal static sbyte* CharStringValPtr(std.fd* self)
+    internal static sbyte* CharStringValPtr(std.char_string* self)
     {
         sbyte* ptr = (sbyte*)self;
         // Narrow strings switch to the heap pointer at capacity 16, not 8, so a capacity of 15
@@ -486,7 +486,7 @@ internal unsafe partial class Module1
         return ptr;
     }
 
-    internal static void CheckCharStringOffset(std.fd* self, uint _Off)
+    internal static void CheckCharStringOffset(std.char_string* self, uint _Off)
     {
         // An offset equal to the size is accepted. Only offsets past the end reach eco.
         if (*(uint*)((byte*)self + 16) < _Off)
@@ -495,7 +495,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static uint WStringSize(std.ep* self)
+    internal static uint WStringSize(std.wstring* self)
     {
         return *(uint*)((byte*)self + 16);
     }
@@ -511,7 +511,7 @@ internal unsafe partial class Module1
         return *(ushort*)_Ch;
     }
 
-    internal unsafe static std.je* PassCharAllocator(std.je* self)
+    internal unsafe static std.char_allocator* PassCharAllocator(std.char_allocator* self)
     {
         return self;
     }
@@ -536,7 +536,7 @@ internal unsafe partial class Module1
         return DeleteFileW(lpFileName);
     }
 
-    internal static void CheckStringValOffset(std.iy* self, uint _Off)
+    internal static void CheckStringValOffset(std.string_val* self, uint _Off)
     {
         if (*(uint*)((byte*)self + 16) < _Off)
         {
@@ -548,7 +548,7 @@ internal unsafe partial class Module1
     /// The terminator is written at data[_New_size] without a bounds check, so the caller must keep
     /// _New_size within capacity.
     /// </summary>
-    internal static void WStringSetEnd(std.ep* self, uint _New_size)
+    internal static void WStringSetEnd(std.wstring* self, uint _New_size)
     {
         *(uint*)((byte*)self + 16) = _New_size;
         char* data = (char*)self;
@@ -560,7 +560,7 @@ internal unsafe partial class Module1
         *(short*)(data + _New_size) = 0;
     }
 
-    internal static std.ep* WStringErase(std.ep* self, uint _Off)
+    internal static std.wstring* WStringErase(std.wstring* self, uint _Off)
     {
         // _Off equal to the size is accepted and only rewrites the terminator. Larger offsets
         // reach ecy before anything is written.
@@ -584,7 +584,7 @@ internal unsafe partial class Module1
         return _localtime64(_Time);
     }
 
-    internal static std.jm* WStringEnd(std.ep* self, std.jm* iterator)
+    internal static std.wstring_iterator* WStringEnd(std.wstring* self, std.wstring_iterator* iterator)
     {
         char* data = (char*)self;
         bool isHeap = 8u <= *(uint*)((byte*)self + 20);
@@ -600,13 +600,13 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static unsafe std.dn* InitWStringConstIterator(std.dn* self, char* _Parg, std._Container_base0* _Pstring)
+    internal static unsafe std.wstring_const_iterator* InitWStringConstIterator(std.wstring_const_iterator* self, char* _Parg, std._Container_base0* _Pstring)
     {
         *(char**)self = _Parg;
         return self;
     }
 
-    internal static unsafe std.jm* InitWStringIterator(std.jm* self, char* position, std._Container_base0* container)
+    internal static unsafe std.wstring_iterator* InitWStringIterator(std.wstring_iterator* self, char* position, std._Container_base0* container)
     {
         *(char**)self = position;
         return self;
@@ -617,7 +617,7 @@ internal unsafe partial class Module1
         return _Ptr;
     }
 
-    internal static unsafe std.jm* WStringBegin(std.ep* self, std.jm* iterator)
+    internal static unsafe std.wstring_iterator* WStringBegin(std.wstring* self, std.wstring_iterator* iterator)
     {
         char* data = (char*)self;
         bool isHeap = 8u <= *(uint*)((byte*)self + 20);
@@ -629,7 +629,7 @@ internal unsafe partial class Module1
         return iterator;
     }
 
-    internal static unsafe std.ep* AssignWString(std.ep* self, std.ep* _Right)
+    internal static unsafe std.wstring* AssignWString(std.wstring* self, std.wstring* _Right)
     {
         char* ptr = (char*)_Right;
         bool isHeap = 8u <= *(uint*)((byte*)_Right + 20);
@@ -640,7 +640,7 @@ internal unsafe partial class Module1
         return dyl(self, ptr, *(uint*)((byte*)_Right + 16));
     }
 
-    internal static unsafe std.ep* CopyAssignWString(std.ep* self, std.ep* _Right)
+    internal static unsafe std.wstring* CopyAssignWString(std.wstring* self, std.wstring* _Right)
     {
         char* ptr = (char*)_Right;
         bool isHeap = 8u <= *(uint*)((byte*)_Right + 20);
@@ -656,7 +656,7 @@ internal unsafe partial class Module1
         return CreateDirectoryW(lpPathName, lpSecurityAttributes);
     }
 
-    internal static char* WStringCStr(std.ep* self)
+    internal static char* WStringCStr(std.wstring* self)
     {
         char* ptr = (char*)self;
         bool isHeap = 8u <= *(uint*)((byte*)self + 20);
@@ -668,21 +668,21 @@ internal unsafe partial class Module1
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static bool WStringEmpty(std.ep* self)
+    internal static bool WStringEmpty(std.wstring* self)
     {
         return *(uint*)((byte*)self + 16) == 0;
     }
 
-    internal static std.ep* MoveWString(std.ep* _Val)
+    internal static std.wstring* MoveWString(std.wstring* _Val)
     {
         return _Val;
     }
 
-    internal static void PropagateWCharAllocator(std.fc* _Left, std.fc* _Right)
+    internal static void PropagateWCharAllocator(std.wchar_allocator* _Left, std.wchar_allocator* _Right)
     {
     }
 
-    internal static unsafe std.ep* MoveAssignWString(std.ep* self, std.ep* _Right)
+    internal static unsafe std.wstring* MoveAssignWString(std.wstring* self, std.wstring* _Right)
     {
         // This check keeps dtl and dtc from running on one object as both target and source.
         if (self == _Right)
@@ -692,17 +692,17 @@ internal unsafe partial class Module1
         return self;
     }
 
-    internal static unsafe std.je* ForwardCharAllocator(std.je* _Arg)
+    internal static unsafe std.char_allocator* ForwardCharAllocator(std.char_allocator* _Arg)
     {
         return _Arg;
     }
 
-    internal static unsafe std.fd* MoveCharString(std.fd* _Val)
+    internal static unsafe std.char_string* MoveCharString(std.char_string* _Val)
     {
         return _Val;
     }
 
-    internal static unsafe std.fd* ForwardCharString(std.fd* _Val)
+    internal static unsafe std.char_string* ForwardCharString(std.char_string* _Val)
     {
         return _Val;
     }
@@ -717,11 +717,11 @@ internal unsafe partial class Module1
         *_Obj = *value;
     }
 
-    internal static unsafe void SwapCharStringProxy(std.fa* self, std.fa* _Right)
+    internal static unsafe void SwapCharStringProxy(std.char_string_val* self, std.char_string_val* _Right)
     {
     }
 
-    internal static unsafe void InitEmptyCharString(std.fa* self)
+    internal static unsafe void InitEmptyCharString(std.char_string_val* self)
     {
         *(uint*)((byte*)self + 16) = 0;
         *(uint*)((byte*)self + 20) = 15;
@@ -732,7 +732,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static unsafe void OrphanCharStringIterators(std.fd* self)
+    internal static unsafe void OrphanCharStringIterators(std.char_string* self)
     {
     }
 
@@ -821,18 +821,18 @@ internal unsafe partial class Module1
         hao(pCtrl, value);
     }
 
-    internal static unsafe std.ep* DerefWStringVectorConstIterator(std.lj* self)
+    internal static unsafe std.wstring* DerefWStringVectorConstIterator(std.wstring_vector_const_iterator* self)
     {
-        return *(std.ep**)self;
+        return *(std.wstring**)self;
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool WStringVectorIteratorNotEqual(std.lk* self, std.lk* _Right)
+    internal static unsafe bool WStringVectorIteratorNotEqual(std.wstring_vector_iterator* self, std.wstring_vector_iterator* _Right)
     {
-        return *(std.ep**)self != *(std.ep**)_Right;
+        return *(std.wstring**)self != *(std.wstring**)_Right;
     }
 
-    internal unsafe static uint WStringVectorSize(std.li* self)
+    internal unsafe static uint WStringVectorSize(std.wstring_vector* self)
     {
         // The vector holds first, last and capacity pointers at offsets 0, 4 and 8. Size is (last
         // - first) / 24, so 72 bytes means 3 strings.
@@ -840,35 +840,35 @@ internal unsafe partial class Module1
         return (uint)(byteCount / 24);
     }
 
-    internal unsafe static std.lj* WStringVectorEnd(std.li* self, std.lj* iterator)
+    internal unsafe static std.wstring_vector_const_iterator* WStringVectorEnd(std.wstring_vector* self, std.wstring_vector_const_iterator* iterator)
     {
-        *(std.ep**)iterator = *(std.ep**)((byte*)self + 4);
+        *(std.wstring**)iterator = *(std.wstring**)((byte*)self + 4);
         return iterator;
     }
 
-    internal unsafe static std.lj* WStringVectorBegin(std.li* self, std.lj* iterator)
+    internal unsafe static std.wstring_vector_const_iterator* WStringVectorBegin(std.wstring_vector* self, std.wstring_vector_const_iterator* iterator)
     {
-        *(std.ep**)iterator = *(std.ep**)self;
+        *(std.wstring**)iterator = *(std.wstring**)self;
         return iterator;
     }
 
-    internal unsafe static std.li* AssignWStringVector(std.li* self, std.li* _Right)
+    internal unsafe static std.wstring_vector* AssignWStringVector(std.wstring_vector* self, std.wstring_vector* _Right)
     {
         // On self-assignment, ehf is never called with the object's own storage as the source.
         if (self == _Right)
             return self;
-        std.ep* first = *(std.ep**)_Right;
-        std.ep* last = *(std.ep**)((byte*)_Right + 4);
+        std.wstring* first = *(std.wstring**)_Right;
+        std.wstring* last = *(std.wstring**)((byte*)_Right + 4);
         ehf(self, first, (uint)(((byte*)last - (byte*)first) / 24));
         return self;
     }
 
-    internal unsafe static void PushBackWString(std.li* self, std.ep* _Val)
+    internal unsafe static void PushBackWString(std.wstring_vector* self, std.wstring* _Val)
     {
         EmplaceBackWString(self, _Val);
     }
 
-    internal static void TidyWStringVector(std.li* self)
+    internal static void TidyWStringVector(std.wstring_vector* self)
     {
         egy(self);
     }
@@ -877,7 +877,7 @@ internal unsafe partial class Module1
     /// Three null pointers make an empty vector with no storage. Size and capacity both compute to
     /// 0.
     /// </summary>
-    internal unsafe static std.li* InitWStringVector(std.li* self)
+    internal unsafe static std.wstring_vector* InitWStringVector(std.wstring_vector* self)
     {
         *(nint*)self = 0;
         *(nint*)((byte*)self + 4) = 0;
@@ -885,90 +885,90 @@ internal unsafe partial class Module1
         return self;
     }
 
-    internal static std.lj* InitWStringVectorConstIterator(std.lj* self, std.ep* position, std._Container_base0* container)
+    internal static std.wstring_vector_const_iterator* InitWStringVectorConstIterator(std.wstring_vector_const_iterator* self, std.wstring* position, std._Container_base0* container)
     {
-        *(std.ep**)self = position;
+        *(std.wstring**)self = position;
         return self;
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal unsafe static bool WStringVectorIteratorEqual(std.lk* self, std.lk* _Right)
+    internal unsafe static bool WStringVectorIteratorEqual(std.wstring_vector_iterator* self, std.wstring_vector_iterator* _Right)
     {
-        return *(std.ep**)self == *(std.ep**)_Right;
+        return *(std.wstring**)self == *(std.wstring**)_Right;
     }
 
-    internal unsafe static std.lk* AdvanceWStringVectorIterator(std.lk* self)
+    internal unsafe static std.wstring_vector_iterator* AdvanceWStringVectorIterator(std.wstring_vector_iterator* self)
     {
         *(nint*)self += 24;
         return self;
     }
 
-    internal unsafe static std.ep* DerefWStringVectorIterator(std.lk* self)
+    internal unsafe static std.wstring* DerefWStringVectorIterator(std.wstring_vector_iterator* self)
     {
-        return *(std.ep**)self;
+        return *(std.wstring**)self;
     }
 
-    internal unsafe static std.lk* InitWStringVectorIterator(std.lk* self, std.ep* _Parg, std._Container_base0* _Pvector)
+    internal unsafe static std.wstring_vector_iterator* InitWStringVectorIterator(std.wstring_vector_iterator* self, std.wstring* _Parg, std._Container_base0* _Pvector)
     {
-        *(std.ep**)self = _Parg;
+        *(std.wstring**)self = _Parg;
         return self;
     }
 
-    internal unsafe static std.ll* GetWStringVectorAllocator(std.li* self)
+    internal unsafe static std.wstring_allocator* GetWStringVectorAllocator(std.wstring_vector* self)
     {
-        return (std.ll*)self;
+        return (std.wstring_allocator*)self;
     }
 
-    internal unsafe static std.ll* GetWStringVectorAllocatorConst(std.li* self)
+    internal unsafe static std.wstring_allocator* GetWStringVectorAllocatorConst(std.wstring_vector* self)
     {
-        return (std.ll*)self;
+        return (std.wstring_allocator*)self;
     }
 
-    internal unsafe static void VerifyWStringVectorIterators(std.lk* self, std.lk* _Right)
+    internal unsafe static void VerifyWStringVectorIterators(std.wstring_vector_iterator* self, std.wstring_vector_iterator* _Right)
     {
     }
 
-    internal static unsafe std.ll* GetWStringVectorPairAllocator(std.lm* self)
+    internal static unsafe std.wstring_allocator* GetWStringVectorPairAllocator(std.wstring_vector_pair* self)
     {
-        return (std.ll*)self;
+        return (std.wstring_allocator*)self;
     }
 
-    internal static unsafe std.ll* GetWStringVectorPairAllocatorConst(std.lm* self)
+    internal static unsafe std.wstring_allocator* GetWStringVectorPairAllocatorConst(std.wstring_vector_pair* self)
     {
-        return (std.ll*)self;
+        return (std.wstring_allocator*)self;
     }
 
-    internal static unsafe std.ln* ForwardWStringVectorValues(std.ln* _Val)
+    internal static unsafe std.wstring_vector_values* ForwardWStringVectorValues(std.wstring_vector_values* _Val)
     {
         return _Val;
     }
 
-    internal static unsafe std.li* ForwardWStringVector(std.li* _Val)
+    internal static unsafe std.wstring_vector* ForwardWStringVector(std.wstring_vector* _Val)
     {
         return _Val;
     }
 
-    internal static unsafe void PropagateWStringAllocator(std.ll* _Left, std.ll* _Right)
+    internal static unsafe void PropagateWStringAllocator(std.wstring_allocator* _Left, std.wstring_allocator* _Right)
     {
     }
 
-    internal unsafe static std.ep* EmplaceBackWString(std.li* vector, std.ep* value)
+    internal unsafe static std.wstring* EmplaceBackWString(std.wstring_vector* vector, std.wstring* value)
     {
-        std.ep** lastSlot = (std.ep**)((byte*)vector + 4);
-        std.ep* last = *lastSlot;
+        std.wstring** lastSlot = (std.wstring**)((byte*)vector + 4);
+        std.wstring* last = *lastSlot;
         // When spare capacity remains, the element is constructed in place. Otherwise, ehz handles
         // the full-storage case.
-        if (last != *(std.ep**)((byte*)vector + 8))
+        if (last != *(std.wstring**)((byte*)vector + 8))
         {
             dra(last, value);
-            std.ep* result = *lastSlot;
-            *lastSlot = (std.ep*)((byte*)result + 24);
+            std.wstring* result = *lastSlot;
+            *lastSlot = (std.wstring*)((byte*)result + 24);
             return result;
         }
         return ehz(vector, last, value);
     }
 
-    internal unsafe static std.lm* InitWStringVectorPair(std.lm* self, std._Zero_then_variadic_args_t tag)
+    internal unsafe static std.wstring_vector_pair* InitWStringVectorPair(std.wstring_vector_pair* self, std._Zero_then_variadic_args_t tag)
     {
         *(nint*)self = 0;
         *(nint*)((byte*)self + 4) = 0;
@@ -976,7 +976,7 @@ internal unsafe partial class Module1
         return self;
     }
 
-    internal unsafe static std.ln* InitWStringVectorValues(std.ln* self)
+    internal unsafe static std.wstring_vector_values* InitWStringVectorValues(std.wstring_vector_values* self)
     {
         *(nint*)self = 0;
         *(nint*)((byte*)self + 4) = 0;
@@ -984,22 +984,22 @@ internal unsafe partial class Module1
         return self;
     }
 
-    internal unsafe static std.ll* PassWStringAllocator(std.ll* self)
+    internal unsafe static std.wstring_allocator* PassWStringAllocator(std.wstring_allocator* self)
     {
         return self;
     }
 
-    internal unsafe static void BuyWStringVector(std.li* self, uint _Newcapacity)
+    internal unsafe static void BuyWStringVector(std.wstring_vector* self, uint _Newcapacity)
     {
         // Afterwards the vector is empty but has _Newcapacity slots. First and last both point at
         // buffer, and the capacity pointer is at buffer + _Newcapacity * 24.
-        std.ep* buffer = AllocateWStrings((std.ll*)self, _Newcapacity);
-        *(std.ep**)self = buffer;
-        *(std.ep**)((byte*)self + 4) = buffer;
-        *(std.ep**)((byte*)self + 8) = (std.ep*)((byte*)buffer + _Newcapacity * 24u);
+        std.wstring* buffer = AllocateWStrings((std.wstring_allocator*)self, _Newcapacity);
+        *(std.wstring**)self = buffer;
+        *(std.wstring**)((byte*)self + 4) = buffer;
+        *(std.wstring**)((byte*)self + 8) = (std.wstring*)((byte*)buffer + _Newcapacity * 24u);
     }
 
-    internal unsafe static uint CalculateWStringVectorGrowth(std.li* self, uint _Newsize)
+    internal unsafe static uint CalculateWStringVectorGrowth(std.wstring_vector* self, uint _Newsize)
     {
         long byteCount = *(byte**)((byte*)self + 8) - *(byte**)self;
         uint capacity = (uint)(byteCount / 24);
@@ -1020,23 +1020,23 @@ internal unsafe partial class Module1
         return growth;
     }
 
-    internal unsafe static uint WStringVectorMaxSize(std.li* self)
+    internal unsafe static uint WStringVectorMaxSize(std.wstring_vector* self)
     {
         return 178956970u;
     }
 
-    internal unsafe static uint WStringVectorCapacity(std.li* self)
+    internal unsafe static uint WStringVectorCapacity(std.wstring_vector* self)
     {
         long byteCount = *(byte**)((byte*)self + 8) - *(byte**)self;
         return (uint)(byteCount / 24);
     }
 
-    internal unsafe static uint WStringAllocatorMaxSize(std.ll* allocator)
+    internal unsafe static uint WStringAllocatorMaxSize(std.wstring_allocator* allocator)
     {
         return 178956970u;
     }
 
-    internal unsafe static std.ep* AllocateWStrings(std.ll* self, uint _Count)
+    internal unsafe static std.wstring* AllocateWStrings(std.wstring_allocator* self, uint _Count)
     {
         // Counts above the maximum are handed to dvx before the byte size is computed.
         if (_Count > 178956970u)
@@ -1059,20 +1059,20 @@ internal unsafe partial class Module1
         {
             result = null;
         }
-        return (std.ep*)result;
+        return (std.wstring*)result;
     }
 
-    internal static unsafe std.ep** AddressOfWStringPointer(std.ep** _Arg)
+    internal static unsafe std.wstring** AddressOfWStringPointer(std.wstring** _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static std.ep* UnwrapWStringIterator(std.ep** _It)
+    internal unsafe static std.wstring* UnwrapWStringIterator(std.wstring** _It)
     {
         return *_It;
     }
 
-    internal unsafe static std.ep* UninitializedCopyWStrings(std.ep* _First, uint _Count, std.ep* _Dest)
+    internal unsafe static std.wstring* UninitializedCopyWStrings(std.wstring* _First, uint _Count, std.wstring* _Dest)
     {
         if (_Count != 0u)
         {
@@ -1081,8 +1081,8 @@ internal unsafe partial class Module1
             int offset = (int)((byte*)_First - (byte*)_Dest);
             do
             {
-                dra(_Dest, (std.ep*)((byte*)_Dest + offset));
-                _Dest = (std.ep*)((byte*)_Dest + 24);
+                dra(_Dest, (std.wstring*)((byte*)_Dest + offset));
+                _Dest = (std.wstring*)((byte*)_Dest + 24);
                 _Count -= 1u;
             }
             while (_Count != 0u);
@@ -1090,22 +1090,22 @@ internal unsafe partial class Module1
         return _Dest;
     }
 
-    internal unsafe static std.ep* ForwardWStringPointer(std.ep* _Arg)
+    internal unsafe static std.wstring* ForwardWStringPointer(std.wstring* _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static std.ep* EmplaceBackWStringWithCapacity(std.li* vector, std.ep* value)
+    internal unsafe static std.wstring* EmplaceBackWStringWithCapacity(std.wstring_vector* vector, std.wstring* value)
     {
         // There is no capacity check here. Callers must ensure the end pointer is still below the
         // capacity pointer at offset 8.
-        dra(*(std.ep**)((byte*)vector + 4), value);
-        std.ep* result = *(std.ep**)((byte*)vector + 4);
-        *(std.ep**)((byte*)vector + 4) = (std.ep*)((byte*)result + 24);
+        dra(*(std.wstring**)((byte*)vector + 4), value);
+        std.wstring* result = *(std.wstring**)((byte*)vector + 4);
+        *(std.wstring**)((byte*)vector + 4) = (std.wstring*)((byte*)result + 24);
         return result;
     }
 
-    internal unsafe static std.ep* UnfancyWString(std.ep* _Ptr)
+    internal unsafe static std.wstring* UnfancyWString(std.wstring* _Ptr)
     {
         return _Ptr;
     }
@@ -1119,63 +1119,63 @@ internal unsafe partial class Module1
         return _Count * 24u;
     }
 
-    internal unsafe static std.ep* ReleaseWStringBackout(std.lq* self)
+    internal unsafe static std.wstring* ReleaseWStringBackout(std.wstring_backout* self)
     {
         // Making first equal to last leaves nothing in the guarded range. The end of what was
         // built is returned.
-        std.ep* last = *(std.ep**)((byte*)self + 4);
-        *(std.ep**)self = last;
+        std.wstring* last = *(std.wstring**)((byte*)self + 4);
+        *(std.wstring**)self = last;
         return last;
     }
 
     /// <summary>
     /// The guarded range starts empty at _Dest.
     /// </summary>
-    internal unsafe static std.lq* InitWStringBackout(std.lq* self, std.ep* _Dest, std.ll* _Al_)
+    internal unsafe static std.wstring_backout* InitWStringBackout(std.wstring_backout* self, std.wstring* _Dest, std.wstring_allocator* _Al_)
     {
-        *(std.ep**)self = _Dest;
-        *(std.ep**)((byte*)self + 4) = _Dest;
-        *(std.ll**)((byte*)self + 8) = _Al_;
+        *(std.wstring**)self = _Dest;
+        *(std.wstring**)((byte*)self + 4) = _Dest;
+        *(std.wstring_allocator**)((byte*)self + 8) = _Al_;
         return self;
     }
 
-    internal unsafe static void OrphanWStringRange(std.li* self, std.ep* first, std.ep* last)
+    internal unsafe static void OrphanWStringRange(std.wstring_vector* self, std.wstring* first, std.wstring* last)
     {
     }
 
-    internal unsafe static void EmplaceBackWStringBackout(std.lq* self, std.ep* value)
+    internal unsafe static void EmplaceBackWStringBackout(std.wstring_backout* self, std.wstring* value)
     {
         // Each emplacement extends the guarded range by one 24-byte element.
-        dra(*(std.ep**)((byte*)self + 4), value);
+        dra(*(std.wstring**)((byte*)self + 4), value);
         *(nint*)((byte*)self + 4) += 24;
     }
 
-    internal unsafe static void ConstructWString(std.ll* allocator, std.ep* _Ptr, std.ep* value)
+    internal unsafe static void ConstructWString(std.wstring_allocator* allocator, std.wstring* _Ptr, std.wstring* value)
     {
         dra(_Ptr, value);
     }
 
-    internal unsafe static std.ep* UnwrapWStringPointer(std.ep** _It)
+    internal unsafe static std.wstring* UnwrapWStringPointer(std.wstring** _It)
     {
         return *_It;
     }
 
-    internal unsafe static std.ep* AddressOfWString(std.ep* _Arg)
+    internal unsafe static std.wstring* AddressOfWString(std.wstring* _Arg)
     {
         return _Arg;
     }
 
-    internal unsafe static void ConstructWStringCopy(std.ll* allocator, std.ep* _Ptr, std.ep* value)
+    internal unsafe static void ConstructWStringCopy(std.wstring_allocator* allocator, std.wstring* _Ptr, std.wstring* value)
     {
         dra(_Ptr, value);
     }
 
-    internal unsafe static void* VoidifyWString(std.ep* _It)
+    internal unsafe static void* VoidifyWString(std.wstring* _It)
     {
         return _It;
     }
 
-    internal unsafe static std.ep* PassWString(std.ep* _Arg)
+    internal unsafe static std.wstring* PassWString(std.wstring* _Arg)
     {
         return _Arg;
     }
@@ -1203,13 +1203,13 @@ internal unsafe partial class Module1
         return 3u;
     }
 
-    internal unsafe static MCD_CSTR* InitMarkupString(MCD_CSTR* self, ATL.kz* s)
+    internal unsafe static MCD_CSTR* InitMarkupString(MCD_CSTR* self, ATL.CStringT* s)
     {
-        *(char**)self = hbs((ATL.la*)s);
+        *(char**)self = hbs((ATL.CSimpleStringT*)s);
         return self;
     }
 
-    internal static unsafe sbyte* CharStringPtr(std.fa* self)
+    internal static unsafe sbyte* CharStringPtr(std.char_string_val* self)
     {
         sbyte* ptr = (sbyte*)self;
         bool isHeap = 16u <= *(uint*)((byte*)self + 20);

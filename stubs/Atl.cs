@@ -13,9 +13,9 @@ internal static unsafe class Atl
 	private static byte* manager;
 	private static readonly Dictionary<int, object> sections = new Dictionary<int, object>();
 
-	internal static char* hbs(la* self) => *(char**)self;
+	internal static char* hbs(CSimpleStringT* self) => *(char**)self;
 
-	internal static char hby(la* self, int index)
+	internal static char hby(CSimpleStringT* self, int index)
 	{
 		// As ATL's GetAt: the terminating NUL may be read, anything past it is refused.
 		if ((uint)index > (uint)hbz(self))
@@ -23,33 +23,33 @@ internal static unsafe class Atl
 		return hbs(self)[index];
 	}
 
-	internal static int hbz(la* self) => ((int*)hbs(self))[-3];
+	internal static int hbz(CSimpleStringT* self) => ((int*)hbs(self))[-3];
 
-	internal static int hdb(kz* self, char* other)
+	internal static int hdb(CStringT* self, char* other)
 	{
-		for (char* s = hbs((la*)self); ; s++, other++)
+		for (char* s = hbs((CSimpleStringT*)self); ; s++, other++)
 			if (*s != *other || *s == 0)
 				return *s - *other;
 	}
 
-	internal static kz* hba(kz* self, kz* source)
+	internal static CStringT* hba(CStringT* self, CStringT* source)
 	{
 		char* old = *(char**)self;
-		*(char**)self = NewData(hbs((la*)source), hbz((la*)source));
+		*(char**)self = NewData(hbs((CSimpleStringT*)source), hbz((CSimpleStringT*)source));
 		if (old != null)
 			Release(old);
 		return self;
 	}
 
 	// Test helpers playing the host's part: make a CString holding text, and release it.
-	internal static kz* MakeCString(kz* self, string text)
+	internal static CStringT* MakeCString(CStringT* self, string text)
 	{
 		fixed (char* chars = text)
 			*(char**)self = NewData(chars, text.Length);
 		return self;
 	}
 
-	internal static void ReleaseCString(kz* self) => Release(*(char**)self);
+	internal static void ReleaseCString(CStringT* self) => Release(*(char**)self);
 
 	// A block from the string manager: header, then the characters; empty text is the nil string.
 	internal static char* NewData(char* text, int length)

@@ -12,12 +12,12 @@ using std;
 internal static unsafe class CppRuntime
 {
 	private static char* wcstokNext;
-	private static aaq* tree;
+	private static global_tree* tree;
 	private static List<IntPtr> atExit;
 
 	// wstring assign(ptr, count). Past the capacity it takes a new buffer by the library's string
 	// rule: the count with its low 3 bits set, or half again the old capacity if that is larger.
-	internal static ep* dyl(ep* self, char* ptr, uint count)
+	internal static wstring* dyl(wstring* self, char* ptr, uint count)
 	{
 		uint capacity = *(uint*)((byte*)self + 20);
 		if (count > capacity)
@@ -35,7 +35,7 @@ internal static unsafe class CppRuntime
 		return self;
 	}
 
-	internal static void dtl(ep* self)
+	internal static void dtl(wstring* self)
 	{
 		uint capacity = *(uint*)((byte*)self + 20);
 		if (capacity >= 8)
@@ -44,14 +44,14 @@ internal static unsafe class CppRuntime
 		Module1.WStringSetEnd(self, 0);
 	}
 
-	internal static void dtc(ep* self, ep* right)
+	internal static void dtc(wstring* self, wstring* right)
 	{
 		memmove(self, right, 24);
 		*(uint*)((byte*)right + 20) = 7;
 		Module1.WStringSetEnd(right, 0);
 	}
 
-	internal static ep* dra(ep* self, ep* right)
+	internal static wstring* dra(wstring* self, wstring* right)
 	{
 		*(uint*)((byte*)self + 20) = 7;
 		return dyl(self, Module1.WStringCStr(right), Module1.WStringSize(right));
@@ -77,84 +77,84 @@ internal static unsafe class CppRuntime
 		return aligned;
 	}
 
-	internal static void egy(li* self)
+	internal static void egy(wstring_vector* self)
 	{
-		for (ep* s = *(ep**)self; s < *(ep**)((byte*)self + 4); s++)
+		for (wstring* s = *(wstring**)self; s < *(wstring**)((byte*)self + 4); s++)
 			dtl(s);
 		FreeStorage(self);
 	}
 
-	internal static void ehf(li* self, ep* first, uint count)
+	internal static void ehf(wstring_vector* self, wstring* first, uint count)
 	{
 		if (count > Module1.WStringVectorCapacity(self))
 		{
 			uint capacity = Module1.CalculateWStringVectorGrowth(self, count);
 			egy(self);
 			Module1.BuyWStringVector(self, capacity);
-			*(ep**)((byte*)self + 4) = Module1.UninitializedCopyWStrings(first, count, *(ep**)self);
+			*(wstring**)((byte*)self + 4) = Module1.UninitializedCopyWStrings(first, count, *(wstring**)self);
 			return;
 		}
-		ep* mine = *(ep**)self;
+		wstring* mine = *(wstring**)self;
 		uint size = Module1.WStringVectorSize(self), kept = Math.Min(count, size);
 		for (uint i = 0; i < kept; i++)
 			Module1.AssignWString(mine + i, first + i);
 		for (uint i = count; i < size; i++)
 			dtl(mine + i);
-		*(ep**)((byte*)self + 4) = Module1.UninitializedCopyWStrings(first + kept, count - kept, mine + kept);
+		*(wstring**)((byte*)self + 4) = Module1.UninitializedCopyWStrings(first + kept, count - kept, mine + kept);
 	}
 
-	internal static ep* ehz(li* self, ep* where, ep* value)
+	internal static wstring* ehz(wstring_vector* self, wstring* where, wstring* value)
 	{
 		uint capacity = Module1.CalculateWStringVectorGrowth(self, Module1.WStringVectorSize(self) + 1);
-		byte* storage = (byte*)Module1.AllocateWStrings((ll*)self, capacity);
+		byte* storage = (byte*)Module1.AllocateWStrings((wstring_allocator*)self, capacity);
 		uint at = (uint)((byte*)where - *(byte**)self);
-		dra((ep*)(storage + at), value);
-		return (ep*)Rebuy(self, storage, capacity * 24, at, 24);
+		dra((wstring*)(storage + at), value);
+		return (wstring*)Rebuy(self, storage, capacity * 24, at, 24);
 	}
 
-	internal static void erb(nn* self, TemplateInfo** value)
+	internal static void erb(template_list* self, TemplateInfo** value)
 	{
 		uint capacity = Count(self) < Count(self, 8) ? 0 : Module1.TemplateListCalculateGrowth(self, Count(self) + 1);
-		Push(self, *value, capacity, capacity == 0 ? null : Module1.TemplateAllocate((np*)self, capacity));
+		Push(self, *value, capacity, capacity == 0 ? null : Module1.TemplateAllocate((template_allocator*)self, capacity));
 	}
 
-	internal static void eri(no* self, SrcFileInfo** value)
+	internal static void eri(src_file_list* self, SrcFileInfo** value)
 	{
 		uint capacity = Count(self) < Count(self, 8) ? 0 : Module1.SrcFileListCalculateGrowth(self, Count(self) + 1);
-		Push(self, *value, capacity, capacity == 0 ? null : Module1.SrcFileAllocate((nq*)self, capacity));
+		Push(self, *value, capacity, capacity == 0 ? null : Module1.SrcFileAllocate((src_file_allocator*)self, capacity));
 	}
 
-	internal static void eqj(nn* self) => FreeStorage(self);
-	internal static void eqn(no* self) => FreeStorage(self);
+	internal static void eqj(template_list* self) => FreeStorage(self);
+	internal static void eqn(src_file_list* self) => FreeStorage(self);
 
-	internal static void err(nn* self, uint newSize, _Value_init_tag* tag)
+	internal static void err(template_list* self, uint newSize, _Value_init_tag* tag)
 	{
 		uint size = Count(self), capacity = Module1.TemplateListCalculateGrowth(self, newSize);
-		TemplateInfo** storage = Module1.TemplateAllocate((np*)self, capacity);
-		Module1.TemplateValueConstruct(storage + size, newSize - size, (np*)self);
+		TemplateInfo** storage = Module1.TemplateAllocate((template_allocator*)self, capacity);
+		Module1.TemplateValueConstruct(storage + size, newSize - size, (template_allocator*)self);
 		Rebuy(self, (byte*)storage, capacity * 4, size * 4, (newSize - size) * 4);
 	}
 
 	// Frees every node and the head; the tree is left with no head and size 0.
-	internal static void gbn(ex* self, adq* allocator)
+	internal static void gbn(tree_val* self, tree_node_allocator* allocator)
 	{
-		aex* head = *(aex**)self;
+		tree_node* head = *(tree_node**)self;
 		if (head == null)
 			return;
-		Module1.Tree_EraseSubtree(self, allocator, *(aex**)((byte*)head + 4));
+		Module1.Tree_EraseSubtree(self, allocator, *(tree_node**)((byte*)head + 4));
 		Module1.FreeNode(allocator, head);
-		*(aex**)self = null;
+		*(tree_node**)self = null;
 		*(int*)((byte*)self + 4) = 0;
 	}
 
 	// The module's global tree: its 8 bytes live as long as the process; constructed on first need,
 	// destroyed by gcr at exit.
-	internal static aaq* GlobalTree
+	internal static global_tree* GlobalTree
 	{
 		get
 		{
 			if (tree == null)
-				*(long*)(tree = (aaq*)Module1.@new(8)) = 0;
+				*(long*)(tree = (global_tree*)Module1.@new(8)) = 0;
 			return *(int*)tree != 0 ? tree : Module1.ConstructTree(tree);
 		}
 	}
@@ -170,12 +170,12 @@ internal static unsafe class CppRuntime
 	{
 	}
 
-	// std.em, the wide string buffer: +4 start of the text, +8 next to read, +12 end of the get
+	// std.wstringbuf, the wide string buffer: +4 start of the text, +8 next to read, +12 end of the get
 	// area, +16 start of the put area, +20 next to write, +24 end of the put area, +56 end of the
 	// text, +60 state flags: 1 text allocated, 2 constant (no put area), 4 no get area, 8 append
 	// and 16 at end (writing starts at the end of the text). The text starts at the get area's
 	// start, or at the put area's where there is no get area.
-	internal static void dyg(em* self)
+	internal static void dyg(wstringbuf* self)
 	{
 		char** p = (char**)self;
 		char* start = p[1] != null ? p[1] : p[4];
@@ -186,7 +186,7 @@ internal static unsafe class CppRuntime
 		*(int*)((byte*)self + 60) &= ~1;
 	}
 
-	internal static void eqq(em* self, char* text, uint count, int state)
+	internal static void eqq(wstringbuf* self, char* text, uint count, int state)
 	{
 		char** p = (char**)self;
 		*(int*)((byte*)self + 60) = state;

@@ -119,9 +119,9 @@ internal static class ad { internal struct __clr_placement_new_t { } }
 
 namespace ATL
 {
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct la { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct kz { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct adl { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CSimpleStringT { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CStringT { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct CSimpleArray { }
 	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct CAtlBaseModule { }
 	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CAtlReleaseManagedClassFactories { }
 	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct CAtlStringMgr { }
@@ -167,55 +167,55 @@ namespace Gdiplus
 namespace std
 {
 	// Wide and narrow strings (24 bytes), their iterators, allocators and guards.
-	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct ep { }
-	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct fd { }
-	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct fa { }
-	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct iy { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct jm { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct dn { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct fc { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct je { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct jp { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct jq { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct jw { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct jx { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct kd { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ke { }
+	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct wstring { }
+	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct char_string { }
+	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct char_string_val { }
+	[StructLayout(LayoutKind.Sequential, Size = 24)] internal struct string_val { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct wstring_iterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct wstring_const_iterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct wchar_allocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct char_allocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct char_vector { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct wchar_vector { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct wchar_values { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct char_values { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct char_backout { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct wchar_backout { }
 	// Vector of wide strings, its iterators, allocator, pair and guard.
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct li { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct lj { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct lk { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct ll { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct lm { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ln { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct lq { }
-	// Vectors of TemplateInfo* (nn) and SrcFileInfo* (no) with their iterators, allocators and guards.
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct nl { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct nm { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct nn { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct no { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct np { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct nq { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct nr { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ns { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct nt { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct nv { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct nx { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct ny { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct mr { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct ms { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct wstring_vector { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct wstring_vector_const_iterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct wstring_vector_iterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct wstring_allocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct wstring_vector_pair { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct wstring_vector_values { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct wstring_backout { }
+	// Vectors of TemplateInfo* and SrcFileInfo* with their iterators, allocators and guards.
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct src_file_iterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct template_iterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct template_list { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct src_file_list { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct template_allocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct src_file_allocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct template_list_pair { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct src_file_list_pair { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct template_list_values { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct src_file_list_values { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct template_guard { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] internal struct src_file_guard { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct src_file_const_iterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct template_const_iterator { }
 	// Wide string buffer (state flags at +60) and the string stream holding it at +4.
-	[StructLayout(LayoutKind.Sequential, Size = 64)] internal struct em { }
-	[StructLayout(LayoutKind.Sequential, Size = 72)] internal struct eo { }
+	[StructLayout(LayoutKind.Sequential, Size = 64)] internal struct wstringbuf { }
+	[StructLayout(LayoutKind.Sequential, Size = 72)] internal struct wstringstream { }
 	// Trees: head pointer +0 and size +4; a node is 64 bytes.
-	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct er { }
-	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct aaq { }
-	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct ex { }
-	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct aea { }
-	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct aew { }
-	[StructLayout(LayoutKind.Sequential, Size = 64)] internal struct aex { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct adq { }
-	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct adr { }
+	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct tree { }
+	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct global_tree { }
+	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct tree_val { }
+	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct tree_allocator_pair { }
+	[StructLayout(LayoutKind.Sequential, Size = 8)] internal struct tree_compare_pair { }
+	[StructLayout(LayoutKind.Sequential, Size = 64)] internal struct tree_node { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct tree_node_allocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct key_compare { }
 	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct adv { }
 	[StructLayout(LayoutKind.Sequential, Size = 1)] internal struct aan { }
 	[StructLayout(LayoutKind.Sequential, Size = 4)] internal struct aad { }

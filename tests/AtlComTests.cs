@@ -20,7 +20,7 @@ public unsafe class AtlComTests
 	public void GetIntReadsDigitsFromIndex()
 	{
 		using var n = new Native();
-		var s = (kz*)n.Zeroed(12);
+		var s = (CStringT*)n.Zeroed(12);
 		MakeCString(s, "ab12x");
 		MakeCString(s + 1, "000");
 		MakeCString(s + 2, "7");
@@ -120,7 +120,7 @@ public unsafe class AtlComTests
 	public void SimpleArrayBoundsAndRemoveAll()
 	{
 		using var n = new Native();
-		var a = SimpleArray_Construct((adl*)n.Zeroed(12));
+		var a = SimpleArray_Construct((CSimpleArray*)n.Zeroed(12));
 		var data = (ushort*)Marshal.AllocHGlobal(6);
 		data[2] = 42;
 		*(ushort**)a = data;
@@ -153,12 +153,12 @@ public unsafe class AtlComTests
 	public void StringManagerEqualsAndAssign()
 	{
 		using var n = new Native();
-		var s = (kz*)n.Zeroed(20);
+		var s = (CStringT*)n.Zeroed(20);
 		InitializeStringMgr();
-		char* nil = hbs((la*)MakeCString(s, ""));
+		char* nil = hbs((CSimpleStringT*)MakeCString(s, ""));
 		CAtlStringMgrStaticInitializer_Construct((ATL.ATLImplementationDetails.CAtlStringMgrStaticInitializer*)n.Zeroed(4));
 		// The set-up happens once: empty strings share its nil string.
-		Assert.True(hbs((la*)MakeCString(s + 1, "")) == nil);
+		Assert.True(hbs((CSimpleStringT*)MakeCString(s + 1, "")) == nil);
 		Assert.Equal(2, ((int*)nil)[-1]);
 		Assert.True(StringEquals(s, s + 1));
 		MakeCString(s + 2, "abc");
@@ -171,10 +171,10 @@ public unsafe class AtlComTests
 		var dlg = (CFolderDlg*)n.Zeroed(16);
 		SetTitle(dlg, s + 2);
 		SetTitle(dlg, s + 3);
-		var title = (kz*)((byte*)dlg + 12);
+		var title = (CStringT*)((byte*)dlg + 12);
 		ReleaseCString(s + 3);
-		Assert.Equal("ab", new string(hbs((la*)title)));
-		Assert.Equal(2, hbz((la*)title));
+		Assert.Equal("ab", new string(hbs((CSimpleStringT*)title)));
+		Assert.Equal(2, hbz((CSimpleStringT*)title));
 		for (int i = 2; i < 5; i++)
 			if (i != 3)
 				ReleaseCString(s + i);

@@ -128,7 +128,7 @@ public unsafe class ControlsTests
 		Assert.Equal((1, F(l, 164), 100u), (F(l, 140), W(h).Font, W(h).Timers[7]));
 		HyperLinkOnDestroy(l);
 		Assert.Empty(W(h).Timers);
-		MakeCString((kz*)((byte*)l + 156), "https://host.test/");
+		MakeCString((CStringT*)((byte*)l + 156), "https://host.test/");
 		HyperLinkOnClicked(l);
 		Assert.Equal(("https://host.test/", 1, 0), (Shell32.LastOpened, GetVisited(l), F(l, 140)));
 		S(l, 216, tip);
@@ -136,7 +136,7 @@ public unsafe class ControlsTests
 		Assert.Equal(1, W(tip).Relayed);
 		SetVisited(l, 0);
 		Assert.Equal(0, GetVisited(l));
-		ReleaseCString((kz*)((byte*)l + 156));
+		ReleaseCString((CStringT*)((byte*)l + 156));
 		Shell32.LastOpened = null;
 	}
 
@@ -156,12 +156,12 @@ public unsafe class ControlsTests
 		S(l, 176, 0);
 		Assert.Equal(0, HyperLinkOnSetCursor(l, null, 0, 0));
 		S(l, 144, 1);
-		MakeCString((kz*)((byte*)l + 156), "nowhere:x");
+		MakeCString((CStringT*)((byte*)l + 156), "nowhere:x");
 		HyperLinkOnClicked(l);
 		Assert.Equal((48u, 0, 0), (LastBeep, GetVisited(l), F(l, 140)));
 		Assert.Contains("nowhere:x", MessageBoxHost.LastText);
 		Assert.Contains("not found", MessageBoxHost.LastText);
-		ReleaseCString((kz*)((byte*)l + 156));
+		ReleaseCString((CStringT*)((byte*)l + 156));
 		(LastBeep, MessageBoxHost.LastText) = (0, null);
 	}
 

@@ -245,7 +245,7 @@ public unsafe class ScreensTests : IDisposable
 		var s = n.New<MCD_CSTR>();
 		char* text = n.Str("a");
 		Assert.True(GetMarkupStringPointer(InitMarkupString(s, text)) == text);
-		var cs = n.New<ATL.kz>();
+		var cs = n.New<ATL.CStringT>();
 		Atl.MakeCString(cs, "abc");
 		Assert.Equal("abc", new string(GetMarkupStringPointer(InitMarkupString(s, cs))));
 		Atl.ReleaseCString(cs);

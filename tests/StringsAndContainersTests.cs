@@ -6,9 +6,9 @@ using M = Module1;
 public unsafe class StringsAndContainersTests
 {
 	// A wstring laid out as the program keeps one: inline up to 7 characters, else on the heap.
-	static ep* W(Native n, string text)
+	static wstring* W(Native n, string text)
 	{
-		ep* s = n.New<ep>();
+		wstring* s = n.New<wstring>();
 		char* data = text.Length < 8 ? (char*)s : *(char**)s = n.Str(text);
 		for (int i = 0; i < text.Length; i++)
 			data[i] = text[i];
@@ -17,19 +17,19 @@ public unsafe class StringsAndContainersTests
 		return s;
 	}
 
-	static string S(ep* s) => new string(M.WStringCStr(s), 0, (int)M.WStringSize(s));
-	static bool Inline(ep* s) => M.WStringCStr(s) == (char*)s;
+	static string S(wstring* s) => new string(M.WStringCStr(s), 0, (int)M.WStringSize(s));
+	static bool Inline(wstring* s) => M.WStringCStr(s) == (char*)s;
 
 	[Fact]
 	public void WideStringsInlineAndOnTheHeap()
 	{
 		using var n = new Native();
-		ep* s = M.AssignWString(W(n, ""), W(n, "hello world"));
+		wstring* s = M.AssignWString(W(n, ""), W(n, "hello world"));
 		Assert.False(Inline(s));
 		Assert.True(M.WStringEqualsCStr(s, n.Str("hello world")));
 		Assert.False(M.WStringEqualsCStr(s, n.Str("hello")));
 		char* d = M.WStringCStr(s);
-		jm it;
+		wstring_iterator it;
 		Assert.True(*(char**)M.WStringBegin(s, &it) == d && *(char**)M.WStringEnd(s, &it) == d + 11);
 		char w = 'w';
 		Assert.True(M.WCharFind(d, 11, &w) == d + 6);
@@ -41,9 +41,9 @@ public unsafe class StringsAndContainersTests
 		Assert.Equal("hello", S(M.WStringErase(s, 5)));
 		M.WStringSetEnd(s, 4);
 		Assert.True(M.WStringEqualsCStr(s, n.Str("hell")));
-		ep* copy = M.CopyAssignWString(W(n, "xy"), s);
+		wstring* copy = M.CopyAssignWString(W(n, "xy"), s);
 		Assert.True(Inline(copy) && S(copy) == "hell");
-		ep* moved = M.MoveAssignWString(M.AssignWString(W(n, ""), W(n, "old text!")), s);
+		wstring* moved = M.MoveAssignWString(M.AssignWString(W(n, ""), W(n, "old text!")), s);
 		Assert.True(S(moved) == "hell" && M.WStringCStr(moved) == d);
 		Assert.True(M.WStringEmpty(s) && Inline(s));
 		Assert.True(M.MoveAssignWString(moved, moved) == moved && S(moved) == "hell");
@@ -53,9 +53,9 @@ public unsafe class StringsAndContainersTests
 	public void NarrowStrings()
 	{
 		using var n = new Native();
-		fa* s = n.New<fa>();
+		char_string_val* s = n.New<char_string_val>();
 		M.InitEmptyCharString(s);
-		Assert.True(M.CharStringPtr(s) == (sbyte*)s && M.CharStringValPtr((fd*)s) == (sbyte*)s);
+		Assert.True(M.CharStringPtr(s) == (sbyte*)s && M.CharStringValPtr((char_string*)s) == (sbyte*)s);
 		sbyte* text = (sbyte*)n.Zeroed(8);
 		text[0] = 0x7F; text[1] = 5; text[2] = -128;
 		Assert.Equal(3u, M.CharLength(text));
@@ -63,36 +63,36 @@ public unsafe class StringsAndContainersTests
 		Assert.True(M.CharFind(text, 2, text + 2) == null);
 		Assert.Equal(-1, M.CharCompare(text, text + 2, 1));
 		Assert.Equal(0, M.CharCompare(text, text, 3));
-		M.CheckCharStringOffset((fd*)s, 0);
+		M.CheckCharStringOffset((char_string*)s, 0);
 	}
 
 	[Fact]
 	public void WideStringVectors()
 	{
 		using var n = new Native();
-		li* v = M.InitWStringVector(n.New<li>());
+		wstring_vector* v = M.InitWStringVector(n.New<wstring_vector>());
 		for (int i = 0; i < 10; i++)
 			M.PushBackWString(v, W(n, i % 2 == 0 ? "s" + i : "a longer string " + i));
 		Assert.Equal(13u, M.WStringVectorCapacity(v));
-		ep* last = M.EmplaceBackWString(v, W(n, "last"));
+		wstring* last = M.EmplaceBackWString(v, W(n, "last"));
 		Assert.True(S(last) == "last" && M.WStringVectorSize(v) == 11);
 		string all = "";
-		lj it, end;
-		for (M.WStringVectorBegin(v, &it), M.WStringVectorEnd(v, &end); M.WStringVectorIteratorNotEqual((lk*)&it, (lk*)&end); M.AdvanceWStringVectorIterator((lk*)&it))
-			all += S(M.DerefWStringVectorIterator((lk*)&it)) + ",";
+		wstring_vector_const_iterator it, end;
+		for (M.WStringVectorBegin(v, &it), M.WStringVectorEnd(v, &end); M.WStringVectorIteratorNotEqual((wstring_vector_iterator*)&it, (wstring_vector_iterator*)&end); M.AdvanceWStringVectorIterator((wstring_vector_iterator*)&it))
+			all += S(M.DerefWStringVectorIterator((wstring_vector_iterator*)&it)) + ",";
 		Assert.StartsWith("s0,a longer string 1,s2,", all);
-		li* w = M.InitWStringVector(n.New<li>());
+		wstring_vector* w = M.InitWStringVector(n.New<wstring_vector>());
 		M.AssignWStringVector(w, v);
-		ep* first = *(ep**)w;
+		wstring* first = *(wstring**)w;
 		Assert.True(M.WStringVectorSize(w) == 11 && S(first + 1) == "a longer string 1");
-		Assert.True(M.WStringCStr(first + 1) != M.WStringCStr(*(ep**)v + 1));
+		Assert.True(M.WStringCStr(first + 1) != M.WStringCStr(*(wstring**)v + 1));
 		M.TidyWStringVector(v);
-		Assert.True(*(ep**)v == null && M.WStringVectorSize(v) == 0 && M.WStringVectorCapacity(v) == 0);
+		Assert.True(*(wstring**)v == null && M.WStringVectorSize(v) == 0 && M.WStringVectorCapacity(v) == 0);
 		M.BuyWStringVector(v, 4);
 		Assert.True(M.WStringVectorSize(v) == 0 && M.WStringVectorCapacity(v) == 4);
-		Assert.True(M.UninitializedCopyWStrings(first, 3, *(ep**)v) == *(ep**)v + 3);
-		Assert.Equal("s2", S(*(ep**)v + 2));
-		M.AssignWStringVector(w, M.InitWStringVector(n.New<li>()));
+		Assert.True(M.UninitializedCopyWStrings(first, 3, *(wstring**)v) == *(wstring**)v + 3);
+		Assert.Equal("s2", S(*(wstring**)v + 2));
+		M.AssignWStringVector(w, M.InitWStringVector(n.New<wstring_vector>()));
 		Assert.Equal(0u, M.WStringVectorSize(w));
 		M.TidyWStringVector(w);
 	}
@@ -101,8 +101,8 @@ public unsafe class StringsAndContainersTests
 	public void TemplateAndSourceFileLists()
 	{
 		using var n = new Native();
-		nn* t = M.TemplateListInit(n.New<nn>());
-		no* f = M.SrcFileListInit(n.New<no>());
+		template_list* t = M.TemplateListInit(n.New<template_list>());
+		src_file_list* f = M.SrcFileListInit(n.New<src_file_list>());
 		for (int i = 1; i <= 5; i++)
 		{
 			TemplateInfo* ti = (TemplateInfo*)(i * 16);
@@ -112,11 +112,11 @@ public unsafe class StringsAndContainersTests
 		}
 		Assert.True(M.TemplateListCapacity(t) == 6 && M.SrcFileListSize(f) == 5);
 		Assert.True(*M.TemplateListAt(t, 3) == (TemplateInfo*)64 && *M.SrcFileListAt(f, 4) == (SrcFileInfo*)80);
-		nm b, e;
+		template_iterator b, e;
 		int sum = 0;
-		for (M.TemplateListBegin(t, &b), M.TemplateListEnd(t, &e); M.TemplateConstIteratorNotEqual((ms*)&b, (ms*)&e); M.TemplateConstIteratorIncrement((ms*)&b))
-			sum += (int)*M.TemplateConstIteratorGet((ms*)&b);
-		nl fb, fe;
+		for (M.TemplateListBegin(t, &b), M.TemplateListEnd(t, &e); M.TemplateConstIteratorNotEqual((template_const_iterator*)&b, (template_const_iterator*)&e); M.TemplateConstIteratorIncrement((template_const_iterator*)&b))
+			sum += (int)*M.TemplateConstIteratorGet((template_const_iterator*)&b);
+		src_file_iterator fb, fe;
 		M.SrcFileListBegin(f, &fb);
 		M.SrcFileListEnd(f, &fe);
 		Assert.True(sum == 240 && *M.SrcFileIteratorGet(&fb) == (SrcFileInfo*)16 && *(int*)&fe - *(int*)&fb == 20);
@@ -142,10 +142,10 @@ public unsafe class StringsAndContainersTests
 	public void Trees()
 	{
 		using var n = new Native();
-		aaq* t = M.ConstructTree(n.New<aaq>());
+		global_tree* t = M.ConstructTree(n.New<global_tree>());
 		byte* head = *(byte**)t;
 		Assert.True(*(byte**)head == head && *(byte**)(head + 4) == head && head[13] == 1);
-		byte* root = (byte*)M.AllocateNodes((adq*)t, 1), left = (byte*)M.AllocateNodes((adq*)t, 1);
+		byte* root = (byte*)M.AllocateNodes((tree_node_allocator*)t, 1), left = (byte*)M.AllocateNodes((tree_node_allocator*)t, 1);
 		*(byte**)(head + 4) = root;
 		*(byte**)root = left;
 		*(byte**)(root + 8) = *(byte**)left = *(byte**)(left + 8) = head;
@@ -153,7 +153,7 @@ public unsafe class StringsAndContainersTests
 		*(int*)((byte*)t + 4) = 2;
 		M.DestroyTree(t);
 		Assert.True(*(int*)t == 0 && *(int*)((byte*)t + 4) == 0);
-		er* r = (er*)t;
+		tree* r = (tree*)t;
 		M.Tree_ResetHead(r);
 		head = *(byte**)r;
 		Assert.True(*(byte**)(head + 8) == head && head[12] == 1);
@@ -164,11 +164,11 @@ public unsafe class StringsAndContainersTests
 	public void StringAssignReplacesTheStreamText()
 	{
 		using var n = new Native();
-		ep* text = W(n, "second text");
+		wstring* text = W(n, "second text");
 		// State 0 reads and writes; state 4 (a write-only stream) has no get area.
 		foreach (int state in new[] { 4, 0 })
 		{
-			eo* stream = (eo*)n.Zeroed(72);
+			wstringstream* stream = (wstringstream*)n.Zeroed(72);
 			*(int*)((byte*)stream + 64) = state;
 			M.StringAssign(stream, W(n, "first"));
 			M.StringAssign(stream, text);
@@ -196,7 +196,7 @@ public unsafe class StringsAndContainersTests
 		Assert.Equal("bcefef", new string(s));
 		Assert.True(M.WCharValueConstructN(s + 1, 2, null) == s + 3 && M.CharValueConstructN((sbyte*)(s + 4), 1, null) == (sbyte*)(s + 4) + 1);
 		Assert.True(s[0] == 'b' && s[1] == 0 && s[2] == 0 && s[3] == 'f' && *(byte*)(s + 4) == 0 && s[5] == 'f');
-		aaq* tree = CppRuntime.GlobalTree;
+		global_tree* tree = CppRuntime.GlobalTree;
 		M.RegisterAtExitCleanup();
 		M.RegisterClassFactoriesCleanup();
 		Assert.True(*(int*)tree != 0);
@@ -211,20 +211,20 @@ public unsafe class StringsAndContainersTests
 		int*[] v = { null, null, (int*)40 };
 		fixed (int** p = v)
 		{
-			Assert.True(M.TemplateListCalculateGrowth((nn*)p, 12) == 15 && M.TemplateListCalculateGrowth((nn*)p, 20) == 20);
+			Assert.True(M.TemplateListCalculateGrowth((template_list*)p, 12) == 15 && M.TemplateListCalculateGrowth((template_list*)p, 20) == 20);
 			p[2] = (int*)240;
-			Assert.True(M.CalculateWStringVectorGrowth((li*)p, 12) == 15 && M.CalculateWStringVectorGrowth((li*)p, 20) == 20);
+			Assert.True(M.CalculateWStringVectorGrowth((wstring_vector*)p, 12) == 15 && M.CalculateWStringVectorGrowth((wstring_vector*)p, 20) == 20);
 			p[2] = (int*)(24u * 178956900);
-			Assert.Equal(178956970u, M.CalculateWStringVectorGrowth((li*)p, 1));
+			Assert.Equal(178956970u, M.CalculateWStringVectorGrowth((wstring_vector*)p, 1));
 			p[2] = (int*)(-8);
-			Assert.True(M.TemplateListCalculateGrowth((nn*)p, 1) == 1073741823 && M.CalculateWCharVectorGrowth((jq*)p, 1) == 2147483647);
+			Assert.True(M.TemplateListCalculateGrowth((template_list*)p, 1) == 1073741823 && M.CalculateWCharVectorGrowth((wchar_vector*)p, 1) == 2147483647);
 		}
 		Assert.Throws<OutOfMemoryException>(() => M.AllocateWStrings(null, 178956971));
 		Assert.Throws<OutOfMemoryException>(() => M.TemplateAllocate(null, 1073741824));
 		Assert.Throws<OutOfMemoryException>(() => M.SrcFileAllocate(null, 1073741824));
 		Assert.Throws<OutOfMemoryException>(() => M.AllocateNodes(null, 67108864));
 		Assert.True(M.AllocateWStrings(null, 0) == null && M.TemplateAllocate(null, 0) == null && M.AllocateNodes(null, 0) == null);
-		li* big = n.New<li>();
+		wstring_vector* big = n.New<wstring_vector>();
 		M.BuyWStringVector(big, 200);
 		Assert.Equal(0, *(int*)big % 32);
 		M.TidyWStringVector(big);
@@ -234,11 +234,11 @@ public unsafe class StringsAndContainersTests
 	public void InlineHeapSwitchAndPositionChecks()
 	{
 		using var n = new Native();
-		ep* s = M.AssignWString(W(n, ""), W(n, "1234567"));
+		wstring* s = M.AssignWString(W(n, ""), W(n, "1234567"));
 		Assert.True(Inline(s) && *(int*)((byte*)s + 20) == 7);
 		M.AssignWString(s, W(n, "12345678"));
 		Assert.True(!Inline(s) && *(int*)((byte*)s + 20) == 15 && S(s) == "12345678");
-		fd* c = n.New<fd>();
+		char_string* c = n.New<char_string>();
 		*(sbyte**)c = (sbyte*)n.Zeroed(16);
 		*(int*)((byte*)c + 20) = 15;
 		Assert.True(M.CharStringValPtr(c) == (sbyte*)c);
@@ -246,16 +246,16 @@ public unsafe class StringsAndContainersTests
 		Assert.True(M.CharStringValPtr(c) == *(sbyte**)c);
 		M.WStringErase(s, 8);
 		M.CheckCharStringOffset(c, 0);
-		M.CheckStringValOffset((iy*)s, 8);
+		M.CheckStringValOffset((string_val*)s, 8);
 		Assert.Equal("invalid string position", Assert.Throws<ArgumentOutOfRangeException>(() => M.WStringErase(s, 9)).Message);
 		Assert.Throws<ArgumentOutOfRangeException>(() => M.CheckCharStringOffset(c, 1));
-		Assert.Throws<ArgumentOutOfRangeException>(() => M.CheckStringValOffset((iy*)s, 9));
-		nn* t = M.TemplateListInit(n.New<nn>());
+		Assert.Throws<ArgumentOutOfRangeException>(() => M.CheckStringValOffset((string_val*)s, 9));
+		template_list* t = M.TemplateListInit(n.New<template_list>());
 		TemplateInfo* x = null;
 		M.TemplateListPushBack(t, &x);
 		M.TemplateListAt(t, 0);
 		Assert.Equal("invalid vector subscript", Assert.Throws<ArgumentOutOfRangeException>(() => M.TemplateListAt(t, 1)).Message);
-		Assert.Throws<ArgumentOutOfRangeException>(() => M.SrcFileListAt(M.SrcFileListInit(n.New<no>()), 0));
+		Assert.Throws<ArgumentOutOfRangeException>(() => M.SrcFileListAt(M.SrcFileListInit(n.New<src_file_list>()), 0));
 		M.TemplateListDestroy(t);
 	}
 }
