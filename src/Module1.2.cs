@@ -18,13 +18,13 @@ internal partial class Module1
 		int next;
 		int i;
 		int value = 0;
-		for (i = iBegin; i < hbz((CSimpleStringT*)sTemp); i = next)
+		for (i = iBegin; i < CSimpleStringT_GetLength((CSimpleStringT*)sTemp); i = next)
 		{
-			if (isdigit(hby((CSimpleStringT*)sTemp, i)) == 0)
+			if (isdigit(CSimpleStringT_GetAt((CSimpleStringT*)sTemp, i)) == 0)
 			{
 				break;
 			}
-			value = value * 10 + hby((CSimpleStringT*)sTemp, i) - 48;
+			value = value * 10 + CSimpleStringT_GetAt((CSimpleStringT*)sTemp, i) - 48;
 			next = i + 1;
 		}
 		int result;
@@ -119,12 +119,12 @@ internal partial class Module1
 
 	internal unsafe static CRuntimeClass* GetRuntimeClassInfo()
 	{
-		return hco();
+		return HoverButtonClass();
 	}
 
 	internal unsafe static AFX_MSGMAP* HoverButtonGetMessageMap(CHoverButton* self)
 	{
-		return ekr();
+		return HoverButtonMessageMap();
 	}
 
 	/// <summary>
@@ -134,9 +134,9 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int HoverButtonPreTranslateMessage(CHoverButton* self, tagMSG* pMsg)
 	{
-		ekv(self);
+		HoverButtonInitToolTip(self);
 		SendMessageW(*(int*)((nint)self + 224), 1031u, 0u, pMsg);
-		return hcu((CWnd*)self, pMsg);
+		return CWnd_PreTranslateMessage((CWnd*)self, pMsg);
 	}
 
 	/// <summary>
@@ -165,9 +165,9 @@ internal partial class Module1
 
 	internal unsafe static int HoverButtonOnMouseLeave(CHoverButton* self, uint wparam, int lparam)
 	{
-		// When hcc returns zero, the hover and pressed state is left as it is and nothing is
+		// When CWnd_IsWindowEnabled returns zero, the hover and pressed state is left as it is and nothing is
 		// repainted.
-		if (hcc((CWnd*)self) == 0)
+		if (CWnd_IsWindowEnabled((CWnd*)self) == 0)
 		{
 			return 0;
 		}
@@ -186,7 +186,7 @@ internal partial class Module1
 	{
 		*(int*)((nint)self + 184) = 1;
 		*(int*)((nint)self + 160) = 0;
-		hcb((CWnd*)self, 0);
+		CWnd_EnableToolTips((CWnd*)self, 0);
 		InvalidateRect(*(int*)((nint)self + 32), 0, 0);
 		return 0;
 	}
@@ -196,7 +196,7 @@ internal partial class Module1
 		*(int*)((nint)self + 180) = 0;
 		*(int*)((nint)self + 184) = 0;
 		*(int*)((nint)self + 160) = 0;
-		hcb((CWnd*)self, 1);
+		CWnd_EnableToolTips((CWnd*)self, 1);
 		InvalidateRect(*(int*)((nint)self + 32), 0, 0);
 		return 0;
 	}
@@ -250,7 +250,7 @@ internal partial class Module1
 
 	internal unsafe static CBitmap* DCSelectBitmap(CDC* self, CBitmap* pBitmap)
 	{
-		return (CBitmap*)hcg(*(int*)((nint)self + 4), (pBitmap != null) ? ((void*)(*(int*)((nint)pBitmap + 4))) : null);
+		return (CBitmap*)CDC_SelectGdiObject(*(int*)((nint)self + 4), (pBitmap != null) ? ((void*)(*(int*)((nint)pBitmap + 4))) : null);
 	}
 
 	internal unsafe static HDC__* DCGetSafeHdc(CDC* self)
@@ -260,7 +260,7 @@ internal partial class Module1
 
 	internal unsafe static int DCCreateCompatibleDC(CDC* self, CDC* pDC)
 	{
-		return hch(self, CreateCompatibleDC((pDC != null) ? ((HDC__*)(*(int*)((nint)pDC + 4))) : null));
+		return CDC_Attach(self, CreateCompatibleDC((pDC != null) ? ((HDC__*)(*(int*)((nint)pDC + 4))) : null));
 	}
 
 	internal unsafe static void* AllocateObject(uint nSize)
@@ -309,7 +309,7 @@ internal partial class Module1
 
 	internal unsafe static void WndOnMouseMove(CWnd* self, uint nFlags, CPoint point)
 	{
-		hcn(self);
+		CWnd_Default(self);
 	}
 
 	internal unsafe static CSize* SizeInit(CSize* self)
@@ -347,12 +347,12 @@ internal partial class Module1
 
 	internal unsafe static void MainDlgClose(CMainDlgUI* self)
 	{
-		gzy((DuiLib.CWindowWnd*)self);
+		CWindowWnd_CenterWindow((DuiLib.CWindowWnd*)self);
 	}
 
 	internal unsafe static void MainDlgSetDpi(CMainDlgUI* self, int DPI)
 	{
-		haa((DuiLib.CPaintManagerUI*)((nint)self + 48), DPI);
+		CPaintManagerUI_SetDPI((DuiLib.CPaintManagerUI*)((nint)self + 48), DPI);
 	}
 
 	/// <summary>
@@ -362,15 +362,15 @@ internal partial class Module1
 	internal unsafe static void MainDlgStartTimer(CMainDlgUI* self)
 	{
 		*(int*)((nint)self + 1912) = 0;
-		SetTimer(hag((DuiLib.CWindowWnd*)g_pMainDlgUI), 1002u, 600u, 0);
+		SetTimer(CWindowWnd_GetHWND((DuiLib.CWindowWnd*)g_pMainDlgUI), 1002u, 600u, 0);
 	}
 
 	internal unsafe static void MainDlgStopTimer(CMainDlgUI* self, int wm_res)
 	{
 		// The id must match the one passed to SetTimer in MainDlgStartTimer, or the timer keeps
 		// running.
-		KillTimer(hag((DuiLib.CWindowWnd*)g_pMainDlgUI), 1002u);
-		enq(self, wm_res);
+		KillTimer(CWindowWnd_GetHWND((DuiLib.CWindowWnd*)g_pMainDlgUI), 1002u);
+		MainDlgUIPostResult(self, wm_res);
 		*(int*)((nint)self + 1912) = 0;
 	}
 
@@ -416,14 +416,14 @@ internal partial class Module1
 	/// <summary>
 	/// The list is three pointers: first at +0, last at +4 and end of capacity at +8. Each element
 	/// is a 4-byte pointer, so 12 bytes between first and last means 3 elements. An index equal to
-	/// or above the size goes to eqi before the address is formed.
+	/// or above the size goes to ThrowInvalidVectorSubscript before the address is formed.
 	/// </summary>
 	internal unsafe static TemplateInfo** TemplateListAt([In] template_list* self, [In] uint _Pos)
 	{
 		int begin = *(int*)self;
 		if ((uint)((*(int*)((nint)self + 4) - begin) >> 2) <= _Pos)
 		{
-			eqi();
+			ThrowInvalidVectorSubscript();
 		}
 		return (TemplateInfo**)((int)(_Pos * 4) + begin);
 	}
@@ -455,12 +455,12 @@ internal partial class Module1
 
 	internal unsafe static void TemplateListPushBack(template_list* self, TemplateInfo** _Val)
 	{
-		erb(self, _Val);
+		TemplateList_EmplaceBack(self, _Val);
 	}
 
 	internal unsafe static void TemplateListDestroy(template_list* self)
 	{
-		eqj(self);
+		TemplateList_Tidy(self);
 	}
 
 	internal unsafe static template_list* TemplateListInit(template_list* self)
@@ -476,7 +476,7 @@ internal partial class Module1
 		int begin = *(int*)self;
 		if ((uint)((*(int*)((nint)self + 4) - begin) >> 2) <= _Pos)
 		{
-			eqm();
+			ThrowInvalidVectorSubscript();
 		}
 		return (SrcFileInfo**)((int)(_Pos * 4) + begin);
 	}
@@ -509,12 +509,12 @@ internal partial class Module1
 
 	internal unsafe static void SrcFileListPushBack(src_file_list* self, SrcFileInfo** _Val)
 	{
-		eri(self, _Val);
+		SrcFileList_EmplaceBack(self, _Val);
 	}
 
 	internal unsafe static void SrcFileListDestroy(src_file_list* self)
 	{
-		eqn(self);
+		SrcFileList_Tidy(self);
 	}
 
 	internal unsafe static src_file_list* SrcFileListInit(src_file_list* self)
@@ -528,7 +528,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool StringEquals([In] CStringT* str1, [In] CStringT* str2)
 	{
-		return (byte)((hdb(str1, hbs((CSimpleStringT*)str2)) == 0) ? 1u : 0u) != 0;
+		return (byte)((CStringT_Compare(str1, CSimpleStringT_GetString((CSimpleStringT*)str2)) == 0) ? 1u : 0u) != 0;
 	}
 
 	internal unsafe static template_iterator* TemplateIteratorInit(template_iterator* self, TemplateInfo** pointer, _Container_base0* container)
@@ -596,13 +596,13 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void StringAssignFrom(wstringbuf* self, wstring* _Newstr)
 	{
-		dyg(self);
+		WStringBuf_Tidy(self);
 		char* text = (char*)_Newstr;
 		if (8u <= (uint)(*(int*)((nint)_Newstr + 20)))
 		{
 			text = (char*)(*(int*)_Newstr);
 		}
-		eqq(self, text, (uint)(*(int*)((nint)_Newstr + 16)), *(int*)((nint)self + 60));
+		WStringBuf_Init(self, text, (uint)(*(int*)((nint)_Newstr + 16)), *(int*)((nint)self + 60));
 	}
 
 	internal unsafe static template_allocator* TemplateListGetAllocator(template_list* self)
@@ -666,7 +666,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// Shrinking just moves last. Growing within capacity value-initializes the new slots in place.
-	/// Growing past capacity is handed to err, which also sets the new size.
+	/// Growing past capacity is handed to TemplateList_Resize, which also sets the new size.
 	/// </summary>
 	internal unsafe static void TemplateListResize([In][Out] template_list* self, uint _Newsize, [In] _Value_init_tag* _Val)
 	{
@@ -681,7 +681,7 @@ internal partial class Module1
 		{
 			if (_Newsize > (uint)(*(int*)((nint)self + 8) - first >> 2))
 			{
-				err(self, _Newsize, _Val);
+				TemplateList_Resize(self, _Newsize, _Val);
 				return;
 			}
 			TemplateInfo** begin = (TemplateInfo**)last;
@@ -778,7 +778,7 @@ internal partial class Module1
 	internal unsafe static TemplateInfo** TemplateValueConstruct(TemplateInfo** _First, uint _Count, template_allocator* _Al)
 	{
 		TemplateInfo** last = (TemplateInfo**)((int)(_Count * 4) + (nint)_First);
-		esv(_First, last);
+		ZeroRange(_First, last);
 		return last;
 	}
 
@@ -856,17 +856,17 @@ internal partial class Module1
 
 	/// <summary>
 	/// 1073741823 is the largest count whose size in 4-byte pointers still fits in 32 bits.
-	/// Requests of 4096 bytes or more go through dvy, smaller ones through new, and a zero count
+	/// Requests of 4096 bytes or more go through AllocateAligned, smaller ones through new, and a zero count
 	/// yields null.
 	/// </summary>
 	internal unsafe static TemplateInfo** TemplateAllocate([In][Out] template_allocator* self, uint _Count)
 	{
 		if (_Count > 1073741823)
 		{
-			dvx();
+			ThrowBadArrayNewLength();
 		}
 		uint byteCount = _Count * 4;
-		void* result = ((byteCount >= 4096) ? dvy(byteCount) : ((byteCount != 0) ? @new(byteCount) : null));
+		void* result = ((byteCount >= 4096) ? AllocateAligned(byteCount) : ((byteCount != 0) ? @new(byteCount) : null));
 		return (TemplateInfo**)result;
 	}
 
@@ -891,10 +891,10 @@ internal partial class Module1
 	{
 		if (_Count > 1073741823)
 		{
-			dvx();
+			ThrowBadArrayNewLength();
 		}
 		uint byteCount = _Count * 4;
-		void* result = ((byteCount >= 4096) ? dvy(byteCount) : ((byteCount != 0) ? @new(byteCount) : null));
+		void* result = ((byteCount >= 4096) ? AllocateAligned(byteCount) : ((byteCount != 0) ? @new(byteCount) : null));
 		return (SrcFileInfo**)result;
 	}
 
@@ -1040,14 +1040,14 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Counts above 1073741823 are rejected through dvx, since count × 4 would no longer fit in 32
+	/// Counts above 1073741823 are rejected through ThrowBadArrayNewLength, since count × 4 would no longer fit in 32
 	/// bits.
 	/// </summary>
 	internal static uint GetPointerArraySize(uint _Count)
 	{
 		if (_Count > 1073741823)
 		{
-			dvx();
+			ThrowBadArrayNewLength();
 		}
 		return _Count * 4;
 	}
@@ -1067,7 +1067,7 @@ internal partial class Module1
 
 	internal unsafe static __POSITION* FileDialogGetStartPosition(CFileDialog* self)
 	{
-		return (__POSITION*)(*(int*)((nint)hde(self) + 28));
+		return (__POSITION*)(*(int*)((nint)CFileDialog_GetOFN(self) + 28));
 	}
 
 	internal unsafe static int CopyFile(char* lpExistingFileName, char* lpNewFileName, int bFailIfExists)

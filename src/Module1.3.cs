@@ -138,7 +138,7 @@ internal unsafe partial class Module1
 
     internal static void SetTitle(CFolderDlg* dialog, ATL.CStringT* Title)
     {
-        hba((ATL.CStringT*)At(dialog, FolderDialogTitleOffset), Title);
+        CStringT_Assign((ATL.CStringT*)At(dialog, FolderDialogTitleOffset), Title);
     }
 
     internal static HWND__* GetSafeHwnd(CWnd* window)
@@ -153,7 +153,7 @@ internal unsafe partial class Module1
 
     internal static AFX_MSGMAP* GetBmpButtonMessageMap(CBmpButton* button)
     {
-        return fnj();
+        return BmpButtonMessageMap();
     }
 
     /// <summary>
@@ -164,7 +164,7 @@ internal unsafe partial class Module1
     {
         if (GetField(owner, bitmapOffset + GdiHandleOffset) != 0)
         {
-            hcv((CGdiObject*)At(owner, bitmapOffset));
+            CGdiObject_DeleteObject((CGdiObject*)At(owner, bitmapOffset));
         }
     }
 
@@ -205,13 +205,13 @@ internal unsafe partial class Module1
     internal static void OnBmpButtonMouseMove(CBmpButton* button, uint nFlags, CPoint point)
     {
         ChangeButtonState(button, 2);
-        hcn((CWnd*)button);
+        CWnd_Default((CWnd*)button);
     }
 
     internal static void OnBmpButtonLButtonDown(CBmpButton* button, uint nFlags, CPoint point)
     {
         ChangeButtonState(button, 1);
-        hcn((CWnd*)button);
+        CWnd_Default((CWnd*)button);
     }
 
     internal static int OnBmpButtonMouseLeave(CBmpButton* button, uint wParam, int lParam)
@@ -256,23 +256,23 @@ internal unsafe partial class Module1
 
     internal static void WndOnLButtonDown(CWnd* window, uint nFlags, CPoint point)
     {
-        hcn(window);
+        CWnd_Default(window);
     }
 
     internal static void WndOnLButtonUp(CWnd* window, uint nFlags, CPoint point)
     {
-        hcn(window);
+        CWnd_Default(window);
     }
 
     internal static int CreateFont(CFont* font, int nHeight, int nWidth, int nEscapement, int nOrientation, int nWeight, byte bItalic, byte bUnderline, byte cStrikeOut, byte nCharSet, byte nOutPrecision, byte nClipPrecision, byte nQuality, byte nPitchAndFamily, char* lpszFacename)
     {
-        return hce((CGdiObject*)font, CreateFontW(nHeight, nWidth, nEscapement, nOrientation, nWeight, bItalic, bUnderline, cStrikeOut, nCharSet, nOutPrecision, nClipPrecision, nQuality, nPitchAndFamily, lpszFacename));
+        return CGdiObject_Attach((CGdiObject*)font, CreateFontW(nHeight, nWidth, nEscapement, nOrientation, nWeight, bItalic, bUnderline, cStrikeOut, nCharSet, nOutPrecision, nClipPrecision, nQuality, nPitchAndFamily, lpszFacename));
     }
 
     internal static int LoadBitmap(CBitmap* bitmap, uint nIDResource)
     {
         ushort resourceId = (ushort)nIDResource;
-        return hce((CGdiObject*)bitmap, LoadBitmapW(AfxFindResourceHandle((char*)resourceId, (char*)2), (char*)resourceId));
+        return CGdiObject_Attach((CGdiObject*)bitmap, LoadBitmapW(AfxFindResourceHandle((char*)resourceId, (char*)2), (char*)resourceId));
     }
 
     internal static CSize* ConstructSize(CSize* size, int initCX, int initCY)
@@ -284,22 +284,22 @@ internal unsafe partial class Module1
 
     internal static CRuntimeClass* GetEditWithButtonClass()
     {
-        return hei();
+        return EditWithButtonClass();
     }
 
     internal static AFX_MSGMAP* GetEditWithButtonMessageMap(CEditWithButton* edit)
     {
-        return fop();
+        return EditWithButtonMessageMap();
     }
 
     internal static void EditWithButtonPreSubclassWindow(CEditWithButton* edit)
     {
-        fov(edit);
+        EditWithButtonPlaceButton(edit);
     }
 
     internal static int EditWithButtonPreTranslateMessage(CEditWithButton* edit, tagMSG* pMsg)
     {
-        return hcu((CWnd*)edit, pMsg);
+        return CWnd_PreTranslateMessage((CWnd*)edit, pMsg);
     }
 
     internal static void SetButtonClickedMessageId(CEditWithButton* edit, uint iButtonClickedMessageId)
@@ -315,7 +315,7 @@ internal unsafe partial class Module1
     internal static void EditWithButtonOnChar(CEditWithButton* edit, uint nChar, uint nRepCnt, uint nFlags)
     {
         InvalidateRect(WindowHandle(edit), null, 1);
-        hcn((CWnd*)edit);
+        CWnd_Default((CWnd*)edit);
     }
 
     internal static void EditWithButtonOnLButtonUp(CEditWithButton* edit, uint nFlags, CPoint point)
@@ -323,7 +323,7 @@ internal unsafe partial class Module1
         tagPOINT clickPoint = point;
         if (PtInRect((tagRECT*)At(edit, EditButtonRectOffset), clickPoint) != 0)
         {
-            if (heg((CWnd*)edit) > 0 || GetField(edit, EditButtonExistsAlwaysOffset) != 0)
+            if (CWnd_GetWindowTextLength((CWnd*)edit) > 0 || GetField(edit, EditButtonExistsAlwaysOffset) != 0)
             {
                 // The message goes to the owner if one is stored, and to the parent otherwise. If
                 // neither exists, the click is dropped.
@@ -334,38 +334,38 @@ internal unsafe partial class Module1
                 }
             }
         }
-        hcn((CWnd*)edit);
+        CWnd_Default((CWnd*)edit);
     }
 
     internal static int EditWithButtonOnCreate(CEditWithButton* edit, tagCREATESTRUCTW* lpCreateStruct)
     {
-        if (hcn((CWnd*)edit) == -1)
+        if (CWnd_Default((CWnd*)edit) == -1)
         {
             return -1;
         }
-        fov(edit);
+        EditWithButtonPlaceButton(edit);
         return 0;
     }
 
     internal static void EditWithButtonOnSize(CEditWithButton* edit, uint nType, int cx, int cy)
     {
-        hcn((CWnd*)edit);
-        fov(edit);
+        CWnd_Default((CWnd*)edit);
+        EditWithButtonPlaceButton(edit);
     }
 
     internal static void WndOnSize(CWnd* window, uint nType, int cx, int cy)
     {
-        hcn(window);
+        CWnd_Default(window);
     }
 
     internal static int WndOnCreate(CWnd* window, tagCREATESTRUCTW* lpCreateStruct)
     {
-        return hcn(window);
+        return CWnd_Default(window);
     }
 
     internal static int WndOnSetCursor(CWnd* window, CWnd* pWnd, uint nHitTest, uint message)
     {
-        return hcn(window);
+        return CWnd_Default(window);
     }
 
     internal static CWinApp* AfxGetApp()
@@ -392,7 +392,7 @@ internal unsafe partial class Module1
 
     internal static CWnd* GetParentWindow(CWnd* window)
     {
-        return hdx(GetParent(WindowHandle(window)));
+        return CWnd_FromHandle(GetParent(WindowHandle(window)));
     }
 
     internal static CWnd* GetOwnerWindow(CWnd* window)
@@ -401,11 +401,11 @@ internal unsafe partial class Module1
         CWnd* result;
         if (owner != null)
         {
-            result = hdx(owner);
+            result = CWnd_FromHandle(owner);
         }
         else
         {
-            result = hdx(GetParent(WindowHandle(window)));
+            result = CWnd_FromHandle(GetParent(WindowHandle(window)));
         }
         return result;
     }
@@ -417,7 +417,7 @@ internal unsafe partial class Module1
 
     internal static void WndOnKeyDown(CWnd* window, uint nChar, uint nRepCnt, uint nFlags)
     {
-        hcn(window);
+        CWnd_Default(window);
     }
 
     internal static void InvalidateWindowRect(CWnd* window, tagRECT* lpRect, int bErase)
@@ -437,7 +437,7 @@ internal unsafe partial class Module1
 
     internal static void WndOnKeyUp(CWnd* window, uint nChar, uint nRepCnt, uint nFlags)
     {
-        hcn(window);
+        CWnd_Default(window);
     }
 
     internal static void SetRectCoordinates(CRect* rect, int x1, int y1, int x2, int y2)
@@ -477,7 +477,7 @@ internal unsafe partial class Module1
 
     internal static CDC* GetWindowDeviceContext(CWnd* window)
     {
-        return hcj(GetDC(WindowHandle(window)));
+        return CDC_FromHandle(GetDC(WindowHandle(window)));
     }
 
     internal static void delete(void* A_0, void* A_1, ah.__clr_placement_new_t A_2)
@@ -497,7 +497,7 @@ internal unsafe partial class Module1
 
     internal static int CreatePenObject(CPen* pen, int nPenStyle, int nWidth, uint crColor)
     {
-        return hce((CGdiObject*)pen, CreatePen(nPenStyle, nWidth, crColor));
+        return CGdiObject_Attach((CGdiObject*)pen, CreatePen(nPenStyle, nWidth, crColor));
     }
 
     internal static void RectAssign(CRect* rect, tagRECT* srcRect)
@@ -507,24 +507,24 @@ internal unsafe partial class Module1
 
     internal static int CreateFontObjectIndirect(CFont* font, tagLOGFONTW* lpLogFont)
     {
-        return hce((CGdiObject*)font, CreateFontIndirectW(lpLogFont));
+        return CGdiObject_Attach((CGdiObject*)font, CreateFontIndirectW(lpLogFont));
     }
 
     internal static int HyperLinkOnDestroy(CHyperLink* link)
     {
         KillTimer(WindowHandle(link), (uint)GetField(link, HyperLinkTimerIdOffset));
-        return het((CWnd*)link);
+        return CWnd_OnDestroy((CWnd*)link);
     }
 
     internal static int HyperLinkPreTranslateMessage(CHyperLink* link, tagMSG* pMsg)
     {
         SendMessageW((HWND__*)GetField(link, HyperLinkToolTipWindowOffset), TtmRelayEvent, 0u, (int)pMsg);
-        return hcu((CWnd*)link, pMsg);
+        return CWnd_PreTranslateMessage((CWnd*)link, pMsg);
     }
 
     internal static AFX_MSGMAP* GetHyperLinkMessageMap(CHyperLink* link)
     {
-        return frb();
+        return HyperLinkMessageMap();
     }
 
     internal static void HyperLinkOnClicked(CHyperLink* link)
@@ -532,13 +532,13 @@ internal unsafe partial class Module1
         // The hover flag is cleared before opening, so the link does not stay drawn in its hover
         // state after focus moves to the opened target.
         SetField(link, HyperLinkOverControlOffset, 0);
-        int openResult = fsa(link, hbs((ATL.CSimpleStringT*)At(link, HyperLinkUrlOffset)), 5);
+        int openResult = HyperLinkGotoURL(link, CSimpleStringT_GetString((ATL.CSimpleStringT*)At(link, HyperLinkUrlOffset)), 5);
         int succeeded = openResult > 32 ? 1 : 0;
         SetField(link, HyperLinkVisitedOffset, succeeded);
         if (succeeded == 0)
         {
             MessageBeep(48u);
-            frz(link, openResult);
+            HyperLinkReportError(link, openResult);
         }
         else
         {
@@ -558,7 +558,7 @@ internal unsafe partial class Module1
             InvalidateRect(WindowHandle(link), null, 1);
             SetTimer(WindowHandle(link), (uint)GetField(link, HyperLinkTimerIdOffset), 100u, null);
         }
-        hcn((CWnd*)link);
+        CWnd_Default((CWnd*)link);
     }
 
     internal static int HyperLinkOnSetCursor(CHyperLink* link, CWnd* pWnd, uint nHitTest, uint message)
@@ -624,7 +624,7 @@ internal unsafe partial class Module1
         SetField(link, HyperLinkCursorOffset, (int)hCursor);
         if (hCursor == null)
         {
-            frx(link);
+            HyperLinkSetDefaultCursor(link);
         }
     }
 
@@ -663,7 +663,7 @@ internal unsafe partial class Module1
         SetField(link, HyperLinkAdjustToFitOffset, bAutoSize);
         if (IsWindow(WindowHandle(link)) != 0)
         {
-            frw(link);
+            HyperLinkPositionWindow(link);
         }
     }
 
@@ -674,7 +674,7 @@ internal unsafe partial class Module1
 
     internal static char* wcsstr(char* _String, char* _SubStr)
     {
-        return hju(_String, _SubStr);
+        return CppRuntime.wcsstr(_String, _SubStr);
     }
 
     internal static void DeflateRect(CRect* rect, int x, int y)
@@ -689,7 +689,7 @@ internal unsafe partial class Module1
 
     internal static void WndOnTimer(CWnd* window, uint nIDEvent)
     {
-        hcn(window);
+        CWnd_Default(window);
     }
 
     /// <summary>
@@ -717,12 +717,12 @@ internal unsafe partial class Module1
 
     internal static CFont* FontFromHandle(HFONT__* hFont)
     {
-        return (CFont*)heo(hFont);
+        return (CFont*)CGdiObject_FromHandle(hFont);
     }
 
     internal static CFont* GetWindowFont(CWnd* window)
     {
-        return (CFont*)heo((void*)SendMessageW(WindowHandle(window), WmGetFont, 0u, 0));
+        return (CFont*)CGdiObject_FromHandle((void*)SendMessageW(WindowHandle(window), WmGetFont, 0u, 0));
     }
 
     internal static int KillWindowTimer(CWnd* window, uint nIDEvent)
@@ -737,14 +737,14 @@ internal unsafe partial class Module1
         CARRegistry* registry;
         try
         {
-            registry = memory != null ? fsq(memory) : null;
+            registry = memory != null ? ConstructRegistryObject(memory) : null;
             constructed = true;
         }
         finally
         {
             if (!constructed)
             {
-                ___CxxCallUnwindDelDtor(&ejb, memory);
+                ___CxxCallUnwindDelDtor(&DeleteRegistryObject, memory);
             }
         }
         return (CObject*)registry;
@@ -752,7 +752,7 @@ internal unsafe partial class Module1
 
     internal static CRuntimeClass* GetRegistryClass()
     {
-        return hft();
+        return RegistryClass();
     }
 
     private static HKEY__* AppRootKey(CARRegistry* registry)
@@ -811,24 +811,24 @@ internal unsafe partial class Module1
 
     internal static int SetRuntimeClassIfDerived(CRuntimeClass* pRTI)
     {
-        if (pRTI != null && hev(pRTI, fso()) == 0)
+        if (pRTI != null && CRuntimeClass_IsDerivedFrom(pRTI, RegistryBaseClass()) == 0)
         {
             return 0;
         }
-        cpk = pRTI;
+        RegistryClassInUse = pRTI;
         return 1;
     }
 
     internal static int AddString(CStringArray* array, char* newElement)
     {
         int index = GetField(array, StringArraySizeOffset);
-        hew(array, index, newElement);
+        CStringArray_SetAtGrow(array, index, newElement);
         return index;
     }
 
     internal static CArchive* ReadObject(CArchive* ar, CObject** pOb)
     {
-        *pOb = hex(ar, null);
+        *pOb = CArchive_ReadObject(ar, null);
         return ar;
     }
 
@@ -839,7 +839,7 @@ internal unsafe partial class Module1
 
     internal static void ReadExact(CArchive* ar, void* lpBuf, uint nCount)
     {
-        if (hez(ar, lpBuf, nCount) != nCount)
+        if (CArchive_Read(ar, lpBuf, nCount) != nCount)
         {
             AfxThrowArchiveException(3, null);
         }
@@ -847,7 +847,7 @@ internal unsafe partial class Module1
 
     internal static CArchive* ReadRect(CArchive* ar, tagRECT* rect)
     {
-        if (hez(ar, rect, 16u) != 16u)
+        if (CArchive_Read(ar, rect, 16u) != 16u)
         {
             AfxThrowArchiveException(3, null);
         }
@@ -856,7 +856,7 @@ internal unsafe partial class Module1
 
     internal static void RemoveAllStrings(CStringArray* array)
     {
-        hfa(array, 0, -1);
+        CStringArray_SetSize(array, 0, -1);
     }
 
     internal static int IsLoading(CArchive* ar)
@@ -866,22 +866,22 @@ internal unsafe partial class Module1
 
     internal static CArchive* ReadInt32(CArchive* ar, int* i)
     {
-        return ftm(ar, i);
+        return CArchive_ReadInt(ar, i);
     }
 
     internal static void RemoveAllDWords(CDWordArray* array)
     {
-        hfi(array, 0, -1);
+        CDWordArray_SetSize(array, 0, -1);
     }
 
     internal static void RemoveAllBytes(CByteArray* array)
     {
-        hfd(array, 0, -1);
+        CByteArray_SetSize(array, 0, -1);
     }
 
     internal static CArchive* WriteRect(CArchive* ar, tagRECT* rect)
     {
-        hfl(ar, rect, 16u);
+        CArchive_Write(ar, rect, 16u);
         return ar;
     }
 
@@ -917,18 +917,18 @@ internal unsafe partial class Module1
 
     internal static CArchive* WriteInt32(CArchive* ar, int i)
     {
-        return ftu(ar, i);
+        return CArchive_WriteInt(ar, i);
     }
 
     internal static CArchive* WriteObject(CArchive* ar, CObject* pOb)
     {
-        hfm(ar, pOb);
+        CArchive_WriteObject(ar, pOb);
         return ar;
     }
 
     internal static AFX_MSGMAP* GetCoolButtonBarMessageMap(CCoolButtonBar* bar)
     {
-        return fub();
+        return CoolButtonBarMessageMap();
     }
 
     private static void ReadBitmapInfo(CCoolButtonBar* bar)
@@ -951,7 +951,7 @@ internal unsafe partial class Module1
         SetField(bar, CoolBarHotButtonIndexOffset, -1);
         SetField(bar, CoolBarPressedButtonIndexOffset, -1);
         SetField(bar, CoolBarMaxButtonsOffset, nMaxButtons);
-        fud(bar, pData);
+        CoolButtonBarCopyButtonData(bar, pData);
     }
 
     internal static void SetNotifyWindow(CCoolButtonBar* bar, HWND__* hNotifyWnd, uint nMsg)
@@ -1023,15 +1023,15 @@ internal unsafe partial class Module1
 
     internal static void CoolButtonBarPostNcDestroy(CCoolButtonBar* bar)
     {
-        hes((CWnd*)bar);
+        CWnd_PostNcDestroy((CWnd*)bar);
     }
 
     internal static int ReloadBitmaps(CCoolButtonBar* bar, uint wp, int lp)
     {
-        hcv((CGdiObject*)At(bar, CoolBarNormalBitmapOffset));
-        hcv((CGdiObject*)At(bar, CoolBarPressedBitmapOffset));
-        hcv((CGdiObject*)At(bar, CoolBarDisabledBitmapOffset));
-        hcv((CGdiObject*)At(bar, CoolBarHotBitmapOffset));
+        CGdiObject_DeleteObject((CGdiObject*)At(bar, CoolBarNormalBitmapOffset));
+        CGdiObject_DeleteObject((CGdiObject*)At(bar, CoolBarPressedBitmapOffset));
+        CGdiObject_DeleteObject((CGdiObject*)At(bar, CoolBarDisabledBitmapOffset));
+        CGdiObject_DeleteObject((CGdiObject*)At(bar, CoolBarHotBitmapOffset));
         LoadBitmap((CBitmap*)At(bar, CoolBarNormalBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset));
         LoadBitmap((CBitmap*)At(bar, CoolBarPressedBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset + 4));
         LoadBitmap((CBitmap*)At(bar, CoolBarDisabledBitmapOffset), (uint)GetField(bar, CoolBarBitmapResourceIdsOffset + 8));
@@ -1043,17 +1043,17 @@ internal unsafe partial class Module1
             for (int index = 0; index < GetField(bar, CoolBarMaxButtonsOffset); index++)
             {
                 int commandId = GetField(bar, CoolBarFirstButtonCommandOffset + index * CoolBarButtonEntrySize);
-                hfu((CToolTipCtrl*)GetField(bar, CoolBarToolTipOffset), (CWnd*)bar, (uint)(commandId + 100));
+                CToolTipCtrl_DelTool((CToolTipCtrl*)GetField(bar, CoolBarToolTipOffset), (CWnd*)bar, (uint)(commandId + 100));
             }
         }
-        fuu(bar);
+        CoolButtonBarAddToolTips(bar);
         InvalidateRect(WindowHandle(bar), null, 1);
         return 0;
     }
 
     internal static CWnd* SetWindowCapture(CWnd* window)
     {
-        return hdx(SetCapture(WindowHandle(window)));
+        return CWnd_FromHandle(SetCapture(WindowHandle(window)));
     }
 
     internal static void* @new(uint size, void* _Where, z.__clr_placement_new_t placement)

@@ -62,14 +62,14 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Returns 0 on success. If hfw returns zero, the thread's last error is turned into a negative
+	/// Returns 0 on success. If InitializeCriticalSectionEx returns zero, the thread's last error is turned into a negative
 	/// HRESULT by the same rule as HRESULT_FROM_WIN32.
 	/// </summary>
 	internal unsafe static int CComCriticalSection_Init(ATL.CComCriticalSection* self)
 	{
 		uint error = 0u;
 		uint hr = 0u;
-		if (hfw((_RTL_CRITICAL_SECTION*)self, 0u, 0u) == 0)
+		if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)self, 0u, 0u) == 0)
 		{
 			error = GetLastError();
 			uint converted;
@@ -169,7 +169,7 @@ internal partial class Module1
 
 	internal unsafe static void RegisterClassFactoriesCleanup()
 	{
-		_atexit_m((delegate*<void>)(&fxk));
+		_atexit_m((delegate*<void>)(&ReleaseClassFactories));
 	}
 
 	[SpecialName]
@@ -239,7 +239,7 @@ internal partial class Module1
 
 	internal unsafe static ATL.ATLImplementationDetails.CAtlStringMgrStaticInitializer* CAtlStringMgrStaticInitializer_Construct(ATL.ATLImplementationDetails.CAtlStringMgrStaticInitializer* self)
 	{
-		fxs();
+		InitializeStaticStringMgr();
 		return self;
 	}
 
@@ -250,7 +250,7 @@ internal partial class Module1
 
 	internal unsafe static void InitializeStringMgr()
 	{
-		fxs();
+		InitializeStaticStringMgr();
 	}
 
 	internal unsafe static uint CMenu_CheckMenuItem(CMenu* self, uint nIDCheckItem, uint nCheck)
@@ -270,7 +270,7 @@ internal partial class Module1
 
 	internal unsafe static CMenu* CMenu_GetSubMenu(CMenu* self, int nPos)
 	{
-		return hgf(GetSubMenu(*(HMENU__**)((nint)self + 4), nPos));
+		return CMenu_FromHandle(GetSubMenu(*(HMENU__**)((nint)self + 4), nPos));
 	}
 
 	internal unsafe static int CMenu_ModifyMenu(CMenu* self, uint nPosition, uint nFlags, uint nIDNewItem, char* lpszNewItem)
@@ -375,7 +375,7 @@ internal partial class Module1
 
 	internal unsafe static void CDelegateStatic_Destruct(DuiLib.CDelegateStatic* self)
 	{
-		hgh((DuiLib.CDelegateBase*)self);
+		CDelegateBase_Destruct((DuiLib.CDelegateBase*)self);
 	}
 
 	[SpecialName]
@@ -389,7 +389,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyTree(std.global_tree* self)
 	{
-		gbn((std.tree_val*)self, (std.tree_node_allocator*)self);
+		TreeVal_EraseHead((std.tree_val*)self, (std.tree_node_allocator*)self);
 	}
 
 	internal unsafe static std.global_tree* ConstructTree(std.global_tree* self)
@@ -402,12 +402,12 @@ internal partial class Module1
 
 	internal unsafe static void DestroyTree(std.tree* self)
 	{
-		gbn((std.tree_val*)self, (std.tree_node_allocator*)self);
+		TreeVal_EraseHead((std.tree_val*)self, (std.tree_node_allocator*)self);
 	}
 
 	/// <summary>
 	/// Elements are 2 bytes apart and the bound is the count at +4. An index outside 0..count-1
-	/// goes to euj and yields null.
+	/// goes to AtlThrow and yields null.
 	/// </summary>
 	internal unsafe static ushort* SimpleArray_ElementAt(ATL.CSimpleArray* self, int nIndex)
 	{
@@ -416,7 +416,7 @@ internal partial class Module1
 			return (ushort*)((int)(*(ushort**)self) + nIndex * 2);
 		}
 
-		euj(-2147483637);
+		AtlThrow(-2147483637);
 		return null;
 	}
 
@@ -579,14 +579,14 @@ internal partial class Module1
 	{
 		if (_Count > 67108863)
 		{
-			dvx();
+			ThrowBadArrayNewLength();
 		}
 
 		uint size = _Count * 64;
 		void* result;
 		if (size >= 4096)
 		{
-			result = dvy(size);
+			result = AllocateAligned(size);
 		}
 		else
 		{
@@ -657,7 +657,7 @@ internal partial class Module1
 	{
 		if (_Count > 67108863)
 		{
-			dvx();
+			ThrowBadArrayNewLength();
 		}
 
 		return _Count * 64;
@@ -708,7 +708,7 @@ internal partial class Module1
 
 	internal unsafe static void RegisterAtExitCleanup()
 	{
-		_atexit_m((delegate*<void>)(&gcr));
+		_atexit_m((delegate*<void>)(&DestroyGlobalTree));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -780,13 +780,13 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* CustomMsgBoxDlg_GetMessageMap(CCustomMsgBoxDlg* self)
 	{
-		return gjc();
+		return CustomMsgBoxDlgMessageMap();
 	}
 
 	internal unsafe static HBRUSH__* CustomMsgBoxDlg_OnCtlColor(CCustomMsgBoxDlg* self, CDC* pDC, CWnd* pWnd, uint nCtlColor)
 	{
-		HBRUSH__* result = hhf((CWnd*)self, pDC, pWnd, nCtlColor);
-		hhe(pWnd);
+		HBRUSH__* result = CWnd_OnCtlColor((CWnd*)self, pDC, pWnd, nCtlColor);
+		CWnd_GetDlgCtrlID(pWnd);
 		return result;
 	}
 
@@ -796,8 +796,8 @@ internal partial class Module1
 
 	internal unsafe static void CustomMsgBoxDlg_OnDestroy(CCustomMsgBoxDlg* self)
 	{
-		hhd((CWnd*)self);
-		hcv((CGdiObject*)(int)(checked((nint)self) + 680L));
+		CDialog_OnDestroy((CWnd*)self);
+		CGdiObject_DeleteObject((CGdiObject*)(int)(checked((nint)self) + 680L));
 	}
 
 	internal unsafe static void EditTempImgDlg_DoDataExchange(CEditTempImgDlg* self, CDataExchange* pDX)
@@ -816,7 +816,7 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* EditTempImgDlg_GetMessageMap(CEditTempImgDlg* self)
 	{
-		return gjo();
+		return EditTempImgDlgMessageMap();
 	}
 
 	internal unsafe static int EditTempImgDlg_PreTranslateMessage(CEditTempImgDlg* self, tagMSG* pMsg)
@@ -837,7 +837,7 @@ internal partial class Module1
 			}
 		}
 
-		return hhm((CDialog*)self, pMsg);
+		return CDialog_PreTranslateMessage((CDialog*)self, pMsg);
 	}
 
 	internal unsafe static void EditTempImgDlg_ForwardCommand1(CEditTempImgDlg* self)
@@ -858,19 +858,19 @@ internal partial class Module1
 	internal unsafe static void EditTempImgDlg_OnComboSelChange(CEditTempImgDlg* self)
 	{
 		int selection = SendMessageW(*(HWND__**)(checked((nint)self) + 1296L), 327u, 0u, 0);
-		gtj(g_CpTextEditTempDlg, selection);
+		TextPageSetSelection(g_CpTextEditTempDlg, selection);
 	}
 
 	internal unsafe static void EditTempImgDlg_OnImageLocationSelChange(CEditTempImgDlg* self)
 	{
 		g_nImageLocationVal = SendMessageW(*(HWND__**)(checked((nint)self) + 1168L), 327u, 0u, 0);
-		gkj(self);
+		EditTempImgDlgUpdatePreview(self);
 	}
 
 	internal unsafe static void EditTempImgDlg_OnTransparencyChanged(CEditTempImgDlg* self, tagNMHDR* pNMHDR, int* pResult)
 	{
 		g_nImageTransparencyVal = SendMessageW(*(HWND__**)(checked((nint)self) + 456L), 1024u, 0u, 0);
-		gkj(self);
+		EditTempImgDlgUpdatePreview(self);
 		*pResult = 0;
 	}
 
@@ -897,7 +897,7 @@ internal partial class Module1
 	{
 		ushort lpMenuName = (ushort)nIDResource;
 		HMENU__* handle = LoadMenuW(AfxFindResourceHandle(lpMenuName, 4u), lpMenuName);
-		return hhl(self, handle);
+		return CMenu_Attach(self, handle);
 	}
 
 	internal unsafe static void SliderCtrl_SetPos(CSliderCtrl* self, int nPos)
@@ -964,12 +964,12 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* EditTemplateDlg_GetMessageMap(CEditTemplateDlg* self)
 	{
-		return glf();
+		return EditTemplateDlgMessageMap();
 	}
 
 	internal unsafe static HBRUSH__* EditTemplateDlg_OnCtlColor(CEditTemplateDlg* self, CDC* pDC, CWnd* pWnd, uint nCtlColor)
 	{
-		HBRUSH__* result = hhf((CWnd*)self, pDC, pWnd, nCtlColor);
+		HBRUSH__* result = CWnd_OnCtlColor((CWnd*)self, pDC, pWnd, nCtlColor);
 		DoWatermark(null, 0, 0, 0);
 		return result;
 	}
@@ -979,15 +979,15 @@ internal partial class Module1
 		int selection = SendMessageW(*(HWND__**)(checked((nint)self) + 328L), 4875u, 0u, 0);
 		if (selection == 0)
 		{
-			gll(self);
-			hhr((CWnd*)g_CpTextEditTempDlg, 5);
-			hhr((CWnd*)g_CpImgEditTempDlg, 0);
+			EditTemplateDlgShowTextPage(self);
+			CWnd_ShowWindow((CWnd*)g_CpTextEditTempDlg, 5);
+			CWnd_ShowWindow((CWnd*)g_CpImgEditTempDlg, 0);
 		}
 		else if (selection == 1)
 		{
-			glm(self);
-			hhr((CWnd*)g_CpTextEditTempDlg, 0);
-			hhr((CWnd*)g_CpImgEditTempDlg, 5);
+			EditTemplateDlgShowImagePage(self);
+			CWnd_ShowWindow((CWnd*)g_CpTextEditTempDlg, 0);
+			CWnd_ShowWindow((CWnd*)g_CpImgEditTempDlg, 5);
 		}
 
 		*pResult = 0;
@@ -1000,7 +1000,7 @@ internal partial class Module1
 
 	internal unsafe static int TabCtrl_InsertItem(CTabCtrl* self, int nItem, char* lpszItem, int nImage)
 	{
-		return glo(self, 3u, nItem, lpszItem, nImage, 0);
+		return CTabCtrl_InsertItem(self, 3u, nItem, lpszItem, nImage, 0);
 	}
 
 	internal static void InitIsNT()
@@ -1010,12 +1010,12 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* App_GetMessageMap(CStarPDFWatermarkApp* self)
 	{
-		return glu();
+		return AppMessageMap();
 	}
 
 	internal unsafe static void App_Destruct(CStarPDFWatermarkApp* self)
 	{
-		hhw((CWinApp*)self);
+		CWinApp_Destruct((CWinApp*)self);
 	}
 
 	internal unsafe static uint WinApp_GetApplicationRecoveryPingInterval(CWinApp* self)
@@ -1081,14 +1081,14 @@ internal partial class Module1
 
 	internal unsafe static AFX_MSGMAP* MainDlg_GetMessageMap(CStarPdfWatermarkDlg* self)
 	{
-		return gna();
+		return MainDlgMessageMap();
 	}
 
 	internal unsafe static void MainDlg_OnSysCommand(CStarPdfWatermarkDlg* self, uint nID, int lParam)
 	{
 		if ((nID & 0xFFF0u) != 16)
 		{
-			hcn((CWnd*)self);
+			CWnd_Default((CWnd*)self);
 		}
 	}
 
@@ -1113,7 +1113,7 @@ internal partial class Module1
 	{
 		if (wp == 21)
 		{
-			enx(g_pMainDlgUI);
+			MainDlgUIStartProgress(g_pMainDlgUI);
 		}
 
 		return 0;
@@ -1121,7 +1121,7 @@ internal partial class Module1
 
 	internal unsafe static int MainDlg_OnUiEnd(CStarPdfWatermarkDlg* self, uint wp, int lp)
 	{
-		end(g_pMainDlgUI);
+		MainDlgUIStopProgress(g_pMainDlgUI);
 		return 0;
 	}
 
@@ -1136,7 +1136,7 @@ internal partial class Module1
 		}
 		else
 		{
-			gnv(self);
+			MainDlgStartWatermark(self);
 		}
 
 		return 0;
@@ -1144,28 +1144,28 @@ internal partial class Module1
 
 	internal unsafe static uint ProcessWatermarkProc(void* pParameter)
 	{
-		gnu((CStarPdfWatermarkDlg*)pParameter);
+		ProcessWatermark((CStarPdfWatermarkDlg*)pParameter);
 		return 0u;
 	}
 
 	internal unsafe static void MainDlg_OnSize(CStarPdfWatermarkDlg* self, uint nType, int cx, int cy)
 	{
-		hcn((CWnd*)self);
+		CWnd_Default((CWnd*)self);
 	}
 
 	internal unsafe static void MainDlg_OnGetMinMaxInfo(CStarPdfWatermarkDlg* self, tagMINMAXINFO* lpMMI)
 	{
-		hcn((CWnd*)self);
+		CWnd_Default((CWnd*)self);
 	}
 
 	internal unsafe static void Wnd_OnDropFiles(CWnd* self, HDROP__* hDropInfo)
 	{
-		hcn(self);
+		CWnd_Default(self);
 	}
 
 	internal unsafe static void Wnd_OnGetMinMaxInfo(CWnd* self, tagMINMAXINFO* lpMMI)
 	{
-		hcn(self);
+		CWnd_Default(self);
 	}
 
 	internal unsafe static int Wnd_PostMessage(CWnd* self, uint message, uint wParam, int lParam)
@@ -1194,7 +1194,7 @@ internal partial class Module1
 
 	internal unsafe static void Wnd_OnSysCommand(CWnd* self, uint nID, int lParam)
 	{
-		hcn(self);
+		CWnd_Default(self);
 	}
 
 	internal unsafe static HICON__* Wnd_SetIcon(CWnd* self, HICON__* hIcon, int bBigIcon)
@@ -1209,7 +1209,7 @@ internal partial class Module1
 
 	internal unsafe static CMenu* Wnd_GetSystemMenu(CWnd* self, int bRevert)
 	{
-		return hgf(GetSystemMenu(*(HWND__**)(checked((nint)self) + 32L), bRevert));
+		return CMenu_FromHandle(GetSystemMenu(*(HWND__**)(checked((nint)self) + 32L), bRevert));
 	}
 
 	internal unsafe static HICON__* WinApp_LoadIcon(CWinApp* self, uint nIDResource)

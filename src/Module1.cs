@@ -121,14 +121,14 @@ internal unsafe partial class Module1
     internal static char* WCharValueConstructN(char* _First, uint _Count, std.wchar_allocator* _Al)
     {
         char* last = _First + _Count;
-        ebo(_First, last);
+        ZeroRange(_First, last);
         return last;
     }
 
     internal static sbyte* CharValueConstructN(sbyte* _First, uint _Count, std.char_allocator* _Al)
     {
         sbyte* last = _First + _Count;
-        ebt(_First, last);
+        ZeroRange(_First, last);
         return last;
     }
 
@@ -488,10 +488,10 @@ internal unsafe partial class Module1
 
     internal static void CheckCharStringOffset(std.char_string* self, uint _Off)
     {
-        // An offset equal to the size is accepted. Only offsets past the end reach eco.
+        // An offset equal to the size is accepted. Only offsets past the end reach ThrowInvalidStringPosition.
         if (*(uint*)((byte*)self + 16) < _Off)
         {
-            eco();
+            ThrowInvalidStringPosition();
         }
     }
 
@@ -540,7 +540,7 @@ internal unsafe partial class Module1
     {
         if (*(uint*)((byte*)self + 16) < _Off)
         {
-            ecy();
+            ThrowInvalidStringPosition();
         }
     }
 
@@ -563,10 +563,10 @@ internal unsafe partial class Module1
     internal static std.wstring* WStringErase(std.wstring* self, uint _Off)
     {
         // _Off equal to the size is accepted and only rewrites the terminator. Larger offsets
-        // reach ecy before anything is written.
+        // reach ThrowInvalidStringPosition before anything is written.
         if (*(uint*)((byte*)self + 16) < _Off)
         {
-            ecy();
+            ThrowInvalidStringPosition();
         }
         *(uint*)((byte*)self + 16) = _Off;
         char* data = (char*)self;
@@ -637,7 +637,7 @@ internal unsafe partial class Module1
         {
             ptr = *(char**)_Right;
         }
-        return dyl(self, ptr, *(uint*)((byte*)_Right + 16));
+        return WString_Assign(self, ptr, *(uint*)((byte*)_Right + 16));
     }
 
     internal static unsafe std.wstring* CopyAssignWString(std.wstring* self, std.wstring* _Right)
@@ -648,7 +648,7 @@ internal unsafe partial class Module1
         {
             ptr = *(char**)_Right;
         }
-        return dyl(self, ptr, *(uint*)((byte*)_Right + 16));
+        return WString_Assign(self, ptr, *(uint*)((byte*)_Right + 16));
     }
 
     internal static unsafe int CreateDirectory(char* lpPathName, _SECURITY_ATTRIBUTES* lpSecurityAttributes)
@@ -684,11 +684,11 @@ internal unsafe partial class Module1
 
     internal static unsafe std.wstring* MoveAssignWString(std.wstring* self, std.wstring* _Right)
     {
-        // This check keeps dtl and dtc from running on one object as both target and source.
+        // This check keeps WString_Tidy and WString_TakeContents from running on one object as both target and source.
         if (self == _Right)
             return self;
-        dtl(self);
-        dtc(self, _Right);
+        WString_Tidy(self);
+        WString_TakeContents(self, _Right);
         return self;
     }
 
@@ -761,7 +761,7 @@ internal unsafe partial class Module1
     {
         // While the window is iconic, bHandled is cleared. The return value depends only on
         // whether wParam is 0.
-        if (IsIconic(hag((DuiLib.CWindowWnd*)self)) != 0)
+        if (IsIconic(CWindowWnd_GetHWND((DuiLib.CWindowWnd*)self)) != 0)
         {
             *bHandled = 0;
         }
@@ -770,9 +770,9 @@ internal unsafe partial class Module1
 
     internal static unsafe uint ShowBaseDialogModal(CBaseDlgUI* self)
     {
-        haa(*(int*)((byte*)self + 16), gzz());
-        gzy((DuiLib.CWindowWnd*)self);
-        return gzx((DuiLib.CWindowWnd*)self);
+        CPaintManagerUI_SetDPI(*(int*)((byte*)self + 16), CPaintManagerUI_GetDPI());
+        CWindowWnd_CenterWindow((DuiLib.CWindowWnd*)self);
+        return CWindowWnd_ShowModal((DuiLib.CWindowWnd*)self);
     }
 
     internal static CRect* CopyRectFrom(CRect* self, tagRECT* srcRect)
@@ -788,24 +788,24 @@ internal unsafe partial class Module1
     internal static unsafe int OnEditTemplateCreate(CEditTemplateUI* self, uint uMsg, uint wParam, int lParam, int* bHandled)
     {
         // Timer 1012 fires every 100 ms on the handle at offset 4. The message then goes on to
-        // hbp, and its result is returned.
+        // WindowImplBase_OnCreate, and its result is returned.
         SetTimer(*(int*)((byte*)self + 4), 1012u, 100u, null);
-        return hbp((DuiLib.WindowImplBase*)self, uMsg, wParam, lParam, bHandled);
+        return WindowImplBase_OnCreate((DuiLib.WindowImplBase*)self, uMsg, wParam, lParam, bHandled);
     }
 
     internal unsafe static void ResetEditTemplateTick()
     {
-        bay = GetTickCount64();
+        g_nLastRefreshTime = GetTickCount64();
     }
 
     internal static void ThrottleEditTemplateRefresh(CEditTemplateUI* self)
     {
-        // The refresh runs at most once per 500 ms. bay is static, so every edit-template window
+        // The refresh runs at most once per 500 ms. g_nLastRefreshTime is static, so every edit-template window
         // shares one clock. ResetEditTemplateTick restarts the wait.
-        if (GetTickCount64() - bay > 500ul)
+        if (GetTickCount64() - g_nLastRefreshTime > 500ul)
         {
-            efz(self);
-            bay = GetTickCount64();
+            EditTemplateUIInvalidate(self);
+            g_nLastRefreshTime = GetTickCount64();
         }
     }
 
@@ -816,9 +816,9 @@ internal unsafe partial class Module1
         // becomes 0xFF332211.
         uint value = (((byte)dwColor | 4294967040u) << 8 | (byte)((ushort)dwColor >> 8)) << 8 | (byte)(dwColor >> 16);
         // All three setters get the same converted value.
-        haq((DuiLib.CControlUI*)pCtrl, value);
-        hap(pCtrl, value);
-        hao(pCtrl, value);
+        CControlUI_SetBkColor((DuiLib.CControlUI*)pCtrl, value);
+        CButtonUI_SetHotBkColor(pCtrl, value);
+        CButtonUI_SetPushedBkColor(pCtrl, value);
     }
 
     internal static unsafe std.wstring* DerefWStringVectorConstIterator(std.wstring_vector_const_iterator* self)
@@ -854,12 +854,12 @@ internal unsafe partial class Module1
 
     internal unsafe static std.wstring_vector* AssignWStringVector(std.wstring_vector* self, std.wstring_vector* _Right)
     {
-        // On self-assignment, ehf is never called with the object's own storage as the source.
+        // On self-assignment, WStringVector_Assign is never called with the object's own storage as the source.
         if (self == _Right)
             return self;
         std.wstring* first = *(std.wstring**)_Right;
         std.wstring* last = *(std.wstring**)((byte*)_Right + 4);
-        ehf(self, first, (uint)(((byte*)last - (byte*)first) / 24));
+        WStringVector_Assign(self, first, (uint)(((byte*)last - (byte*)first) / 24));
         return self;
     }
 
@@ -870,7 +870,7 @@ internal unsafe partial class Module1
 
     internal static void TidyWStringVector(std.wstring_vector* self)
     {
-        egy(self);
+        WStringVector_Tidy(self);
     }
 
     /// <summary>
@@ -956,16 +956,16 @@ internal unsafe partial class Module1
     {
         std.wstring** lastSlot = (std.wstring**)((byte*)vector + 4);
         std.wstring* last = *lastSlot;
-        // When spare capacity remains, the element is constructed in place. Otherwise, ehz handles
+        // When spare capacity remains, the element is constructed in place. Otherwise, WStringVector_EmplaceReallocate handles
         // the full-storage case.
         if (last != *(std.wstring**)((byte*)vector + 8))
         {
-            dra(last, value);
+            WString_CopyConstruct(last, value);
             std.wstring* result = *lastSlot;
             *lastSlot = (std.wstring*)((byte*)result + 24);
             return result;
         }
-        return ehz(vector, last, value);
+        return WStringVector_EmplaceReallocate(vector, last, value);
     }
 
     internal unsafe static std.wstring_vector_pair* InitWStringVectorPair(std.wstring_vector_pair* self, std._Zero_then_variadic_args_t tag)
@@ -1038,18 +1038,18 @@ internal unsafe partial class Module1
 
     internal unsafe static std.wstring* AllocateWStrings(std.wstring_allocator* self, uint _Count)
     {
-        // Counts above the maximum are handed to dvx before the byte size is computed.
+        // Counts above the maximum are handed to ThrowBadArrayNewLength before the byte size is computed.
         if (_Count > 178956970u)
         {
-            dvx();
+            ThrowBadArrayNewLength();
         }
         uint byteCount = _Count * 24u;
         void* result;
-        // Blocks of 4096 bytes or more go through dvy and smaller ones through @new. A zero count
+        // Blocks of 4096 bytes or more go through AllocateAligned and smaller ones through @new. A zero count
         // allocates nothing and returns null.
         if (byteCount >= 4096u)
         {
-            result = dvy(byteCount);
+            result = AllocateAligned(byteCount);
         }
         else if (byteCount != 0u)
         {
@@ -1081,7 +1081,7 @@ internal unsafe partial class Module1
             int offset = (int)((byte*)_First - (byte*)_Dest);
             do
             {
-                dra(_Dest, (std.wstring*)((byte*)_Dest + offset));
+                WString_CopyConstruct(_Dest, (std.wstring*)((byte*)_Dest + offset));
                 _Dest = (std.wstring*)((byte*)_Dest + 24);
                 _Count -= 1u;
             }
@@ -1099,7 +1099,7 @@ internal unsafe partial class Module1
     {
         // There is no capacity check here. Callers must ensure the end pointer is still below the
         // capacity pointer at offset 8.
-        dra(*(std.wstring**)((byte*)vector + 4), value);
+        WString_CopyConstruct(*(std.wstring**)((byte*)vector + 4), value);
         std.wstring* result = *(std.wstring**)((byte*)vector + 4);
         *(std.wstring**)((byte*)vector + 4) = (std.wstring*)((byte*)result + 24);
         return result;
@@ -1114,7 +1114,7 @@ internal unsafe partial class Module1
     {
         if (_Count > 178956970u)
         {
-            dvx();
+            ThrowBadArrayNewLength();
         }
         return _Count * 24u;
     }
@@ -1146,13 +1146,13 @@ internal unsafe partial class Module1
     internal unsafe static void EmplaceBackWStringBackout(std.wstring_backout* self, std.wstring* value)
     {
         // Each emplacement extends the guarded range by one 24-byte element.
-        dra(*(std.wstring**)((byte*)self + 4), value);
+        WString_CopyConstruct(*(std.wstring**)((byte*)self + 4), value);
         *(nint*)((byte*)self + 4) += 24;
     }
 
     internal unsafe static void ConstructWString(std.wstring_allocator* allocator, std.wstring* _Ptr, std.wstring* value)
     {
-        dra(_Ptr, value);
+        WString_CopyConstruct(_Ptr, value);
     }
 
     internal unsafe static std.wstring* UnwrapWStringPointer(std.wstring** _It)
@@ -1167,7 +1167,7 @@ internal unsafe partial class Module1
 
     internal unsafe static void ConstructWStringCopy(std.wstring_allocator* allocator, std.wstring* _Ptr, std.wstring* value)
     {
-        dra(_Ptr, value);
+        WString_CopyConstruct(_Ptr, value);
     }
 
     internal unsafe static void* VoidifyWString(std.wstring* _It)
@@ -1184,7 +1184,7 @@ internal unsafe partial class Module1
     internal unsafe static bool SetCurrentMarkupValue(CXMarkup* self, int nValue)
     {
         // Passes the position held at offset 12 of the markup object together with nValue.
-        return fck(self, *(int*)((byte*)self + 12), nValue);
+        return CXMarkup_SetData(self, *(int*)((byte*)self + 12), nValue);
     }
 
     internal unsafe static MCD_CSTR* InitMarkupString(MCD_CSTR* self, char* p)
@@ -1205,7 +1205,7 @@ internal unsafe partial class Module1
 
     internal unsafe static MCD_CSTR* InitMarkupString(MCD_CSTR* self, ATL.CStringT* s)
     {
-        *(char**)self = hbs((ATL.CSimpleStringT*)s);
+        *(char**)self = CSimpleStringT_GetString((ATL.CSimpleStringT*)s);
         return self;
     }
 
@@ -1255,7 +1255,7 @@ internal unsafe partial class Module1
     internal unsafe static int CreateDialogFromTemplateId(CDialog* self, uint nIDTemplate, CWnd* pParentWnd)
     {
         // The template id is cut to 16 bits, so 0x10065 arrives as 0x65.
-        return ejj(self, (ushort)nIDTemplate, pParentWnd);
+        return CDialog_Create(self, (ushort)nIDTemplate, pParentWnd);
     }
 
     internal static void delete(void* _Obj, void* _Where, ClrServices.__clr_placement_new_t placement)

@@ -34,7 +34,7 @@ internal unsafe partial class Module1
 		GetClientRect(GetField(dialog, WindowHandleOffset), &client);
 		WindowWnd_Create((DuiLib.CWindowWnd*)ui, WindowHandle(dialog), 0x50000000u, client);
 		g_pMainDlgUI = ui;
-		MainDlgSetDpi(ui, gzz());
+		MainDlgSetDpi(ui, CPaintManagerUI_GetDPI());
 		MainDlgClose(ui);
 
 		RunModalLoop((CWnd*)dialog, MainDlg_GetMessageMap(dialog));

@@ -13,29 +13,29 @@ internal static unsafe class Atl
 	private static byte* manager;
 	private static readonly Dictionary<int, object> sections = new Dictionary<int, object>();
 
-	internal static char* hbs(CSimpleStringT* self) => *(char**)self;
+	internal static char* CSimpleStringT_GetString(CSimpleStringT* self) => *(char**)self;
 
-	internal static char hby(CSimpleStringT* self, int index)
+	internal static char CSimpleStringT_GetAt(CSimpleStringT* self, int index)
 	{
 		// As ATL's GetAt: the terminating NUL may be read, anything past it is refused.
-		if ((uint)index > (uint)hbz(self))
-			euj(unchecked((int)0x80070057));
-		return hbs(self)[index];
+		if ((uint)index > (uint)CSimpleStringT_GetLength(self))
+			AtlThrow(unchecked((int)0x80070057));
+		return CSimpleStringT_GetString(self)[index];
 	}
 
-	internal static int hbz(CSimpleStringT* self) => ((int*)hbs(self))[-3];
+	internal static int CSimpleStringT_GetLength(CSimpleStringT* self) => ((int*)CSimpleStringT_GetString(self))[-3];
 
-	internal static int hdb(CStringT* self, char* other)
+	internal static int CStringT_Compare(CStringT* self, char* other)
 	{
-		for (char* s = hbs((CSimpleStringT*)self); ; s++, other++)
+		for (char* s = CSimpleStringT_GetString((CSimpleStringT*)self); ; s++, other++)
 			if (*s != *other || *s == 0)
 				return *s - *other;
 	}
 
-	internal static CStringT* hba(CStringT* self, CStringT* source)
+	internal static CStringT* CStringT_Assign(CStringT* self, CStringT* source)
 	{
 		char* old = *(char**)self;
-		*(char**)self = NewData(hbs((CSimpleStringT*)source), hbz((CSimpleStringT*)source));
+		*(char**)self = NewData(CSimpleStringT_GetString((CSimpleStringT*)source), CSimpleStringT_GetLength((CSimpleStringT*)source));
 		if (old != null)
 			Release(old);
 		return self;
@@ -54,7 +54,7 @@ internal static unsafe class Atl
 	// A block from the string manager: header, then the characters; empty text is the nil string.
 	internal static char* NewData(char* text, int length)
 	{
-		fxs();
+		InitializeStaticStringMgr();
 		if (length == 0)
 			return (char*)(manager + 24);
 		int* header = (int*)Marshal.AllocHGlobal(16 + 2 * length + 2);
@@ -74,7 +74,7 @@ internal static unsafe class Atl
 			Marshal.FreeHGlobal((IntPtr)header);
 	}
 
-	internal static void fxs()
+	internal static void InitializeStaticStringMgr()
 	{
 		lock (sections)
 		{
@@ -89,7 +89,7 @@ internal static unsafe class Atl
 	}
 
 	// A second initialization of a live section fails with ERROR_ALREADY_INITIALIZED.
-	internal static int hfw(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags)
+	internal static int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags)
 	{
 		lock (sections)
 		{
@@ -125,7 +125,7 @@ internal static unsafe class Atl
 
 	internal static uint HeapSize(void* heap, uint flags, void* p) => *(uint*)((byte*)p - 8);
 
-	internal static void euj(int hr) => throw new COMException("AtlThrow", hr);
+	internal static void AtlThrow(int hr) => throw new COMException("AtlThrow", hr);
 
 	internal static void VariantInit(tagVARIANT* variant) => *(ushort*)variant = 0;
 

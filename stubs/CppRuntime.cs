@@ -17,7 +17,7 @@ internal static unsafe class CppRuntime
 
 	// wstring assign(ptr, count). Past the capacity it takes a new buffer by the library's string
 	// rule: the count with its low 3 bits set, or half again the old capacity if that is larger.
-	internal static wstring* dyl(wstring* self, char* ptr, uint count)
+	internal static wstring* WString_Assign(wstring* self, char* ptr, uint count)
 	{
 		uint capacity = *(uint*)((byte*)self + 20);
 		if (count > capacity)
@@ -25,7 +25,7 @@ internal static unsafe class CppRuntime
 			uint grown = Math.Max(count | 7, capacity > 2147483646 - capacity / 2 ? 2147483646 : capacity + capacity / 2);
 			char* buffer = (char*)Allocate((grown + 1) * 2);
 			memmove(buffer, ptr, count * 2);
-			dtl(self);
+			WString_Tidy(self);
 			*(char**)self = buffer;
 			*(uint*)((byte*)self + 20) = grown;
 		}
@@ -35,7 +35,7 @@ internal static unsafe class CppRuntime
 		return self;
 	}
 
-	internal static void dtl(wstring* self)
+	internal static void WString_Tidy(wstring* self)
 	{
 		uint capacity = *(uint*)((byte*)self + 20);
 		if (capacity >= 8)
@@ -44,52 +44,50 @@ internal static unsafe class CppRuntime
 		Module1.WStringSetEnd(self, 0);
 	}
 
-	internal static void dtc(wstring* self, wstring* right)
+	internal static void WString_TakeContents(wstring* self, wstring* right)
 	{
 		memmove(self, right, 24);
 		*(uint*)((byte*)right + 20) = 7;
 		Module1.WStringSetEnd(right, 0);
 	}
 
-	internal static wstring* dra(wstring* self, wstring* right)
+	internal static wstring* WString_CopyConstruct(wstring* self, wstring* right)
 	{
 		*(uint*)((byte*)self + 20) = 7;
-		return dyl(self, Module1.WStringCStr(right), Module1.WStringSize(right));
+		return WString_Assign(self, Module1.WStringCStr(right), Module1.WStringSize(right));
 	}
 
-	internal static void ebo(char* first, char* last) => Zero(first, last);
-	internal static void ebt(sbyte* first, sbyte* last) => Zero(first, last);
-	internal static void esv(TemplateInfo** first, TemplateInfo** last) => Zero(first, last);
-	internal static void eco() => throw new ArgumentOutOfRangeException(null, "invalid string position");
-	internal static void ecy() => eco();
-	internal static void eqi() => throw new ArgumentOutOfRangeException(null, "invalid vector subscript");
-	internal static void eqm() => eqi();
-	internal static void dvx() => throw new OutOfMemoryException("bad_array_new_length");
+	internal static void ZeroRange(char* first, char* last) => Zero(first, last);
+	internal static void ZeroRange(sbyte* first, sbyte* last) => Zero(first, last);
+	internal static void ZeroRange(TemplateInfo** first, TemplateInfo** last) => Zero(first, last);
+	internal static void ThrowInvalidStringPosition() => throw new ArgumentOutOfRangeException(null, "invalid string position");
+	internal static void ThrowInvalidVectorSubscript() => throw new ArgumentOutOfRangeException(null, "invalid vector subscript");
+	internal static void ThrowBadArrayNewLength() => throw new OutOfMemoryException("bad_array_new_length");
 
 	// Big blocks are aligned to 32 bytes, the block's own address kept just before them.
-	internal static void* dvy(uint bytes)
+	internal static void* AllocateAligned(uint bytes)
 	{
 		if (bytes > uint.MaxValue - 35)
-			dvx();
+			ThrowBadArrayNewLength();
 		byte* block = (byte*)Module1.@new(bytes + 35);
 		void** aligned = (void**)((nint)(block + 35) & ~(nint)31);
 		aligned[-1] = block;
 		return aligned;
 	}
 
-	internal static void egy(wstring_vector* self)
+	internal static void WStringVector_Tidy(wstring_vector* self)
 	{
 		for (wstring* s = *(wstring**)self; s < *(wstring**)((byte*)self + 4); s++)
-			dtl(s);
+			WString_Tidy(s);
 		FreeStorage(self);
 	}
 
-	internal static void ehf(wstring_vector* self, wstring* first, uint count)
+	internal static void WStringVector_Assign(wstring_vector* self, wstring* first, uint count)
 	{
 		if (count > Module1.WStringVectorCapacity(self))
 		{
 			uint capacity = Module1.CalculateWStringVectorGrowth(self, count);
-			egy(self);
+			WStringVector_Tidy(self);
 			Module1.BuyWStringVector(self, capacity);
 			*(wstring**)((byte*)self + 4) = Module1.UninitializedCopyWStrings(first, count, *(wstring**)self);
 			return;
@@ -99,35 +97,35 @@ internal static unsafe class CppRuntime
 		for (uint i = 0; i < kept; i++)
 			Module1.AssignWString(mine + i, first + i);
 		for (uint i = count; i < size; i++)
-			dtl(mine + i);
+			WString_Tidy(mine + i);
 		*(wstring**)((byte*)self + 4) = Module1.UninitializedCopyWStrings(first + kept, count - kept, mine + kept);
 	}
 
-	internal static wstring* ehz(wstring_vector* self, wstring* where, wstring* value)
+	internal static wstring* WStringVector_EmplaceReallocate(wstring_vector* self, wstring* where, wstring* value)
 	{
 		uint capacity = Module1.CalculateWStringVectorGrowth(self, Module1.WStringVectorSize(self) + 1);
 		byte* storage = (byte*)Module1.AllocateWStrings((wstring_allocator*)self, capacity);
 		uint at = (uint)((byte*)where - *(byte**)self);
-		dra((wstring*)(storage + at), value);
+		WString_CopyConstruct((wstring*)(storage + at), value);
 		return (wstring*)Rebuy(self, storage, capacity * 24, at, 24);
 	}
 
-	internal static void erb(template_list* self, TemplateInfo** value)
+	internal static void TemplateList_EmplaceBack(template_list* self, TemplateInfo** value)
 	{
 		uint capacity = Count(self) < Count(self, 8) ? 0 : Module1.TemplateListCalculateGrowth(self, Count(self) + 1);
 		Push(self, *value, capacity, capacity == 0 ? null : Module1.TemplateAllocate((template_allocator*)self, capacity));
 	}
 
-	internal static void eri(src_file_list* self, SrcFileInfo** value)
+	internal static void SrcFileList_EmplaceBack(src_file_list* self, SrcFileInfo** value)
 	{
 		uint capacity = Count(self) < Count(self, 8) ? 0 : Module1.SrcFileListCalculateGrowth(self, Count(self) + 1);
 		Push(self, *value, capacity, capacity == 0 ? null : Module1.SrcFileAllocate((src_file_allocator*)self, capacity));
 	}
 
-	internal static void eqj(template_list* self) => FreeStorage(self);
-	internal static void eqn(src_file_list* self) => FreeStorage(self);
+	internal static void TemplateList_Tidy(template_list* self) => FreeStorage(self);
+	internal static void SrcFileList_Tidy(src_file_list* self) => FreeStorage(self);
 
-	internal static void err(template_list* self, uint newSize, _Value_init_tag* tag)
+	internal static void TemplateList_Resize(template_list* self, uint newSize, _Value_init_tag* tag)
 	{
 		uint size = Count(self), capacity = Module1.TemplateListCalculateGrowth(self, newSize);
 		TemplateInfo** storage = Module1.TemplateAllocate((template_allocator*)self, capacity);
@@ -136,7 +134,7 @@ internal static unsafe class CppRuntime
 	}
 
 	// Frees every node and the head; the tree is left with no head and size 0.
-	internal static void gbn(tree_val* self, tree_node_allocator* allocator)
+	internal static void TreeVal_EraseHead(tree_val* self, tree_node_allocator* allocator)
 	{
 		tree_node* head = *(tree_node**)self;
 		if (head == null)
@@ -148,7 +146,7 @@ internal static unsafe class CppRuntime
 	}
 
 	// The module's global tree: its 8 bytes live as long as the process; constructed on first need,
-	// destroyed by gcr at exit.
+	// destroyed by DestroyGlobalTree at exit.
 	internal static global_tree* GlobalTree
 	{
 		get
@@ -159,14 +157,14 @@ internal static unsafe class CppRuntime
 		}
 	}
 
-	internal static void gcr()
+	internal static void DestroyGlobalTree()
 	{
 		if (tree != null)
 			Module1.DestroyTree(tree);
 	}
 
 	// ATL's class factories: this program registers none, so there is nothing to release.
-	internal static void fxk()
+	internal static void ReleaseClassFactories()
 	{
 	}
 
@@ -175,7 +173,7 @@ internal static unsafe class CppRuntime
 	// text, +60 state flags: 1 text allocated, 2 constant (no put area), 4 no get area, 8 append
 	// and 16 at end (writing starts at the end of the text). The text starts at the get area's
 	// start, or at the put area's where there is no get area.
-	internal static void dyg(wstringbuf* self)
+	internal static void WStringBuf_Tidy(wstringbuf* self)
 	{
 		char** p = (char**)self;
 		char* start = p[1] != null ? p[1] : p[4];
@@ -186,7 +184,7 @@ internal static unsafe class CppRuntime
 		*(int*)((byte*)self + 60) &= ~1;
 	}
 
-	internal static void eqq(wstringbuf* self, char* text, uint count, int state)
+	internal static void WStringBuf_Init(wstringbuf* self, char* text, uint count, int state)
 	{
 		char** p = (char**)self;
 		*(int*)((byte*)self + 60) = state;
@@ -245,7 +243,7 @@ internal static unsafe class CppRuntime
 		return token;
 	}
 
-	internal static char* hju(char* text, char* sub)
+	internal static char* wcsstr(char* text, char* sub)
 	{
 		for (; ; text++)
 		{
@@ -302,8 +300,8 @@ internal static unsafe class CppRuntime
 		*(long*)self = 0;
 	}
 
-	// The library's allocation rule: blocks of 4096 bytes and up go through dvy.
-	private static void* Allocate(uint bytes) => bytes >= 4096 ? dvy(bytes) : Module1.@new(bytes);
+	// The library's allocation rule: blocks of 4096 bytes and up go through AllocateAligned.
+	private static void* Allocate(uint bytes) => bytes >= 4096 ? AllocateAligned(bytes) : Module1.@new(bytes);
 	private static void Deallocate(void* p, uint bytes) => Module1.delete(bytes >= 4096 ? ((void**)p)[-1] : p, bytes);
 
 	private static void Zero(void* first, void* last)

@@ -13,15 +13,15 @@ internal static unsafe class DuiLibHost
 	internal static int Dpi = 96;
 	internal static uint ModalResult = 2;
 
-	private static User32.Window WindowOf(CWindowWnd* self) => Handles.Get<User32.Window>((int)hag(self));
+	private static User32.Window WindowOf(CWindowWnd* self) => Handles.Get<User32.Window>((int)CWindowWnd_GetHWND(self));
 
-	internal static HWND__* hag(CWindowWnd* self) => *(HWND__**)((byte*)self + 4);
-	internal static void haa(CPaintManagerUI* self, int dpi) => *(int*)self = dpi;
-	internal static void haa(int paintManager, int dpi) => haa((CPaintManagerUI*)paintManager, dpi);
-	internal static int gzz() => Dpi;
+	internal static HWND__* CWindowWnd_GetHWND(CWindowWnd* self) => *(HWND__**)((byte*)self + 4);
+	internal static void CPaintManagerUI_SetDPI(CPaintManagerUI* self, int dpi) => *(int*)self = dpi;
+	internal static void CPaintManagerUI_SetDPI(int paintManager, int dpi) => CPaintManagerUI_SetDPI((CPaintManagerUI*)paintManager, dpi);
+	internal static int CPaintManagerUI_GetDPI() => Dpi;
 
 	// CenterWindow: on the parent's rect, or on a 1920x1080 screen without a parent.
-	internal static void gzy(CWindowWnd* self)
+	internal static void CWindowWnd_CenterWindow(CWindowWnd* self)
 	{
 		User32.Window window = WindowOf(self);
 		if (window == null)
@@ -33,7 +33,7 @@ internal static unsafe class DuiLibHost
 	}
 
 	// ShowModal: shows the window and answers the result it was closed with (-1 for no window).
-	internal static uint gzx(CWindowWnd* self)
+	internal static uint CWindowWnd_ShowModal(CWindowWnd* self)
 	{
 		User32.Window window = WindowOf(self);
 		if (window == null)
@@ -50,14 +50,14 @@ internal static unsafe class DuiLibHost
 		return (HWND__*)hWnd;
 	}
 
-	internal static int hbp(WindowImplBase* self, uint msg, uint wParam, int lParam, int* handled)
+	internal static int WindowImplBase_OnCreate(WindowImplBase* self, uint msg, uint wParam, int lParam, int* handled)
 	{
 		*handled = 1;
 		return 0;
 	}
 
-	internal static void haq(CControlUI* self, uint color) => *(uint*)((byte*)self + 4) = color;
-	internal static void hap(CButtonUI* self, uint color) => *(uint*)((byte*)self + 8) = color;
-	internal static void hao(CButtonUI* self, uint color) => *(uint*)((byte*)self + 12) = color;
-	internal static void hgh(CDelegateBase* self) => *(long*)self = 0;
+	internal static void CControlUI_SetBkColor(CControlUI* self, uint color) => *(uint*)((byte*)self + 4) = color;
+	internal static void CButtonUI_SetHotBkColor(CButtonUI* self, uint color) => *(uint*)((byte*)self + 8) = color;
+	internal static void CButtonUI_SetPushedBkColor(CButtonUI* self, uint color) => *(uint*)((byte*)self + 12) = color;
+	internal static void CDelegateBase_Destruct(CDelegateBase* self) => *(long*)self = 0;
 }

@@ -11,7 +11,7 @@ internal static unsafe class MarkupHost
 	private static readonly Dictionary<IntPtr, List<string>> documents = new Dictionary<IntPtr, List<string>>();
 
 	// Sets the data of the element at that position to the number's text.
-	internal static bool fck(CXMarkup* self, int position, int value)
+	internal static bool CXMarkup_SetData(CXMarkup* self, int position, int value)
 	{
 		lock (documents)
 		{

@@ -49,7 +49,7 @@ internal static unsafe class Mfc
 
 	// CWnd::Default: the default processing of the message being handled (there is none outside
 	// the modal loop): SC_CLOSE posts WM_CLOSE, and WM_CLOSE ends the modal dialog.
-	internal static int hcn(CWnd* self)
+	internal static int CWnd_Default(CWnd* self)
 	{
 		if (current.message == 0x112u && (current.wParam & 0xFFF0u) == 0xF060u)
 			PostMessageW((HWND__*)current.hwnd, 0x10u, 0u, 0);
@@ -58,8 +58,8 @@ internal static unsafe class Mfc
 		return 0;
 	}
 
-	internal static int hcu(CWnd* self, tagMSG* msg) => 0;
-	internal static int hhm(CDialog* self, tagMSG* msg) => 0;
+	internal static int CWnd_PreTranslateMessage(CWnd* self, tagMSG* msg) => 0;
+	internal static int CDialog_PreTranslateMessage(CDialog* self, tagMSG* msg) => 0;
 
 	// The map of the MFC classes the program's classes derive from (CWnd, CDialog, CWinApp): their
 	// own handlers are outside, so it is empty, and it is the root (no base map).
@@ -91,7 +91,7 @@ internal static unsafe class Mfc
 	internal static int RunModalLoop(CWnd* dialog, AFX_MSGMAP* map)
 	{
 		int hWnd = *(int*)((byte*)dialog + 32);
-		hhr(dialog, 5);
+		CWnd_ShowWindow(dialog, 5);
 		SetActiveWindow((HWND__*)hWnd);
 		tagMSG msg;
 		for (modalWindow = hWnd; modalWindow == hWnd && GetMessageW(&msg, null, 0u, 0u) != 0;)
@@ -116,7 +116,7 @@ internal static unsafe class Mfc
 		current = msg;
 		AFX_MSGMAP_ENTRY* entry = FindMessageEntry(map, msg.message, code, id);
 		if (entry == null)
-			hcn(self);
+			CWnd_Default(self);
 		else
 			Call(self, (AfxSig)entry->nSig, entry->pfn, msg.wParam, msg.lParam);
 		current = previous;
@@ -134,17 +134,17 @@ internal static unsafe class Mfc
 			case AfxSig.Int: ((delegate*<CWnd*, int>)pfn)(self); break;
 			case AfxSig.Icon: ((delegate*<CWnd*, HICON__*>)pfn)(self); break;
 			case AfxSig.WParamLParam: ((delegate*<CWnd*, uint, int, int>)pfn)(self, wParam, lParam); break;
-			case AfxSig.Dc: ((delegate*<CWnd*, CDC*, int>)pfn)(self, hcj((HDC__*)wParam)); break;
+			case AfxSig.Dc: ((delegate*<CWnd*, CDC*, int>)pfn)(self, CDC_FromHandle((HDC__*)wParam)); break;
 			case AfxSig.SysCommand: ((delegate*<CWnd*, uint, int, void>)pfn)(self, wParam, lParam); break;
 			case AfxSig.MinMaxInfo: ((delegate*<CWnd*, tagMINMAXINFO*, void>)pfn)(self, (tagMINMAXINFO*)lParam); break;
 			case AfxSig.Notify: ((delegate*<CWnd*, tagNMHDR*, int*, void>)pfn)(self, (tagNMHDR*)lParam, &result); break;
-			case AfxSig.CtlColor: ((delegate*<CWnd*, CDC*, CWnd*, uint, HBRUSH__*>)pfn)(self, hcj((HDC__*)wParam), hdx((HWND__*)low), high); break;
+			case AfxSig.CtlColor: ((delegate*<CWnd*, CDC*, CWnd*, uint, HBRUSH__*>)pfn)(self, CDC_FromHandle((HDC__*)wParam), CWnd_FromHandle((HWND__*)low), high); break;
 			case AfxSig.DrawItem: ((delegate*<CWnd*, int, tagDRAWITEMSTRUCT*, void>)pfn)(self, (int)wParam, (tagDRAWITEMSTRUCT*)lParam); break;
 			case AfxSig.FlagsPoint: ((delegate*<CWnd*, uint, CPoint, void>)pfn)(self, wParam, new CPoint { x = (short)low, y = (short)high }); break;
 			case AfxSig.Size: ((delegate*<CWnd*, uint, int, int, void>)pfn)(self, wParam, (int)low, (int)high); break;
 			case AfxSig.Char: ((delegate*<CWnd*, uint, uint, uint, void>)pfn)(self, wParam, low, high); break;
 			case AfxSig.Create: ((delegate*<CWnd*, tagCREATESTRUCTW*, int>)pfn)(self, (tagCREATESTRUCTW*)lParam); break;
-			case AfxSig.SetCursor: ((delegate*<CWnd*, CWnd*, uint, uint, int>)pfn)(self, hdx((HWND__*)wParam), low, high); break;
+			case AfxSig.SetCursor: ((delegate*<CWnd*, CWnd*, uint, uint, int>)pfn)(self, CWnd_FromHandle((HWND__*)wParam), low, high); break;
 		}
 	}
 
@@ -171,13 +171,13 @@ internal static unsafe class Mfc
 			wrappers[handle] = (IntPtr)wrapper;
 	}
 
-	internal static CWnd* hdx(HWND__* hWnd)
+	internal static CWnd* CWnd_FromHandle(HWND__* hWnd)
 	{
 		User32.Window window = Handles.Get<User32.Window>((int)hWnd);
 		return window == null ? null : window.Object != IntPtr.Zero ? (CWnd*)window.Object : (CWnd*)Wrapper((int)hWnd, 128, 32);
 	}
 
-	internal static CDC* hcj(HDC__* hdc)
+	internal static CDC* CDC_FromHandle(HDC__* hdc)
 	{
 		CDC* dc = (CDC*)Wrapper((int)hdc, 16, 4);
 		if (dc != null)
@@ -185,10 +185,10 @@ internal static unsafe class Mfc
 		return dc;
 	}
 
-	internal static CGdiObject* heo(void* handle) => (CGdiObject*)Wrapper((int)handle, 8, 4);
-	internal static CMenu* hgf(HMENU__* menu) => (CMenu*)Wrapper((int)menu, 8, 4);
+	internal static CGdiObject* CGdiObject_FromHandle(void* handle) => (CGdiObject*)Wrapper((int)handle, 8, 4);
+	internal static CMenu* CMenu_FromHandle(HMENU__* menu) => (CMenu*)Wrapper((int)menu, 8, 4);
 
-	internal static int hce(CGdiObject* self, void* handle)
+	internal static int CGdiObject_Attach(CGdiObject* self, void* handle)
 	{
 		if (handle == null)
 			return 0;
@@ -197,7 +197,7 @@ internal static unsafe class Mfc
 		return 1;
 	}
 
-	internal static int hch(CDC* self, HDC__* hdc)
+	internal static int CDC_Attach(CDC* self, HDC__* hdc)
 	{
 		if (hdc == null)
 			return 0;
@@ -207,7 +207,7 @@ internal static unsafe class Mfc
 		return 1;
 	}
 
-	internal static int hhl(CMenu* self, HMENU__* menu)
+	internal static int CMenu_Attach(CMenu* self, HMENU__* menu)
 	{
 		if (menu == null)
 			return 0;
@@ -216,7 +216,7 @@ internal static unsafe class Mfc
 		return 1;
 	}
 
-	internal static int hcv(CGdiObject* self)
+	internal static int CGdiObject_DeleteObject(CGdiObject* self)
 	{
 		int handle = *(int*)((byte*)self + 4);
 		if (handle == 0)
@@ -227,22 +227,22 @@ internal static unsafe class Mfc
 		return Handles.Get<User32.GdiObject>(handle) != null && Handles.Remove(handle) ? 1 : 0;
 	}
 
-	internal static CGdiObject* hcg(int hdc, void* handle) => heo((void*)User32.SelectObject(hdc, (int)handle));
+	internal static CGdiObject* CDC_SelectGdiObject(int hdc, void* handle) => CGdiObject_FromHandle((void*)User32.SelectObject(hdc, (int)handle));
 
-	internal static int heg(CWnd* self) => WindowOf(self)?.Text.Length ?? 0;
-	internal static int hcc(CWnd* self) => WindowOf(self)?.Enabled == true ? 1 : 0;
+	internal static int CWnd_GetWindowTextLength(CWnd* self) => WindowOf(self)?.Text.Length ?? 0;
+	internal static int CWnd_IsWindowEnabled(CWnd* self) => WindowOf(self)?.Enabled == true ? 1 : 0;
 
-	internal static void hcb(CWnd* self, int enable)
+	internal static void CWnd_EnableToolTips(CWnd* self, int enable)
 	{
 		User32.Window window = WindowOf(self);
 		if (window != null)
 			window.ToolTipsEnabled = enable != 0;
 	}
 
-	internal static int het(CWnd* self) => hcn(self);
-	internal static void hhd(CWnd* self) => hcn(self);
+	internal static int CWnd_OnDestroy(CWnd* self) => CWnd_Default(self);
+	internal static void CDialog_OnDestroy(CWnd* self) => CWnd_Default(self);
 
-	internal static void hes(CWnd* self)
+	internal static void CWnd_PostNcDestroy(CWnd* self)
 	{
 		User32.Window window = WindowOf(self);
 		if (window != null && window.Object == (IntPtr)self)
@@ -252,7 +252,7 @@ internal static unsafe class Mfc
 
 	// The default brush for a control colour: the window colour (5) for edits and list boxes,
 	// the dialog face (15) for the rest.
-	internal static HBRUSH__* hhf(CWnd* self, CDC* dc, CWnd* control, uint ctlColor)
+	internal static HBRUSH__* CWnd_OnCtlColor(CWnd* self, CDC* dc, CWnd* control, uint ctlColor)
 	{
 		int color = ctlColor == 1 || ctlColor == 2 ? 5 : 15;
 		lock (brushes)
@@ -266,9 +266,9 @@ internal static unsafe class Mfc
 		}
 	}
 
-	internal static int hhe(CWnd* self) => WindowOf(self)?.Id ?? 0;
+	internal static int CWnd_GetDlgCtrlID(CWnd* self) => WindowOf(self)?.Id ?? 0;
 
-	internal static int hhr(CWnd* self, int show)
+	internal static int CWnd_ShowWindow(CWnd* self, int show)
 	{
 		User32.Window window = WindowOf(self);
 		if (window == null)
@@ -278,14 +278,14 @@ internal static unsafe class Mfc
 		return wasVisible ? 1 : 0;
 	}
 
-	internal static void hhw(CWinApp* self)
+	internal static void CWinApp_Destruct(CWinApp* self)
 	{
 		byte* state = (byte*)AfxGetModuleState();
 		if (*(CWinApp**)(state + 4) == self)
 			*(CWinApp**)(state + 4) = null;
 	}
 
-	internal static int glo(CTabCtrl* self, uint mask, int item, char* text, int image, int param)
+	internal static int CTabCtrl_InsertItem(CTabCtrl* self, uint mask, int item, char* text, int image, int param)
 	{
 		// TCITEMW: mask, state, state mask, text, text size, image, lParam.
 		int* tcItem = stackalloc int[] { (int)mask, 0, 0, (int)text, 0, image, param };
@@ -303,7 +303,7 @@ internal static unsafe class Mfc
 	}
 
 	// There are no dialog templates: the dialog's window is made here, with the template id as its id.
-	internal static int ejj(CDialog* self, ushort templateId, CWnd* parent) =>
+	internal static int CDialog_Create(CDialog* self, ushort templateId, CWnd* parent) =>
 		Bind(self, User32.CreateWindowExW(0, "#32770", "", 0, 0, 0, 400, 300, parent == null ? 0 : *(int*)((byte*)parent + 32), templateId));
 
 	// Binds the dialog's child with that id to the control object, making the child if there is none.
@@ -319,13 +319,13 @@ internal static unsafe class Mfc
 	}
 
 	// The dialog's OPENFILENAMEW lies after the CDialog part, at +168.
-	internal static void* hde(CFileDialog* self) => (byte*)self + 168;
+	internal static void* CFileDialog_GetOFN(CFileDialog* self) => (byte*)self + 168;
 
 	// CToolTipCtrl::Create: the tooltip's window, owned by the parent.
 	internal static int ToolTipCtrl_Create(CToolTipCtrl* self, CWnd* parent, uint style) =>
 		Bind(self, User32.CreateWindowExW(0, "tooltips_class32", "", style, 0, 0, 0, 0, *(int*)((byte*)parent + 32), 0));
 
-	internal static int hfu(CToolTipCtrl* self, CWnd* window, uint toolId)
+	internal static int CToolTipCtrl_DelTool(CToolTipCtrl* self, CWnd* window, uint toolId)
 	{
 		// TOOLINFOW: size, flags, window, id, rect, instance, text, lParam.
 		int* toolInfo = stackalloc int[12];

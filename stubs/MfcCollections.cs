@@ -48,7 +48,7 @@ internal static unsafe class MfcCollections
 		f[2] = newSize;
 	}
 
-	internal static void hew(CStringArray* array, int index, char* text)
+	internal static void CStringArray_SetAtGrow(CStringArray* array, int index, char* text)
 	{
 		if (index < 0)
 			AfxThrowInvalidArgException();
@@ -59,9 +59,9 @@ internal static unsafe class MfcCollections
 		*slot = Atl.NewData(text, new string(text).Length);
 	}
 
-	internal static void hfa(CStringArray* array, int newSize, int growBy) => SetSize(array, newSize, growBy, 4, true);
-	internal static void hfd(CByteArray* array, int newSize, int growBy) => SetSize(array, newSize, growBy, 1, false);
-	internal static void hfi(CDWordArray* array, int newSize, int growBy) => SetSize(array, newSize, growBy, 4, false);
+	internal static void CStringArray_SetSize(CStringArray* array, int newSize, int growBy) => SetSize(array, newSize, growBy, 4, true);
+	internal static void CByteArray_SetSize(CByteArray* array, int newSize, int growBy) => SetSize(array, newSize, growBy, 1, false);
+	internal static void CDWordArray_SetSize(CDWordArray* array, int newSize, int growBy) => SetSize(array, newSize, growBy, 4, false);
 
 	// The archive's 40 bytes: buffer +0, capacity +4, read position +8, length written +12, mode +24
 	// (bit 0 = loading). A storing archive appends; a loading one reads from its position to the length.
@@ -73,7 +73,7 @@ internal static unsafe class MfcCollections
 			f[i] = 0;
 		if (stored != null)
 		{
-			hfl((CArchive*)f, (void*)((int*)stored)[0], (uint)((int*)stored)[3]);
+			CArchive_Write((CArchive*)f, (void*)((int*)stored)[0], (uint)((int*)stored)[3]);
 			f[6] = 1;
 		}
 		return (CArchive*)f;
@@ -85,7 +85,7 @@ internal static unsafe class MfcCollections
 		Marshal.FreeHGlobal((IntPtr)ar);
 	}
 
-	internal static uint hez(CArchive* ar, void* buffer, uint count)
+	internal static uint CArchive_Read(CArchive* ar, void* buffer, uint count)
 	{
 		int* f = (int*)ar;
 		if ((f[6] & 1) == 0)
@@ -96,7 +96,7 @@ internal static unsafe class MfcCollections
 		return (uint)n;
 	}
 
-	internal static void hfl(CArchive* ar, void* buffer, uint count)
+	internal static void CArchive_Write(CArchive* ar, void* buffer, uint count)
 	{
 		int* f = (int*)ar;
 		int length = f[3] + (int)count;
@@ -115,40 +115,40 @@ internal static unsafe class MfcCollections
 		f[3] = length;
 	}
 
-	internal static CArchive* ftm(CArchive* ar, int* value)
+	internal static CArchive* CArchive_ReadInt(CArchive* ar, int* value)
 	{
-		if (hez(ar, value, 4) != 4)
+		if (CArchive_Read(ar, value, 4) != 4)
 			AfxThrowArchiveException(3, null);
 		return ar;
 	}
 
-	internal static CArchive* ftu(CArchive* ar, int value)
+	internal static CArchive* CArchive_WriteInt(CArchive* ar, int value)
 	{
-		hfl(ar, &value, 4);
+		CArchive_Write(ar, &value, 4);
 		return ar;
 	}
 
 	// Objects: the first word (MFC's vtable pointer) holds the object's CRuntimeClass*; the archive
 	// keeps that pointer (0 for no object). CObject::Serialize writes nothing, so no data follows.
-	internal static CObject* hex(CArchive* ar, CRuntimeClass* requested)
+	internal static CObject* CArchive_ReadObject(CArchive* ar, CRuntimeClass* requested)
 	{
 		CRuntimeClass* type;
-		ftm(ar, (int*)&type);
+		CArchive_ReadInt(ar, (int*)&type);
 		if (type == null)
 			return null;
-		if (requested != null && hev(type, requested) == 0)
+		if (requested != null && CRuntimeClass_IsDerivedFrom(type, requested) == 0)
 			AfxThrowArchiveException(6, null);
 		CObject* obj = ((delegate*<CObject*>)type->m_pfnCreateObject)();
 		*(CRuntimeClass**)obj = type;
 		return obj;
 	}
 
-	internal static void hfm(CArchive* ar, CObject* obj) => ftu(ar, obj == null ? 0 : *(int*)obj);
+	internal static void CArchive_WriteObject(CArchive* ar, CObject* obj) => CArchive_WriteInt(ar, obj == null ? 0 : *(int*)obj);
 
 	internal static void AfxThrowArchiveException(int cause, char* archiveName) => throw new ArchiveException(cause, new string(archiveName));
 	internal static void AfxThrowInvalidArgException() => throw new ArgumentException("invalid argument");
 
-	internal static int hev(CRuntimeClass* self, CRuntimeClass* baseClass)
+	internal static int CRuntimeClass_IsDerivedFrom(CRuntimeClass* self, CRuntimeClass* baseClass)
 	{
 		for (CRuntimeClass* c = self; c != null; c = c->m_pBaseClass)
 			if (c == baseClass)

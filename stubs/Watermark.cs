@@ -14,7 +14,7 @@ internal static unsafe class WatermarkEngine
 		return 0;
 	}
 
-	internal static void gnu(CStarPdfWatermarkDlg* dialog)
+	internal static void ProcessWatermark(CStarPdfWatermarkDlg* dialog)
 	{
 		DoWatermark(dialog, 0, 0, 0);
 		CloseHandle((uint)CreateThread(null, 0, &Module1.DelayedPostProc, dialog, 0, null));

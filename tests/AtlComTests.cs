@@ -155,10 +155,10 @@ public unsafe class AtlComTests
 		using var n = new Native();
 		var s = (CStringT*)n.Zeroed(20);
 		InitializeStringMgr();
-		char* nil = hbs((CSimpleStringT*)MakeCString(s, ""));
+		char* nil = CSimpleStringT_GetString((CSimpleStringT*)MakeCString(s, ""));
 		CAtlStringMgrStaticInitializer_Construct((ATL.ATLImplementationDetails.CAtlStringMgrStaticInitializer*)n.Zeroed(4));
 		// The set-up happens once: empty strings share its nil string.
-		Assert.True(hbs((CSimpleStringT*)MakeCString(s + 1, "")) == nil);
+		Assert.True(CSimpleStringT_GetString((CSimpleStringT*)MakeCString(s + 1, "")) == nil);
 		Assert.Equal(2, ((int*)nil)[-1]);
 		Assert.True(StringEquals(s, s + 1));
 		MakeCString(s + 2, "abc");
@@ -173,8 +173,8 @@ public unsafe class AtlComTests
 		SetTitle(dlg, s + 3);
 		var title = (CStringT*)((byte*)dlg + 12);
 		ReleaseCString(s + 3);
-		Assert.Equal("ab", new string(hbs((CSimpleStringT*)title)));
-		Assert.Equal(2, hbz((CSimpleStringT*)title));
+		Assert.Equal("ab", new string(CSimpleStringT_GetString((CSimpleStringT*)title)));
+		Assert.Equal(2, CSimpleStringT_GetLength((CSimpleStringT*)title));
 		for (int i = 2; i < 5; i++)
 			if (i != 3)
 				ReleaseCString(s + i);

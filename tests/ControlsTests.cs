@@ -190,19 +190,19 @@ public unsafe class ControlsTests
 	[Fact]
 	public void RegistryClassCreatesAndRefusesUnrelatedClasses()
 	{
-		CRuntimeClass* c = GetRegistryClass(), saved = cpk;
+		CRuntimeClass* c = GetRegistryClass(), saved = RegistryClassInUse;
 		Assert.Equal(("CARRegistry", 40), (new string(c->m_lpszClassName), c->m_nObjectSize));
 		var r = ((delegate*<CObject*>)c->m_pfnCreateObject)();
 		Assert.NotEqual(0, F(r, 16));
 		delete(r);
 		var derived = new CRuntimeClass { m_pBaseClass = c };
 		Assert.Equal(1, SetRuntimeClassIfDerived(&derived));
-		Assert.True(cpk == &derived);
+		Assert.True(RegistryClassInUse == &derived);
 		Assert.Equal(0, SetRuntimeClassIfDerived(GetEditWithButtonClass()));
-		Assert.True(cpk == &derived);
+		Assert.True(RegistryClassInUse == &derived);
 		Assert.Equal(1, SetRuntimeClassIfDerived(null));
-		Assert.True(cpk == null);
-		cpk = saved;
+		Assert.True(RegistryClassInUse == null);
+		RegistryClassInUse = saved;
 	}
 
 	[Fact]

@@ -43,7 +43,7 @@ public unsafe class FilesSystemTests : IDisposable
 		FileTimeSpanCopy((CFileTimeSpan*)&to, (CFileTimeSpan*)&from);
 		Assert.Equal(from, to);
 		var dialog = (CFileDialog*)n.Zeroed(256);
-		*(char**)((byte*)Mfc.hde(dialog) + 28) = b;
+		*(char**)((byte*)Mfc.CFileDialog_GetOFN(dialog) + 28) = b;
 		Assert.True(FileDialogGetStartPosition(dialog) == b);
 	}
 

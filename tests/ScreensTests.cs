@@ -34,7 +34,7 @@ public unsafe class ScreensTests : IDisposable
 		g_CpImgEditTempDlg = null;
 		g_nImageLocationVal = g_nImageTransparencyVal = bdd = 0;
 		g_bNT = false;
-		bay = 0;
+		g_nLastRefreshTime = 0;
 		DuiLibHost.Dpi = 96;
 		n.Dispose();
 	}
@@ -50,7 +50,7 @@ public unsafe class ScreensTests : IDisposable
 		ResetEditTemplateTick();
 		ThrottleEditTemplateRefresh(ui);
 		Assert.Equal(0, W(h).Invalidations);
-		bay -= 501;
+		g_nLastRefreshTime -= 501;
 		ThrottleEditTemplateRefresh(ui);
 		ThrottleEditTemplateRefresh(ui);
 		Assert.Equal(1, W(h).Invalidations);
@@ -200,7 +200,7 @@ public unsafe class ScreensTests : IDisposable
 		Assert.NotEqual((int)CustomMsgBoxDlg_OnCtlColor(box, null, (CWnd*)box, 1), (int)CustomMsgBoxDlg_OnCtlColor(box, null, (CWnd*)box, 4));
 		var font = (CGdiObject*)((byte*)box + 680);
 		var lf = new tagLOGFONTW { lfHeight = 12 };
-		Mfc.hce(font, User32.CreateFontIndirectW(&lf));
+		Mfc.CGdiObject_Attach(font, User32.CreateFontIndirectW(&lf));
 		int f = H(font, 4);
 		CustomMsgBoxDlg_OnDestroy(box);
 		Assert.Equal((0, 0), (H(font, 4), User32.GetObjectW(f, 0, null)));
