@@ -124,11 +124,11 @@ internal partial class Module1
 	internal unsafe static ATL.CNilStringData* CNilStringData_Construct(ATL.CNilStringData* self)
 	{
 		*(int*)self = 0;
-		*(int*)(int)(checked((nint)self) + 12L) = 2;
-		*(int*)(int)(checked((nint)self) + 4L) = 0;
-		*(int*)(int)(checked((nint)self) + 8L) = 0;
-		*(short*)(int)(checked((nint)self) + 16L) = 0;
-		*(short*)(int)(checked((nint)self) + 18L) = 0;
+		*(int*)((nint)self + 12) = 2;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
+		*(short*)((nint)self + 16) = 0;
+		*(short*)((nint)self + 18) = 0;
 		return self;
 	}
 
@@ -180,14 +180,14 @@ internal partial class Module1
 			RegCloseKey(*(HKEY__**)self);
 		}
 		HKEY__* result = *(HKEY__**)key;
-		uint options = (uint)(*(int*)(checked((nint)key) + 4L));
-		ATL.CAtlTransactionManager* value = *(ATL.CAtlTransactionManager**)(checked((nint)key) + 8L);
+		uint options = (uint)(*(int*)((nint)key + 4));
+		ATL.CAtlTransactionManager* value = *(ATL.CAtlTransactionManager**)((nint)key + 8);
 		*(HKEY__**)key = null;
-		*(int*)(checked((nint)key) + 4L) = 0;
-		*(int*)(checked((nint)key) + 8L) = 0;
+		*(int*)((nint)key + 4) = 0;
+		*(int*)((nint)key + 8) = 0;
 		*(HKEY__**)self = result;
-		*(int*)(checked((nint)self) + 4L) = (int)options;
-		*(ATL.CAtlTransactionManager**)(checked((nint)self) + 8L) = value;
+		*(int*)((nint)self + 4) = (int)options;
+		*(ATL.CAtlTransactionManager**)((nint)self + 8) = value;
 		return self;
 	}
 
@@ -199,16 +199,16 @@ internal partial class Module1
 	{
 		HKEY__* result = *(HKEY__**)self;
 		*(int*)self = 0;
-		*(int*)(checked((nint)self) + 4L) = 0;
-		*(int*)(checked((nint)self) + 8L) = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
 		return result;
 	}
 
 	internal unsafe static void CRegKey_Attach(ATL.CRegKey* self, HKEY__* hKey)
 	{
 		*(HKEY__**)self = hKey;
-		*(int*)(checked((nint)self) + 4L) = 0;
-		*(int*)(checked((nint)self) + 8L) = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
 	}
 
 	/// <summary>
@@ -228,8 +228,8 @@ internal partial class Module1
 			return -2147024809;
 		}
 
-		*(int*)(checked((nint)pWinModule) + 28L) = 0;
-		return CComCriticalSection_Init((ATL.CComCriticalSection*)(checked((nint)pWinModule) + 4L));
+		*(int*)((nint)pWinModule + 28) = 0;
+		return CComCriticalSection_Init((ATL.CComCriticalSection*)((nint)pWinModule + 4));
 	}
 
 	internal unsafe static ATL.IAtlStringMgr* CAtlStringMgr_GetInterface(ATL.CAtlStringMgr* self)
@@ -255,27 +255,27 @@ internal partial class Module1
 
 	internal unsafe static uint CMenu_CheckMenuItem(CMenu* self, uint nIDCheckItem, uint nCheck)
 	{
-		return CheckMenuItem(*(HMENU__**)((nint)self + 4), nIDCheckItem, nCheck);
+		return CheckMenuItem(*(HMENU__**)((nint)self + MenuHandleOffset), nIDCheckItem, nCheck);
 	}
 
 	internal unsafe static int CMenu_GetMenuItemCount(CMenu* self)
 	{
-		return GetMenuItemCount(*(HMENU__**)((nint)self + 4));
+		return GetMenuItemCount(*(HMENU__**)((nint)self + MenuHandleOffset));
 	}
 
 	internal unsafe static uint CMenu_GetMenuItemID(CMenu* self, int nPos)
 	{
-		return GetMenuItemID(*(HMENU__**)((nint)self + 4), nPos);
+		return GetMenuItemID(*(HMENU__**)((nint)self + MenuHandleOffset), nPos);
 	}
 
 	internal unsafe static CMenu* CMenu_GetSubMenu(CMenu* self, int nPos)
 	{
-		return CMenu_FromHandle(GetSubMenu(*(HMENU__**)((nint)self + 4), nPos));
+		return CMenu_FromHandle(GetSubMenu(*(HMENU__**)((nint)self + MenuHandleOffset), nPos));
 	}
 
 	internal unsafe static int CMenu_ModifyMenu(CMenu* self, uint nPosition, uint nFlags, uint nIDNewItem, char* lpszNewItem)
 	{
-		return ModifyMenuW(*(HMENU__**)((nint)self + 4), nPosition, nFlags, nIDNewItem, lpszNewItem);
+		return ModifyMenuW(*(HMENU__**)((nint)self + MenuHandleOffset), nPosition, nFlags, nIDNewItem, lpszNewItem);
 	}
 
 	internal unsafe static void ExceptionPtr_Destroy(std.exception_ptr* self)
@@ -293,7 +293,7 @@ internal partial class Module1
 	[SpecialName]
 	internal unsafe static std._Iterator_base12* IteratorBase_Construct(std._Iterator_base12* self, std._Iterator_base12* _Right)
 	{
-		*(int*)(checked((nint)self) + 4L) = 0;
+		*(int*)((nint)self + 4) = 0;
 		*(std._Container_proxy**)self = _Right->_Myproxy;
 		return self;
 	}
@@ -308,7 +308,7 @@ internal partial class Module1
 	internal unsafe static Gdiplus.SizeF* SizeF_Copy(Gdiplus.SizeF* self, Gdiplus.SizeF* size)
 	{
 		*(float*)self = *(float*)size;
-		*(float*)(checked((nint)self) + 4L) = *(float*)(checked((nint)size) + 4L);
+		*(float*)((nint)self + 4) = *(float*)((nint)size + 4);
 		return self;
 	}
 
@@ -316,7 +316,7 @@ internal partial class Module1
 	internal unsafe static Gdiplus.Size* Size_Copy(Gdiplus.Size* self, Gdiplus.Size* size)
 	{
 		*(int*)self = *(int*)size;
-		*(int*)(checked((nint)self) + 4L) = *(int*)(checked((nint)size) + 4L);
+		*(int*)((nint)self + 4) = *(int*)((nint)size + 4);
 		return self;
 	}
 
@@ -324,7 +324,7 @@ internal partial class Module1
 	internal unsafe static Gdiplus.PointF* PointF_Copy(Gdiplus.PointF* self, Gdiplus.PointF* point)
 	{
 		*(float*)self = *(float*)point;
-		*(float*)(checked((nint)self) + 4L) = *(float*)(checked((nint)point) + 4L);
+		*(float*)((nint)self + 4) = *(float*)((nint)point + 4);
 		return self;
 	}
 
@@ -332,7 +332,7 @@ internal partial class Module1
 	internal unsafe static Gdiplus.StringFormat* StringFormat_Copy(Gdiplus.StringFormat* self, Gdiplus.StringFormat* source)
 	{
 		*(int*)self = 0;
-		*(int*)(checked((nint)self) + 4L) = (int)GdipCloneStringFormat(*(Gdiplus.GpStringFormat**)source, (Gdiplus.GpStringFormat**)self);
+		*(int*)((nint)self + 4) = (int)GdipCloneStringFormat(*(Gdiplus.GpStringFormat**)source, (Gdiplus.GpStringFormat**)self);
 		return self;
 	}
 
@@ -382,8 +382,8 @@ internal partial class Module1
 	internal unsafe static DuiLib.MenuObserverImpl.Iterator* MenuObserverIterator_Copy(DuiLib.MenuObserverImpl.Iterator* self, DuiLib.MenuObserverImpl.Iterator* v)
 	{
 		*(std.aad**)self = (std.aad*)(*(std.aad**)v);
-		*(int*)(checked((nint)self) + 4L) = *(int*)(checked((nint)v) + 4L);
-		*(int*)(checked((nint)self) + 8L) = *(int*)(checked((nint)v) + 8L);
+		*(int*)((nint)self + 4) = *(int*)((nint)v + 4);
+		*(int*)((nint)self + 8) = *(int*)((nint)v + 8);
 		return self;
 	}
 
@@ -395,7 +395,7 @@ internal partial class Module1
 	internal unsafe static std.global_tree* ConstructTree(std.global_tree* self)
 	{
 		*(std.tree_node**)self = null;
-		*(int*)(checked((nint)self) + 4L) = 0;
+		*(int*)((nint)self + 4) = 0;
 		*(std.tree_node**)self = Tree_BuyHeadNode((std.tree_node_allocator*)self);
 		return self;
 	}
@@ -411,7 +411,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static ushort* SimpleArray_ElementAt(ATL.CSimpleArray* self, int nIndex)
 	{
-		if (nIndex >= 0 && nIndex < *(int*)(checked((nint)self) + 4L))
+		if (nIndex >= 0 && nIndex < *(int*)((nint)self + 4))
 		{
 			return (ushort*)((int)(*(ushort**)self) + nIndex * 2);
 		}
@@ -433,20 +433,20 @@ internal partial class Module1
 			*(void**)self = null;
 		}
 
-		*(int*)(checked((nint)self) + 4L) = 0;
-		*(int*)(checked((nint)self) + 8L) = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
 	}
 
 	internal unsafe static int SimpleArray_GetSize(ATL.CSimpleArray* self)
 	{
-		return *(int*)(checked((nint)self) + 4L);
+		return *(int*)((nint)self + 4);
 	}
 
 	internal unsafe static ATL.CSimpleArray* SimpleArray_Construct(ATL.CSimpleArray* self)
 	{
 		*(void**)self = null;
-		*(int*)(checked((nint)self) + 4L) = 0;
-		*(int*)(checked((nint)self) + 8L) = 0;
+		*(int*)((nint)self + 4) = 0;
+		*(int*)((nint)self + 8) = 0;
 		return self;
 	}
 
@@ -463,7 +463,7 @@ internal partial class Module1
 	internal unsafe static std.tree* ConstructTree(std.tree* self, std.key_compare* _Parg)
 	{
 		*(std.tree_node**)self = null;
-		*(int*)(checked((nint)self) + 4L) = 0;
+		*(int*)((nint)self + 4) = 0;
 		*(std.tree_node**)self = Tree_BuyHeadNode((std.tree_node_allocator*)self);
 		return self;
 	}
@@ -549,7 +549,7 @@ internal partial class Module1
 	internal unsafe static std.tree_compare_pair* CompressedPair_Construct(std.tree_compare_pair* self, std._One_then_variadic_args_t _Dummy, std.key_compare* _Val1, std._Zero_then_variadic_args_t* _Val2)
 	{
 		*(std.tree_node**)self = null;
-		*(int*)(checked((nint)self) + 4L) = 0;
+		*(int*)((nint)self + 4) = 0;
 		return self;
 	}
 
@@ -562,10 +562,10 @@ internal partial class Module1
 	{
 		std.tree_node* ptr = AllocateNodes(_Al, 1u);
 		*(std.tree_node**)ptr = ptr;
-		*(std.tree_node**)(checked((nint)ptr) + 4L) = ptr;
-		*(std.tree_node**)(checked((nint)ptr) + 8L) = ptr;
-		*(sbyte*)(checked((nint)ptr) + 12L) = 1;
-		*(sbyte*)(checked((nint)ptr) + 13L) = 1;
+		*(std.tree_node**)((nint)ptr + 4) = ptr;
+		*(std.tree_node**)((nint)ptr + 8) = ptr;
+		*(sbyte*)((nint)ptr + 12) = 1;
+		*(sbyte*)((nint)ptr + 13) = 1;
 		return ptr;
 	}
 
@@ -605,7 +605,7 @@ internal partial class Module1
 	internal unsafe static std.tree_allocator_pair* CompressedPair_Construct(std.tree_allocator_pair* self, std._Zero_then_variadic_args_t tag)
 	{
 		*(std.tree_node**)self = null;
-		*(int*)(checked((nint)self) + 4L) = 0;
+		*(int*)((nint)self + 4) = 0;
 		return self;
 	}
 
@@ -616,16 +616,16 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void Tree_EraseSubtree(std.tree_val* _Al, std.tree_node_allocator* _Rootnode, std.tree_node* _Ptr)
 	{
-		if (*(sbyte*)(checked((nint)_Ptr) + 13L) == 0)
+		if (*(sbyte*)((nint)_Ptr + 13) == 0)
 		{
 			do
 			{
-				Tree_EraseSubtree(_Al, (std.tree_node_allocator*)_Rootnode, *(std.tree_node**)(checked((nint)_Ptr) + 8L));
+				Tree_EraseSubtree(_Al, (std.tree_node_allocator*)_Rootnode, *(std.tree_node**)((nint)_Ptr + 8));
 				std.tree_node* node = _Ptr;
 				_Ptr = *(std.tree_node**)_Ptr;
 				FreeNode((std.tree_node_allocator*)_Rootnode, node);
 			}
-			while (*(sbyte*)(checked((nint)_Ptr) + 13L) == 0);
+			while (*(sbyte*)((nint)_Ptr + 13) == 0);
 		}
 	}
 
@@ -666,7 +666,7 @@ internal partial class Module1
 	internal unsafe static std.tree_val* TreeValue_Construct(std.tree_val* self)
 	{
 		*(std.tree_node**)self = null;
-		*(int*)(checked((nint)self) + 4L) = 0;
+		*(int*)((nint)self + 4) = 0;
 		return self;
 	}
 
@@ -735,8 +735,8 @@ internal partial class Module1
 	internal unsafe static CFileStatus* CFileStatus_Construct(CFileStatus* self)
 	{
 		*(long*)self = 0L;
-		*(long*)(int)(checked((nint)self) + 8L) = 0L;
-		*(long*)(int)(checked((nint)self) + 16L) = 0L;
+		*(long*)((nint)self + 8) = 0L;
+		*(long*)((nint)self + 16) = 0L;
 		return self;
 	}
 
@@ -752,7 +752,7 @@ internal partial class Module1
 	internal unsafe static ATL.CTime* CTime_Construct(ATL.CTime* self)
 	{
 		*(int*)self = 0;
-		*(int*)(int)(checked((nint)self) + 4L) = 0;
+		*(int*)((nint)self + 4) = 0;
 		return self;
 	}
 
@@ -772,10 +772,10 @@ internal partial class Module1
 
 	internal unsafe static void CustomMsgBoxDlg_DoDataExchange(CCustomMsgBoxDlg* self, CDataExchange* pDX)
 	{
-		DDX_Control(pDX, 1152, (CWnd*)(int)(checked((nint)self) + 168L));
-		DDX_Control(pDX, 1151, (CWnd*)(int)(checked((nint)self) + 296L));
-		DDX_Control(pDX, 1, (CWnd*)(int)(checked((nint)self) + 424L));
-		DDX_Control(pDX, 1150, (CWnd*)(int)(checked((nint)self) + 552L));
+		DDX_Control(pDX, 1152, (CWnd*)((nint)self + 168));
+		DDX_Control(pDX, 1151, (CWnd*)((nint)self + 296));
+		DDX_Control(pDX, 1, (CWnd*)((nint)self + 424));
+		DDX_Control(pDX, 1150, (CWnd*)((nint)self + 552));
 	}
 
 	internal unsafe static AFX_MSGMAP* CustomMsgBoxDlg_GetMessageMap(CCustomMsgBoxDlg* self)
@@ -797,21 +797,21 @@ internal partial class Module1
 	internal unsafe static void CustomMsgBoxDlg_OnDestroy(CCustomMsgBoxDlg* self)
 	{
 		CDialog_OnDestroy((CWnd*)self);
-		CGdiObject_DeleteObject((CGdiObject*)(int)(checked((nint)self) + 680L));
+		CGdiObject_DeleteObject((CGdiObject*)((nint)self + 680));
 	}
 
 	internal unsafe static void EditTempImgDlg_DoDataExchange(CEditTempImgDlg* self, CDataExchange* pDX)
 	{
-		DDX_Control(pDX, 1125, (CWnd*)(int)(checked((nint)self) + 168L));
-		DDX_Control(pDX, 1157, (CWnd*)(int)(checked((nint)self) + 296L));
-		DDX_Control(pDX, 1094, (CWnd*)(int)(checked((nint)self) + 424L));
-		DDX_Control(pDX, 1055, (CWnd*)(int)(checked((nint)self) + 552L));
-		DDX_Control(pDX, 1090, (CWnd*)(int)(checked((nint)self) + 680L));
-		DDX_Control(pDX, 1089, (CWnd*)(int)(checked((nint)self) + 808L));
-		DDX_Control(pDX, 1084, (CWnd*)(int)(checked((nint)self) + 936L));
-		DDX_Control(pDX, 1088, (CWnd*)(int)(checked((nint)self) + 1136L));
-		DDX_Control(pDX, 1086, (CWnd*)(int)(checked((nint)self) + 1264L));
-		DDX_Control(pDX, 1111, (CWnd*)(int)(checked((nint)self) + 1392L));
+		DDX_Control(pDX, 1125, (CWnd*)((nint)self + 168));
+		DDX_Control(pDX, 1157, (CWnd*)((nint)self + 296));
+		DDX_Control(pDX, 1094, (CWnd*)((nint)self + 424));
+		DDX_Control(pDX, 1055, (CWnd*)((nint)self + 552));
+		DDX_Control(pDX, 1090, (CWnd*)((nint)self + 680));
+		DDX_Control(pDX, 1089, (CWnd*)((nint)self + 808));
+		DDX_Control(pDX, 1084, (CWnd*)((nint)self + 936));
+		DDX_Control(pDX, 1088, (CWnd*)((nint)self + 1136));
+		DDX_Control(pDX, 1086, (CWnd*)((nint)self + 1264));
+		DDX_Control(pDX, 1111, (CWnd*)((nint)self + 1392));
 	}
 
 	internal unsafe static AFX_MSGMAP* EditTempImgDlg_GetMessageMap(CEditTempImgDlg* self)
@@ -842,41 +842,41 @@ internal partial class Module1
 
 	internal unsafe static void EditTempImgDlg_ForwardCommand1(CEditTempImgDlg* self)
 	{
-		SendMessageW(*(HWND__**)((nint)g_CpTextEditTempDlg + 32), 273u, 32774u, 0);
+		SendMessageW(*(HWND__**)((nint)g_CpTextEditTempDlg + WindowHandleOffset), 273u, 32774u, 0);
 	}
 
 	internal unsafe static void EditTempImgDlg_ForwardCommand2(CEditTempImgDlg* self)
 	{
-		SendMessageW(*(HWND__**)((nint)g_CpTextEditTempDlg + 32), 273u, 32775u, 0);
+		SendMessageW(*(HWND__**)((nint)g_CpTextEditTempDlg + WindowHandleOffset), 273u, 32775u, 0);
 	}
 
 	internal unsafe static void EditTempImgDlg_ForwardCommand3(CEditTempImgDlg* self)
 	{
-		SendMessageW(*(HWND__**)((nint)g_CpTextEditTempDlg + 32), 273u, 32776u, 0);
+		SendMessageW(*(HWND__**)((nint)g_CpTextEditTempDlg + WindowHandleOffset), 273u, 32776u, 0);
 	}
 
 	internal unsafe static void EditTempImgDlg_OnComboSelChange(CEditTempImgDlg* self)
 	{
-		int selection = SendMessageW(*(HWND__**)(checked((nint)self) + 1296L), 327u, 0u, 0);
+		int selection = SendMessageW(*(HWND__**)((nint)self + 1296), 327u, 0u, 0);
 		TextPageSetSelection(g_CpTextEditTempDlg, selection);
 	}
 
 	internal unsafe static void EditTempImgDlg_OnImageLocationSelChange(CEditTempImgDlg* self)
 	{
-		g_nImageLocationVal = SendMessageW(*(HWND__**)(checked((nint)self) + 1168L), 327u, 0u, 0);
+		g_nImageLocationVal = SendMessageW(*(HWND__**)((nint)self + 1168), 327u, 0u, 0);
 		EditTempImgDlgUpdatePreview(self);
 	}
 
 	internal unsafe static void EditTempImgDlg_OnTransparencyChanged(CEditTempImgDlg* self, tagNMHDR* pNMHDR, int* pResult)
 	{
-		g_nImageTransparencyVal = SendMessageW(*(HWND__**)(checked((nint)self) + 456L), 1024u, 0u, 0);
+		g_nImageTransparencyVal = SendMessageW(*(HWND__**)((nint)self + 456), 1024u, 0u, 0);
 		EditTempImgDlgUpdatePreview(self);
 		*pResult = 0;
 	}
 
 	internal unsafe static int SliderCtrl_GetPos(CSliderCtrl* self)
 	{
-		return SendMessageW(*(HWND__**)((nint)self + 32), 1024u, 0u, 0);
+		return SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 1024u, 0u, 0);
 	}
 
 	internal unsafe static void delete(void* pointer, void* place, aq.__clr_placement_new_t tag)
@@ -890,7 +890,7 @@ internal partial class Module1
 
 	internal unsafe static int ComboBox_GetCurSel(CComboBox* self)
 	{
-		return SendMessageW(*(HWND__**)((nint)self + 32), 327u, 0u, 0);
+		return SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 327u, 0u, 0);
 	}
 
 	internal unsafe static int CMenu_LoadMenu(CMenu* self, uint nIDResource)
@@ -903,17 +903,17 @@ internal partial class Module1
 	internal unsafe static void SliderCtrl_SetPos(CSliderCtrl* self, int nPos)
 	{
 		// A wParam of 1 makes the slider redraw at the new position.
-		SendMessageW(*(HWND__**)((nint)self + 32), 1029u, 1u, nPos);
+		SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 1029u, 1u, nPos);
 	}
 
 	internal unsafe static int ComboBox_SetCurSel(CComboBox* self, int nSelect)
 	{
-		return SendMessageW(*(HWND__**)((nint)self + 32), 334u, (uint)nSelect, 0);
+		return SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 334u, (uint)nSelect, 0);
 	}
 
 	internal unsafe static void ComboBox_ResetContent(CComboBox* self)
 	{
-		SendMessageW(*(HWND__**)((nint)self + 32), 331u, 0u, 0);
+		SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 331u, 0u, 0);
 	}
 
 	internal unsafe static void CWnd_SetOwner(CWnd* self, CWnd* pOwnerWnd)
@@ -921,45 +921,45 @@ internal partial class Module1
 		HWND__* hWndOwner;
 		if (pOwnerWnd != null)
 		{
-			hWndOwner = *(HWND__**)(checked((nint)pOwnerWnd) + 32L);
+			hWndOwner = *(HWND__**)((nint)pOwnerWnd + WindowHandleOffset);
 		}
 		else
 		{
 			hWndOwner = null;
 		}
 
-		*(HWND__**)(int)(checked((nint)self) + 92L) = hWndOwner;
+		*(HWND__**)((nint)self + OwnerHandleOffset) = hWndOwner;
 	}
 
 	internal unsafe static void SpinButtonCtrl_SetRange32(CSpinButtonCtrl* self, int nLower, int nUpper)
 	{
-		SendMessageW(*(HWND__**)((nint)self + 32), 1135u, (uint)nLower, nUpper);
+		SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 1135u, (uint)nLower, nUpper);
 	}
 
 	internal unsafe static void SliderCtrl_SetTicFreq(CSliderCtrl* self, int nFreq)
 	{
-		SendMessageW(*(HWND__**)((nint)self + 32), 1044u, (uint)nFreq, 0);
+		SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 1044u, (uint)nFreq, 0);
 	}
 
 	internal unsafe static int ComboBox_AddString(CComboBox* self, char* lpszString)
 	{
-		return SendMessageW(*(HWND__**)((nint)self + 32), 323u, 0u, lpszString);
+		return SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 323u, 0u, lpszString);
 	}
 
 	internal unsafe static int ComboBox_DeleteString(CComboBox* self, uint nIndex)
 	{
-		return SendMessageW(*(HWND__**)((nint)self + 32), 324u, nIndex, 0);
+		return SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 324u, nIndex, 0);
 	}
 
 	internal unsafe static int ComboBox_GetCount(CComboBox* self)
 	{
-		return SendMessageW(*(HWND__**)((nint)self + 32), 326u, 0u, 0);
+		return SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 326u, 0u, 0);
 	}
 
 	internal unsafe static void EditTemplateDlg_DoDataExchange(CEditTemplateDlg* self, CDataExchange* pDX)
 	{
-		DDX_Control(pDX, 1125, (CWnd*)(int)(checked((nint)self) + 168L));
-		DDX_Control(pDX, 1027, (CWnd*)(int)(checked((nint)self) + 296L));
+		DDX_Control(pDX, 1125, (CWnd*)((nint)self + 168));
+		DDX_Control(pDX, 1027, (CWnd*)((nint)self + 296));
 	}
 
 	internal unsafe static AFX_MSGMAP* EditTemplateDlg_GetMessageMap(CEditTemplateDlg* self)
@@ -976,7 +976,7 @@ internal partial class Module1
 
 	internal unsafe static void EditTemplateDlg_OnTabSelChange(CEditTemplateDlg* self, tagNMHDR* pNMHDR, int* pResult)
 	{
-		int selection = SendMessageW(*(HWND__**)(checked((nint)self) + 328L), 4875u, 0u, 0);
+		int selection = SendMessageW(*(HWND__**)((nint)self + 328), 4875u, 0u, 0);
 		if (selection == 0)
 		{
 			EditTemplateDlgShowTextPage(self);
@@ -995,7 +995,7 @@ internal partial class Module1
 
 	internal unsafe static int TabCtrl_GetCurSel(CTabCtrl* self)
 	{
-		return SendMessageW(*(HWND__**)((nint)self + 32), 4875u, 0u, 0);
+		return SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 4875u, 0u, 0);
 	}
 
 	internal unsafe static int TabCtrl_InsertItem(CTabCtrl* self, int nItem, char* lpszItem, int nImage)
@@ -1075,8 +1075,8 @@ internal partial class Module1
 
 	internal unsafe static void MainDlg_DoDataExchange(CStarPdfWatermarkDlg* self, CDataExchange* pDX)
 	{
-		DDX_Control(pDX, 1159, (CWnd*)(int)(checked((nint)self) + 168L));
-		DDX_Control(pDX, 1004, (CWnd*)(int)(checked((nint)self) + 3216L));
+		DDX_Control(pDX, 1159, (CWnd*)((nint)self + 168));
+		DDX_Control(pDX, 1004, (CWnd*)((nint)self + 3216));
 	}
 
 	internal unsafe static AFX_MSGMAP* MainDlg_GetMessageMap(CStarPdfWatermarkDlg* self)
@@ -1105,7 +1105,7 @@ internal partial class Module1
 	internal unsafe static uint DelayedPostProc(void* pParameter)
 	{
 		Sleep(1000u);
-		PostMessageW(*(HWND__**)(checked((nint)pParameter) + 32L), 5037u, 0u, 0);
+		PostMessageW(*(HWND__**)((nint)pParameter + WindowHandleOffset), EndMessage, 0u, 0);
 		return 0u;
 	}
 
@@ -1131,7 +1131,7 @@ internal partial class Module1
 		{
 			if (wp == 14)
 			{
-				SetEvent(*(void**)(checked((nint)self) + 6288L));
+				SetEvent(*(void**)((nint)self + 6288));
 			}
 		}
 		else
@@ -1170,7 +1170,7 @@ internal partial class Module1
 
 	internal unsafe static int Wnd_PostMessage(CWnd* self, uint message, uint wParam, int lParam)
 	{
-		return PostMessageW(*(HWND__**)(checked((nint)self) + 32L), message, wParam, lParam);
+		return PostMessageW(*(HWND__**)((nint)self + WindowHandleOffset), message, wParam, lParam);
 	}
 
 	internal unsafe static void delete(void* pointer, void* place, j.__clr_placement_new_t tag)
@@ -1184,12 +1184,12 @@ internal partial class Module1
 
 	internal unsafe static int DC_DrawIcon(CDC* self, int x, int y, HICON__* hIcon)
 	{
-		return DrawIcon(*(HDC__**)(checked((nint)self) + 4L), x, y, hIcon);
+		return DrawIcon(*(HDC__**)((nint)self + DcHandleOffset), x, y, hIcon);
 	}
 
 	internal unsafe static int Wnd_IsIconic(CWnd* self)
 	{
-		return IsIconic(*(HWND__**)(checked((nint)self) + 32L));
+		return IsIconic(*(HWND__**)((nint)self + WindowHandleOffset));
 	}
 
 	internal unsafe static void Wnd_OnSysCommand(CWnd* self, uint nID, int lParam)
@@ -1199,17 +1199,17 @@ internal partial class Module1
 
 	internal unsafe static HICON__* Wnd_SetIcon(CWnd* self, HICON__* hIcon, int bBigIcon)
 	{
-		return SendMessageW(*(HWND__**)(checked((nint)self) + 32L), 128u, (uint)bBigIcon, hIcon);
+		return SendMessageW(*(HWND__**)((nint)self + WindowHandleOffset), 128u, (uint)bBigIcon, hIcon);
 	}
 
 	internal unsafe static int CMenu_AppendMenu(CMenu* self, uint nFlags, uint nIDNewItem, char* lpszNewItem)
 	{
-		return AppendMenuW(*(HMENU__**)(checked((nint)self) + 4L), nFlags, nIDNewItem, lpszNewItem);
+		return AppendMenuW(*(HMENU__**)((nint)self + MenuHandleOffset), nFlags, nIDNewItem, lpszNewItem);
 	}
 
 	internal unsafe static CMenu* Wnd_GetSystemMenu(CWnd* self, int bRevert)
 	{
-		return CMenu_FromHandle(GetSystemMenu(*(HWND__**)(checked((nint)self) + 32L), bRevert));
+		return CMenu_FromHandle(GetSystemMenu(*(HWND__**)((nint)self + WindowHandleOffset), bRevert));
 	}
 
 	internal unsafe static HICON__* WinApp_LoadIcon(CWinApp* self, uint nIDResource)

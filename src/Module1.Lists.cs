@@ -159,7 +159,7 @@ internal partial class Module1
 	{
 		*(int*)((nint)self + 184) = 0;
 		*(int*)((nint)self + 160) = 1;
-		InvalidateRect(*(int*)((nint)self + 32), 0, 0);
+		InvalidateRect(*(int*)((nint)self + WindowHandleOffset), 0, 0);
 		return 0;
 	}
 
@@ -174,7 +174,7 @@ internal partial class Module1
 		*(int*)((nint)self + 180) = 0;
 		*(int*)((nint)self + 184) = 0;
 		*(int*)((nint)self + 160) = 0;
-		InvalidateRect(*(int*)((nint)self + 32), 0, 0);
+		InvalidateRect(*(int*)((nint)self + WindowHandleOffset), 0, 0);
 		return 0;
 	}
 
@@ -187,7 +187,7 @@ internal partial class Module1
 		*(int*)((nint)self + 184) = 1;
 		*(int*)((nint)self + 160) = 0;
 		CWnd_EnableToolTips((CWnd*)self, 0);
-		InvalidateRect(*(int*)((nint)self + 32), 0, 0);
+		InvalidateRect(*(int*)((nint)self + WindowHandleOffset), 0, 0);
 		return 0;
 	}
 
@@ -197,13 +197,13 @@ internal partial class Module1
 		*(int*)((nint)self + 184) = 0;
 		*(int*)((nint)self + 160) = 0;
 		CWnd_EnableToolTips((CWnd*)self, 1);
-		InvalidateRect(*(int*)((nint)self + 32), 0, 0);
+		InvalidateRect(*(int*)((nint)self + WindowHandleOffset), 0, 0);
 		return 0;
 	}
 
 	internal unsafe static void WndInvalidate(CWnd* self, int bErase)
 	{
-		InvalidateRect(*(int*)((nint)self + 32), 0, bErase);
+		InvalidateRect(*(int*)((nint)self + WindowHandleOffset), 0, bErase);
 	}
 
 	internal unsafe static int GetObject(void* h, int c, void* pv)
@@ -217,7 +217,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int BitmapGetBitmap(CBitmap* self, tagBITMAP* pBitMap)
 	{
-		return GetObjectW(*(int*)((nint)self + 4), 24, (void*)pBitMap);
+		return GetObjectW(*(int*)((nint)self + GdiHandleOffset), 24, (void*)pBitMap);
 	}
 
 	internal unsafe static HINSTANCE__* AfxGetInstanceHandle()
@@ -231,8 +231,8 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int DCBitBlt(CDC* self, int x, int y, int nWidth, int nHeight, CDC* pSrcDC, int xSrc, int ySrc, uint dwRop)
 	{
-		HDC__* hdcSrc = ((pSrcDC != null) ? ((HDC__*)(*(int*)((nint)pSrcDC + 4))) : null);
-		return BitBlt(*(int*)((nint)self + 4), x, y, nWidth, nHeight, hdcSrc, xSrc, ySrc, dwRop);
+		HDC__* hdcSrc = ((pSrcDC != null) ? ((HDC__*)(*(int*)((nint)pSrcDC + DcHandleOffset))) : null);
+		return BitBlt(*(int*)((nint)self + DcHandleOffset), x, y, nWidth, nHeight, hdcSrc, xSrc, ySrc, dwRop);
 	}
 
 	internal unsafe static CPoint* PointInit(CPoint* self, int initX, int initY)
@@ -244,23 +244,23 @@ internal partial class Module1
 
 	internal unsafe static void* GdiObjectGetSafeHandle(CGdiObject* self)
 	{
-		int result = ((self != null) ? (*(int*)((nint)self + 4)) : 0);
+		int result = ((self != null) ? (*(int*)((nint)self + GdiHandleOffset)) : 0);
 		return (void*)result;
 	}
 
 	internal unsafe static CBitmap* DCSelectBitmap(CDC* self, CBitmap* pBitmap)
 	{
-		return (CBitmap*)CDC_SelectGdiObject(*(int*)((nint)self + 4), (pBitmap != null) ? ((void*)(*(int*)((nint)pBitmap + 4))) : null);
+		return (CBitmap*)CDC_SelectGdiObject(*(int*)((nint)self + DcHandleOffset), (pBitmap != null) ? ((void*)(*(int*)((nint)pBitmap + GdiHandleOffset))) : null);
 	}
 
 	internal unsafe static HDC__* DCGetSafeHdc(CDC* self)
 	{
-		return (self != null) ? ((HDC__*)(*(int*)((nint)self + 4))) : null;
+		return (self != null) ? ((HDC__*)(*(int*)((nint)self + DcHandleOffset))) : null;
 	}
 
 	internal unsafe static int DCCreateCompatibleDC(CDC* self, CDC* pDC)
 	{
-		return CDC_Attach(self, CreateCompatibleDC((pDC != null) ? ((HDC__*)(*(int*)((nint)pDC + 4))) : null));
+		return CDC_Attach(self, CreateCompatibleDC((pDC != null) ? ((HDC__*)(*(int*)((nint)pDC + DcHandleOffset))) : null));
 	}
 
 	internal unsafe static void* AllocateObject(uint nSize)
@@ -270,7 +270,7 @@ internal partial class Module1
 
 	internal unsafe static void ToolTipActivate(CToolTipCtrl* self, int bActivate)
 	{
-		SendMessageW(*(int*)((nint)self + 32), 1025u, (uint)bActivate, 0);
+		SendMessageW(*(int*)((nint)self + WindowHandleOffset), 1025u, (uint)bActivate, 0);
 	}
 
 	internal unsafe static tagRECT* RectToLPRect(CRect* self)
@@ -280,7 +280,7 @@ internal partial class Module1
 
 	internal unsafe static void WndGetClientRect(CWnd* self, tagRECT* lpRect)
 	{
-		GetClientRect(*(int*)((nint)self + 32), lpRect);
+		GetClientRect(*(int*)((nint)self + WindowHandleOffset), lpRect);
 	}
 
 	internal unsafe static CRect* RectInit(CRect* self)
@@ -294,7 +294,7 @@ internal partial class Module1
 
 	internal unsafe static int ToolTipGetToolCount(CToolTipCtrl* self)
 	{
-		return SendMessageW(*(int*)((nint)self + 32), 1037u, 0u, 0);
+		return SendMessageW(*(int*)((nint)self + WindowHandleOffset), 1037u, 0u, 0);
 	}
 
 	internal unsafe static int SendMessage([In] HWND__* hWnd, [In] uint Msg, [In] uint wParam, [In] int lParam)
@@ -304,7 +304,7 @@ internal partial class Module1
 
 	internal unsafe static void ToolTipRelayEvent(CToolTipCtrl* self, tagMSG* lpMsg)
 	{
-		SendMessageW(*(int*)((nint)self + 32), 1031u, 0u, lpMsg);
+		SendMessageW(*(int*)((nint)self + WindowHandleOffset), 1031u, 0u, lpMsg);
 	}
 
 	internal unsafe static void WndOnMouseMove(CWnd* self, uint nFlags, CPoint point)
@@ -1082,12 +1082,12 @@ internal partial class Module1
 
 	internal unsafe static int WndSendMessage(CWnd* self, uint message, uint wParam, int lParam)
 	{
-		return SendMessageW(*(int*)((nint)self + 32), message, wParam, lParam);
+		return SendMessageW(*(int*)((nint)self + WindowHandleOffset), message, wParam, lParam);
 	}
 
 	internal unsafe static int WndSendMessageEx(CWnd* self, uint message, uint wParam, int lParam)
 	{
-		return SendMessageW(*(int*)((nint)self + 32), message, wParam, lParam);
+		return SendMessageW(*(int*)((nint)self + WindowHandleOffset), message, wParam, lParam);
 	}
 
 	/// <summary>

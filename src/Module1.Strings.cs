@@ -10,8 +10,7 @@ internal unsafe partial class Module1
         {
             do
             {
-                // sizeof(char) is 2 in C#, so this step is exactly one character.
-                end += 2 / sizeof(char);
+                end++;
             }
             while (*(short*)end != 0);
         }
@@ -77,7 +76,7 @@ internal unsafe partial class Module1
                 {
                     return ptr;
                 }
-                ptr += 2 / sizeof(char);
+                ptr++;
                 remaining -= 1u;
             }
             while (0u < remaining);
@@ -102,8 +101,8 @@ internal unsafe partial class Module1
                 }
                 return order;
             }
-            left += 2 / sizeof(char);
-            right += 2 / sizeof(char);
+            left++;
+            right++;
             remaining -= 1u;
         }
         return 0;
@@ -152,7 +151,7 @@ internal unsafe partial class Module1
                         inNeedle = true;
                         break;
                     }
-                    needle += 2 / sizeof(char);
+                    needle++;
                     remaining -= 1u;
                 }
                 if (!inNeedle)
@@ -409,8 +408,8 @@ internal unsafe partial class Module1
                     order = -order;
                 return order;
             }
-            _S1 += 2 / sizeof(char);
-            _S2 += 2 / sizeof(char);
+            _S1++;
+            _S2++;
             _N -= 1u;
         }
         return 0;
@@ -425,7 +424,7 @@ internal unsafe partial class Module1
             {
                 return _S;
             }
-            _S += 2 / sizeof(char);
+            _S++;
             _N -= 1u;
         }
         return null;
@@ -1244,12 +1243,12 @@ internal unsafe partial class Module1
     internal unsafe static void DisableControlWindow(CWnd* self)
     {
         // The window handle is read from offset 32 of the CWnd.
-        EnableWindow(*(int*)((byte*)self + 32), 0);
+        EnableWindow(*(int*)((byte*)self + WindowHandleOffset), 0);
     }
 
     internal unsafe static void EnableControlWindow(CWnd* self)
     {
-        EnableWindow(*(int*)((byte*)self + 32), 1);
+        EnableWindow(*(int*)((byte*)self + WindowHandleOffset), 1);
     }
 
     internal unsafe static int CreateDialogFromTemplateId(CDialog* self, uint nIDTemplate, CWnd* pParentWnd)

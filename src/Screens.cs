@@ -73,7 +73,7 @@ internal unsafe partial class Module1
 	private static void PlacePage(CEditTemplateDlg* self, CWnd* page)
 	{
 		tagRECT rect;
-		HWND__* window = *(HWND__**)((byte*)page + 32);
+		HWND__* window = *(HWND__**)((byte*)page + WindowHandleOffset);
 		if (GetWindowRect(*(HWND__**)((byte*)self + 328), &rect) != 0)
 		{
 			ScreenToClient(GetParent(window), (tagPOINT*)&rect);
@@ -81,7 +81,7 @@ internal unsafe partial class Module1
 		}
 	}
 
-	internal static void TextPageSetSelection(CDialog* textPage, int selection) => SendMessageW(*(int*)((byte*)textPage + 32), SelectionMessage, (uint)selection, 0);
+	internal static void TextPageSetSelection(CDialog* textPage, int selection) => SendMessageW(*(int*)((byte*)textPage + WindowHandleOffset), SelectionMessage, (uint)selection, 0);
 
 	internal static void MainDlgUIStartProgress(CMainDlgUI* self) => MainDlgStartTimer(self);
 
