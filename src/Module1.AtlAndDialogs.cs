@@ -137,7 +137,6 @@ internal partial class Module1
 		*(ATL.IAtlStringMgr**)self = pMgr;
 	}
 
-	[SpecialName]
 	internal unsafe static ATL.CHandle* CHandle_Assign(ATL.CHandle* self, ATL.CHandle* h)
 	{
 		if (self != h && *(void**)self != null)
@@ -172,7 +171,6 @@ internal partial class Module1
 		_atexit_m((delegate*<void>)(&ReleaseClassFactories));
 	}
 
-	[SpecialName]
 	internal unsafe static ATL.CRegKey* CRegKey_Assign(ATL.CRegKey* self, ATL.CRegKey* key)
 	{
 		if (self != key && *(HKEY__**)self != null)
@@ -283,14 +281,12 @@ internal partial class Module1
 		__ExceptionPtrDestroy(self);
 	}
 
-	[SpecialName]
 	internal unsafe static std.exception_ptr* ExceptionPtr_Assign(std.exception_ptr* self, std.exception_ptr* _Rhs)
 	{
 		__ExceptionPtrCopy(self, _Rhs);
 		return self;
 	}
 
-	[SpecialName]
 	internal unsafe static std._Iterator_base12* IteratorBase_Construct(std._Iterator_base12* self, std._Iterator_base12* _Right)
 	{
 		*(int*)((nint)self + 4) = 0;
@@ -304,7 +300,6 @@ internal partial class Module1
 		return self;
 	}
 
-	[SpecialName]
 	internal unsafe static Gdiplus.SizeF* SizeF_Copy(Gdiplus.SizeF* self, Gdiplus.SizeF* size)
 	{
 		*(float*)self = *(float*)size;
@@ -312,7 +307,6 @@ internal partial class Module1
 		return self;
 	}
 
-	[SpecialName]
 	internal unsafe static Gdiplus.Size* Size_Copy(Gdiplus.Size* self, Gdiplus.Size* size)
 	{
 		*(int*)self = *(int*)size;
@@ -320,7 +314,6 @@ internal partial class Module1
 		return self;
 	}
 
-	[SpecialName]
 	internal unsafe static Gdiplus.PointF* PointF_Copy(Gdiplus.PointF* self, Gdiplus.PointF* point)
 	{
 		*(float*)self = *(float*)point;
@@ -328,7 +321,6 @@ internal partial class Module1
 		return self;
 	}
 
-	[SpecialName]
 	internal unsafe static Gdiplus.StringFormat* StringFormat_Copy(Gdiplus.StringFormat* self, Gdiplus.StringFormat* source)
 	{
 		*(int*)self = 0;
@@ -354,7 +346,6 @@ internal partial class Module1
 	/// would otherwise release whatever garbage the destination held. A failed copy raises a COM
 	/// error instead of returning.
 	/// </summary>
-	[SpecialName]
 	internal unsafe static _variant_t* Variant_Copy(_variant_t* self, _variant_t* varSrc)
 	{
 		VariantInit((tagVARIANT*)self);
@@ -367,7 +358,6 @@ internal partial class Module1
 		return self;
 	}
 
-	[SpecialName]
 	internal unsafe static std.aan* EmptyAssign(std.aan* self, std.aan* other)
 	{
 		return self;
@@ -378,10 +368,9 @@ internal partial class Module1
 		CDelegateBase_Destruct((DuiLib.CDelegateBase*)self);
 	}
 
-	[SpecialName]
 	internal unsafe static DuiLib.MenuObserverImpl.Iterator* MenuObserverIterator_Copy(DuiLib.MenuObserverImpl.Iterator* self, DuiLib.MenuObserverImpl.Iterator* v)
 	{
-		*(std.aad**)self = (std.aad*)(*(std.aad**)v);
+		*(std.aad**)self = *(std.aad**)v;
 		*(int*)((nint)self + 4) = *(int*)((nint)v + 4);
 		*(int*)((nint)self + 8) = *(int*)((nint)v + 8);
 		return self;
@@ -468,7 +457,6 @@ internal partial class Module1
 		return self;
 	}
 
-	[SpecialName]
 	internal unsafe static std.char_allocator* EmptyAssign(std.char_allocator* self, std.char_allocator* other)
 	{
 		return self;
@@ -484,7 +472,6 @@ internal partial class Module1
 		*(std.tree_node**)self = Tree_BuyHeadNode((std.tree_node_allocator*)self);
 	}
 
-	[SpecialName]
 	internal unsafe static std.wchar_allocator* EmptyAssign(std.wchar_allocator* self, std.wchar_allocator* other)
 	{
 		return self;
@@ -569,7 +556,6 @@ internal partial class Module1
 		return ptr;
 	}
 
-	[SpecialName]
 	internal unsafe static std.adv* EmptyAssign(std.adv* self, std.adv* other)
 	{
 		return self;
@@ -711,22 +697,11 @@ internal partial class Module1
 		_atexit_m((delegate*<void>)(&DestroyGlobalTree));
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool Str_IsSpace(sbyte ch)
 	{
 		if (ch >= 0 && ch < 128)
 		{
-			int isSpace;
-			if (isspace(ch) == 0)
-			{
-				isSpace = 0;
-			}
-			else
-			{
-				isSpace = 1;
-			}
-
-			return isSpace != 0;
+			return isspace(ch) != 0;
 		}
 
 		return false;

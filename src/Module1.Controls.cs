@@ -480,7 +480,7 @@ internal unsafe partial class Module1
         return CDC_FromHandle(GetDC(WindowHandle(window)));
     }
 
-    internal static void delete(void* A_0, void* A_1, ah.__clr_placement_new_t A_2)
+    internal static void delete(void* pointer, void* place, ah.__clr_placement_new_t tag)
     {
     }
 

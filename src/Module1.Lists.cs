@@ -297,7 +297,7 @@ internal partial class Module1
 		return SendMessageW(*(int*)((nint)self + WindowHandleOffset), 1037u, 0u, 0);
 	}
 
-	internal unsafe static int SendMessage([In] HWND__* hWnd, [In] uint Msg, [In] uint wParam, [In] int lParam)
+	internal unsafe static int SendMessage(HWND__* hWnd, uint Msg, uint wParam, int lParam)
 	{
 		return SendMessageW(hWnd, Msg, wParam, lParam);
 	}
@@ -328,7 +328,7 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static void BaseDlgSetPaintManager(CBaseDlgUI* self, [In] DuiLib.CPaintManagerUI* pPaintMgr)
+	internal unsafe static void BaseDlgSetPaintManager(CBaseDlgUI* self, DuiLib.CPaintManagerUI* pPaintMgr)
 	{
 		*(int*)((nint)self + 16) = (int)pPaintMgr;
 	}
@@ -379,8 +379,7 @@ internal partial class Module1
 		return (TemplateInfo**)(*(int*)self);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool TemplateConstIteratorNotEqual([In] template_const_iterator* self, [In] template_const_iterator* _Right)
+	internal unsafe static bool TemplateConstIteratorNotEqual(template_const_iterator* self, template_const_iterator* _Right)
 	{
 		return (byte)(((byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) == 0) ? 1u : 0u) != 0;
 	}
@@ -396,8 +395,7 @@ internal partial class Module1
 		return (SrcFileInfo**)(*(int*)self);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool SrcFileConstIteratorNotEqual([In] src_file_const_iterator* self, [In] src_file_const_iterator* _Right)
+	internal unsafe static bool SrcFileConstIteratorNotEqual(src_file_const_iterator* self, src_file_const_iterator* _Right)
 	{
 		return (byte)(((byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) == 0) ? 1u : 0u) != 0;
 	}
@@ -418,7 +416,7 @@ internal partial class Module1
 	/// is a 4-byte pointer, so 12 bytes between first and last means 3 elements. An index equal to
 	/// or above the size goes to ThrowInvalidVectorSubscript before the address is formed.
 	/// </summary>
-	internal unsafe static TemplateInfo** TemplateListAt([In] template_list* self, [In] uint _Pos)
+	internal unsafe static TemplateInfo** TemplateListAt(template_list* self, uint _Pos)
 	{
 		int begin = *(int*)self;
 		if ((uint)((*(int*)((nint)self + 4) - begin) >> 2) <= _Pos)
@@ -428,13 +426,13 @@ internal partial class Module1
 		return (TemplateInfo**)((int)(_Pos * 4) + begin);
 	}
 
-	internal unsafe static template_iterator* TemplateListEnd([In] template_list* self, template_iterator* result)
+	internal unsafe static template_iterator* TemplateListEnd(template_list* self, template_iterator* result)
 	{
 		*(int*)result = *(int*)((nint)self + 4);
 		return result;
 	}
 
-	internal unsafe static template_iterator* TemplateListBegin([In] template_list* self, template_iterator* result)
+	internal unsafe static template_iterator* TemplateListBegin(template_list* self, template_iterator* result)
 	{
 		*(int*)result = *(int*)self;
 		return result;
@@ -444,7 +442,7 @@ internal partial class Module1
 	/// Clearing only moves last back to first. The TemplateInfo objects the slots point to are not
 	/// freed here, and capacity is kept.
 	/// </summary>
-	internal unsafe static void TemplateListClear([In][Out] template_list* self)
+	internal unsafe static void TemplateListClear(template_list* self)
 	{
 		int first = *(int*)self;
 		if (first != *(int*)((nint)self + 4))
@@ -471,7 +469,7 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileListAt([In] src_file_list* self, [In] uint _Pos)
+	internal unsafe static SrcFileInfo** SrcFileListAt(src_file_list* self, uint _Pos)
 	{
 		int begin = *(int*)self;
 		if ((uint)((*(int*)((nint)self + 4) - begin) >> 2) <= _Pos)
@@ -481,24 +479,24 @@ internal partial class Module1
 		return (SrcFileInfo**)((int)(_Pos * 4) + begin);
 	}
 
-	internal unsafe static uint SrcFileListSize([In] src_file_list* self)
+	internal unsafe static uint SrcFileListSize(src_file_list* self)
 	{
 		return (uint)(*(int*)((nint)self + 4) - *(int*)self >> 2);
 	}
 
-	internal unsafe static src_file_iterator* SrcFileListEnd([In] src_file_list* self, src_file_iterator* result)
+	internal unsafe static src_file_iterator* SrcFileListEnd(src_file_list* self, src_file_iterator* result)
 	{
 		*(int*)result = *(int*)((nint)self + 4);
 		return result;
 	}
 
-	internal unsafe static src_file_iterator* SrcFileListBegin([In] src_file_list* self, src_file_iterator* result)
+	internal unsafe static src_file_iterator* SrcFileListBegin(src_file_list* self, src_file_iterator* result)
 	{
 		*(int*)result = *(int*)self;
 		return result;
 	}
 
-	internal unsafe static void SrcFileListClear([In][Out] src_file_list* self)
+	internal unsafe static void SrcFileListClear(src_file_list* self)
 	{
 		int first = *(int*)self;
 		if (first != *(int*)((nint)self + 4))
@@ -525,8 +523,7 @@ internal partial class Module1
 		return self;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool StringEquals([In] CStringT* str1, [In] CStringT* str2)
+	internal unsafe static bool StringEquals(CStringT* str1, CStringT* str2)
 	{
 		return (byte)((CStringT_Compare(str1, CSimpleStringT_GetString((CSimpleStringT*)str2)) == 0) ? 1u : 0u) != 0;
 	}
@@ -543,8 +540,7 @@ internal partial class Module1
 		return self;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool TemplateConstIteratorEqual([In] template_const_iterator* self, [In] template_const_iterator* _Right)
+	internal unsafe static bool TemplateConstIteratorEqual(template_const_iterator* self, template_const_iterator* _Right)
 	{
 		return (byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) != 0;
 	}
@@ -566,8 +562,7 @@ internal partial class Module1
 		return self;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool SrcFileConstIteratorEqual([In] src_file_const_iterator* self, [In] src_file_const_iterator* _Right)
+	internal unsafe static bool SrcFileConstIteratorEqual(src_file_const_iterator* self, src_file_const_iterator* _Right)
 	{
 		return (byte)((*(int*)self == *(int*)_Right) ? 1u : 0u) != 0;
 	}
@@ -610,7 +605,7 @@ internal partial class Module1
 		return (template_allocator*)self;
 	}
 
-	internal unsafe static void TemplateListOrphanRange([In] template_list* self, [In][Out] TemplateInfo** first, TemplateInfo** last)
+	internal unsafe static void TemplateListOrphanRange(template_list* self, TemplateInfo** first, TemplateInfo** last)
 	{
 	}
 
@@ -619,15 +614,15 @@ internal partial class Module1
 		return (src_file_allocator*)self;
 	}
 
-	internal unsafe static void SrcFileListOrphanRange([In] src_file_list* self, [In][Out] SrcFileInfo** first, SrcFileInfo** last)
+	internal unsafe static void SrcFileListOrphanRange(src_file_list* self, SrcFileInfo** first, SrcFileInfo** last)
 	{
 	}
 
-	internal unsafe static void TemplateIteratorCompat([In][Out] template_const_iterator* self, [In] template_const_iterator* _Right)
+	internal unsafe static void TemplateIteratorCompat(template_const_iterator* self, template_const_iterator* _Right)
 	{
 	}
 
-	internal unsafe static void SrcFileIteratorCompat([In][Out] src_file_const_iterator* self, [In] src_file_const_iterator* _Right)
+	internal unsafe static void SrcFileIteratorCompat(src_file_const_iterator* self, src_file_const_iterator* _Right)
 	{
 	}
 
@@ -641,12 +636,12 @@ internal partial class Module1
 		return (src_file_allocator*)self;
 	}
 
-	internal unsafe static template_list_values* TemplateValueForward([In] template_list_values* _Val)
+	internal unsafe static template_list_values* TemplateValueForward(template_list_values* _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void TemplateDestroyRange(TemplateInfo** _First, [In] TemplateInfo** _Last, template_allocator* _Al)
+	internal unsafe static void TemplateDestroyRange(TemplateInfo** _First, TemplateInfo** _Last, template_allocator* _Al)
 	{
 	}
 
@@ -655,12 +650,12 @@ internal partial class Module1
 		return TemplateCopyMemory(_First, _Last, _Dest);
 	}
 
-	internal unsafe static TemplateInfo** TemplateUnfancy([In] TemplateInfo** _Ptr)
+	internal unsafe static TemplateInfo** TemplateUnfancy(TemplateInfo** _Ptr)
 	{
 		return _Ptr;
 	}
 
-	internal unsafe static void TemplateDestroyElement(template_allocator* allocator, [In] TemplateInfo** _Ptr)
+	internal unsafe static void TemplateDestroyElement(template_allocator* allocator, TemplateInfo** _Ptr)
 	{
 	}
 
@@ -668,7 +663,7 @@ internal partial class Module1
 	/// Shrinking just moves last. Growing within capacity value-initializes the new slots in place.
 	/// Growing past capacity is handed to TemplateList_Resize, which also sets the new size.
 	/// </summary>
-	internal unsafe static void TemplateListResize([In][Out] template_list* self, uint _Newsize, [In] _Value_init_tag* _Val)
+	internal unsafe static void TemplateListResize(template_list* self, uint _Newsize, _Value_init_tag* _Val)
 	{
 		int last = *(int*)((nint)self + 4);
 		int first = *(int*)self;
@@ -697,12 +692,12 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static src_file_list_values* SrcFileDataForward([In] src_file_list_values* _Val)
+	internal unsafe static src_file_list_values* SrcFileDataForward(src_file_list_values* _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void SrcFileDestroyRange(SrcFileInfo** _First, [In] SrcFileInfo** _Last, src_file_allocator* _Al)
+	internal unsafe static void SrcFileDestroyRange(SrcFileInfo** _First, SrcFileInfo** _Last, src_file_allocator* _Al)
 	{
 	}
 
@@ -711,12 +706,12 @@ internal partial class Module1
 		return SrcFileCopyMemory(_First, _Last, _Dest);
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileUnfancy([In] SrcFileInfo** _Ptr)
+	internal unsafe static SrcFileInfo** SrcFileUnfancy(SrcFileInfo** _Ptr)
 	{
 		return _Ptr;
 	}
 
-	internal unsafe static void SrcFileDestroyElement(src_file_allocator* allocator, [In] SrcFileInfo** _Ptr)
+	internal unsafe static void SrcFileDestroyElement(src_file_allocator* allocator, SrcFileInfo** _Ptr)
 	{
 	}
 
@@ -758,19 +753,19 @@ internal partial class Module1
 	/// memmove is used so that the source and destination ranges may overlap. The return value is
 	/// the end of the written destination range.
 	/// </summary>
-	internal unsafe static TemplateInfo** TemplateCopyMemory(TemplateInfo** _First, [In] TemplateInfo** _Last, TemplateInfo** _Dest)
+	internal unsafe static TemplateInfo** TemplateCopyMemory(TemplateInfo** _First, TemplateInfo** _Last, TemplateInfo** _Dest)
 	{
-		uint byteCount = (uint)(int)_Last - (uint)_First;
+		uint byteCount = (uint)_Last - (uint)_First;
 		memmove((void*)_Dest, _First, byteCount);
 		return (TemplateInfo**)((int)byteCount + (nint)_Dest);
 	}
 
-	internal unsafe static TemplateInfo** TemplateDereference([In] TemplateInfo*** _Val)
+	internal unsafe static TemplateInfo** TemplateDereference(TemplateInfo*** _Val)
 	{
 		return (TemplateInfo**)(*(int*)_Val);
 	}
 
-	internal unsafe static TemplateInfo** TemplateIdentity([In] TemplateInfo** _Arg)
+	internal unsafe static TemplateInfo** TemplateIdentity(TemplateInfo** _Arg)
 	{
 		return _Arg;
 	}
@@ -782,29 +777,29 @@ internal partial class Module1
 		return last;
 	}
 
-	internal unsafe static TemplateInfo** TemplateUnwrap([In] TemplateInfo** _Arg)
+	internal unsafe static TemplateInfo** TemplateUnwrap(TemplateInfo** _Arg)
 	{
 		return _Arg;
 	}
 
 	internal unsafe static SrcFileInfo** SrcFileCopyMemory(SrcFileInfo** _First, SrcFileInfo** _Last, SrcFileInfo** _Dest)
 	{
-		uint byteCount = (uint)(int)_Last - (uint)_First;
+		uint byteCount = (uint)_Last - (uint)_First;
 		memmove((void*)_Dest, _First, byteCount);
 		return (SrcFileInfo**)((int)byteCount + (nint)_Dest);
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileDereference([In] SrcFileInfo*** _Val)
+	internal unsafe static SrcFileInfo** SrcFileDereference(SrcFileInfo*** _Val)
 	{
 		return (SrcFileInfo**)(*(int*)_Val);
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileUnwrap([In] SrcFileInfo** _Arg)
+	internal unsafe static SrcFileInfo** SrcFileUnwrap(SrcFileInfo** _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileUnchecked([In] SrcFileInfo** _Arg)
+	internal unsafe static SrcFileInfo** SrcFileUnchecked(SrcFileInfo** _Arg)
 	{
 		return _Arg;
 	}
@@ -837,7 +832,7 @@ internal partial class Module1
 	/// as 20, that size is used instead. The comparison against the maximum minus half avoids
 	/// unsigned overflow and clamps at 1073741823 elements.
 	/// </summary>
-	internal unsafe static uint TemplateListCalculateGrowth([In] template_list* self, uint _Newsize)
+	internal unsafe static uint TemplateListCalculateGrowth(template_list* self, uint _Newsize)
 	{
 		uint capacity = (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
 		uint half = capacity >> 1;
@@ -849,7 +844,7 @@ internal partial class Module1
 		return (grown < _Newsize) ? _Newsize : grown;
 	}
 
-	internal unsafe static uint TemplateListMaxSize([In] template_list* self)
+	internal unsafe static uint TemplateListMaxSize(template_list* self)
 	{
 		return 1073741823u;
 	}
@@ -859,7 +854,7 @@ internal partial class Module1
 	/// Requests of 4096 bytes or more go through AllocateAligned, smaller ones through new, and a zero count
 	/// yields null.
 	/// </summary>
-	internal unsafe static TemplateInfo** TemplateAllocate([In][Out] template_allocator* self, uint _Count)
+	internal unsafe static TemplateInfo** TemplateAllocate(template_allocator* self, uint _Count)
 	{
 		if (_Count > 1073741823)
 		{
@@ -870,7 +865,7 @@ internal partial class Module1
 		return (TemplateInfo**)result;
 	}
 
-	internal unsafe static uint SrcFileListCalculateGrowth([In] src_file_list* self, uint _Newsize)
+	internal unsafe static uint SrcFileListCalculateGrowth(src_file_list* self, uint _Newsize)
 	{
 		uint capacity = (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
 		uint half = capacity >> 1;
@@ -882,12 +877,12 @@ internal partial class Module1
 		return (grown < _Newsize) ? _Newsize : grown;
 	}
 
-	internal unsafe static uint SrcFileListMaxSize([In] src_file_list* self)
+	internal unsafe static uint SrcFileListMaxSize(src_file_list* self)
 	{
 		return 1073741823u;
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileAllocate([In][Out] src_file_allocator* self, uint _Count)
+	internal unsafe static SrcFileInfo** SrcFileAllocate(src_file_allocator* self, uint _Count)
 	{
 		if (_Count > 1073741823)
 		{
@@ -898,32 +893,32 @@ internal partial class Module1
 		return (SrcFileInfo**)result;
 	}
 
-	internal unsafe static template_allocator* TemplateListGetAllocatorRef([In] template_list* self)
+	internal unsafe static template_allocator* TemplateListGetAllocatorRef(template_list* self)
 	{
 		return (template_allocator*)self;
 	}
 
-	internal unsafe static uint TemplateListCapacity([In] template_list* self)
+	internal unsafe static uint TemplateListCapacity(template_list* self)
 	{
 		return (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
 	}
 
-	internal unsafe static uint TemplateAllocatorMaxSize([In] template_allocator* allocator)
+	internal unsafe static uint TemplateAllocatorMaxSize(template_allocator* allocator)
 	{
 		return 1073741823u;
 	}
 
-	internal unsafe static src_file_allocator* SrcFileListGetAllocatorRef([In] src_file_list* self)
+	internal unsafe static src_file_allocator* SrcFileListGetAllocatorRef(src_file_list* self)
 	{
 		return (src_file_allocator*)self;
 	}
 
-	internal unsafe static uint SrcFileListCapacity([In] src_file_list* self)
+	internal unsafe static uint SrcFileListCapacity(src_file_list* self)
 	{
 		return (uint)(*(int*)((nint)self + 8) - *(int*)self >> 2);
 	}
 
-	internal unsafe static uint SrcFileAllocatorMaxSize([In] src_file_allocator* allocator)
+	internal unsafe static uint SrcFileAllocatorMaxSize(src_file_allocator* allocator)
 	{
 		return 1073741823u;
 	}
@@ -999,42 +994,42 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static TemplateInfo** TemplateForward([In] TemplateInfo** _Val)
+	internal unsafe static TemplateInfo** TemplateForward(TemplateInfo** _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void* TemplateVoidify([In] TemplateInfo** _It)
+	internal unsafe static void* TemplateVoidify(TemplateInfo** _It)
 	{
 		return _It;
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileForward([In] SrcFileInfo** _Val)
+	internal unsafe static SrcFileInfo** SrcFileForward(SrcFileInfo** _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void* SrcFileVoidify([In] SrcFileInfo** _It)
+	internal unsafe static void* SrcFileVoidify(SrcFileInfo** _It)
 	{
 		return _It;
 	}
 
-	internal unsafe static TemplateInfo** TemplateForwardArg([In] TemplateInfo** _Arg)
+	internal unsafe static TemplateInfo** TemplateForwardArg(TemplateInfo** _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static void TemplateAllocatorConstructCopy(template_allocator* allocator, TemplateInfo** _Ptr, [In] TemplateInfo** source)
+	internal unsafe static void TemplateAllocatorConstructCopy(template_allocator* allocator, TemplateInfo** _Ptr, TemplateInfo** source)
 	{
 		*(int*)_Ptr = *(int*)source;
 	}
 
-	internal unsafe static SrcFileInfo** SrcFileForwardArg([In] SrcFileInfo** _Arg)
+	internal unsafe static SrcFileInfo** SrcFileForwardArg(SrcFileInfo** _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static void SrcFileAllocatorConstructCopy(src_file_allocator* allocator, SrcFileInfo** _Ptr, [In] SrcFileInfo** source)
+	internal unsafe static void SrcFileAllocatorConstructCopy(src_file_allocator* allocator, SrcFileInfo** _Ptr, SrcFileInfo** source)
 	{
 		*(int*)_Ptr = *(int*)source;
 	}
@@ -1150,8 +1145,7 @@ internal partial class Module1
 		AfxThrowOleException(hr);
 	}
 
-	[SpecialName]
-	internal unsafe static CComBSTR* ComBstrCopy(CComBSTR* self, [In] CComBSTR* src)
+	internal unsafe static CComBSTR* ComBstrCopy(CComBSTR* self, CComBSTR* src)
 	{
 		char* copy = ComBstrCopyString(src);
 		*(int*)self = (int)copy;
@@ -1164,7 +1158,7 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static char* ComBstrCopyString([In] CComBSTR* self)
+	internal unsafe static char* ComBstrCopyString(CComBSTR* self)
 	{
 		uint bstr = (uint)(*(int*)self);
 		if ((byte)((bstr == 0) ? 1u : 0u) != 0)
@@ -1178,8 +1172,7 @@ internal partial class Module1
 		return SysAllocStringByteLen(source, byteLen);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ComBstrIsEmpty([In] CComBSTR* self)
+	internal unsafe static bool ComBstrIsEmpty(CComBSTR* self)
 	{
 		return (byte)((*(int*)self == 0) ? 1u : 0u) != 0;
 	}
@@ -1188,8 +1181,7 @@ internal partial class Module1
 	/// The type is set to VT_EMPTY (0) before VariantCopy. That way the copy does not try to clear
 	/// whatever uninitialized bytes the destination held.
 	/// </summary>
-	[SpecialName]
-	internal unsafe static CComVariant* ComVariantCopy(CComVariant* self, [In] CComVariant* varSrc)
+	internal unsafe static CComVariant* ComVariantCopy(CComVariant* self, CComVariant* varSrc)
 	{
 		*(short*)self = 0;
 		int hr = VariantCopy((tagVARIANT*)self, (tagVARIANT*)varSrc);
@@ -1204,7 +1196,7 @@ internal partial class Module1
 		return self;
 	}
 
-	internal unsafe static int ComVariantInternalCopy(CComVariant* self, [In] tagVARIANT* pSrc)
+	internal unsafe static int ComVariantInternalCopy(CComVariant* self, tagVARIANT* pSrc)
 	{
 		return VariantCopy((tagVARIANT*)self, pSrc);
 	}
@@ -1213,7 +1205,7 @@ internal partial class Module1
 	/// Unlike ComVariantCopy, the type is not reset here. VariantCopy clears the destination first,
 	/// so self must already hold a valid variant.
 	/// </summary>
-	internal unsafe static void ComVariantCopyChecked(CComVariant* self, [In] tagVARIANT* pSrc)
+	internal unsafe static void ComVariantCopyChecked(CComVariant* self, tagVARIANT* pSrc)
 	{
 		int hr = VariantCopy((tagVARIANT*)self, pSrc);
 		if (hr < 0)
@@ -1224,8 +1216,7 @@ internal partial class Module1
 		}
 	}
 
-	[SpecialName]
-	internal unsafe static CFileTimeSpan* FileTimeSpanCopy(CFileTimeSpan* self, [In] CFileTimeSpan* span)
+	internal unsafe static CFileTimeSpan* FileTimeSpanCopy(CFileTimeSpan* self, CFileTimeSpan* span)
 	{
 		*(long*)self = *(long*)span;
 		return self;

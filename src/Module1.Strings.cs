@@ -2,7 +2,6 @@ using ClrServices = System.Runtime.CompilerServices;
 
 internal unsafe partial class Module1
 {
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static bool WStringEqualsCStr(std.wstring* self, char* _Ptr)
     {
         char* end = _Ptr;
@@ -26,17 +25,8 @@ internal unsafe partial class Module1
             data = *(char**)self;
         }
         uint size = *(uint*)((byte*)self + 16);
-        bool equal;
         // Sizes are compared first, so WCharCompare never reads past the shorter buffer.
-        if ((int)size == length && WCharCompare(data, _Ptr, size) == 0)
-        {
-            equal = true;
-        }
-        else
-        {
-            equal = false;
-        }
-        return equal;
+        return (int)size == length && WCharCompare(data, _Ptr, size) == 0;
     }
 
     internal static sbyte* CharFind(sbyte* _First, uint _Count, sbyte* _Ch)
@@ -168,16 +158,10 @@ internal unsafe partial class Module1
         return _Ptr;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static bool WCharTraitsEqual(char* _Left, uint _Left_size, char* _Right, uint _Right_size)
     {
-        bool equal;
         // The size test comes first, so WCharCompare only runs over equal lengths.
-        if (_Left_size == _Right_size && WCharCompare(_Left, _Right, _Left_size) == 0)
-            equal = true;
-        else
-            equal = false;
-        return equal;
+        return _Left_size == _Right_size && WCharCompare(_Left, _Right, _Left_size) == 0;
     }
 
     internal static sbyte* ReleaseCharBackout(std.char_backout* self)
@@ -415,7 +399,7 @@ internal unsafe partial class Module1
         return 0;
     }
 
-    internal static char* wmemchr(char* _S, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U2)] char _C, uint _N)
+    internal static char* wmemchr(char* _S, char _C, uint _N)
     {
         // A zero count returns null without reading _S.
         while (0u < _N)
@@ -499,7 +483,6 @@ internal unsafe partial class Module1
         return *(uint*)((byte*)self + 16);
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U2)]
     internal unsafe static char WCharToCharType(ushort* _Meta)
     {
         return (char)(*_Meta);
@@ -527,7 +510,7 @@ internal unsafe partial class Module1
             while (*(sbyte*)ptr != 0);
         }
         // Counts bytes before the terminator. An empty string gives 0.
-        return (uint)(int)((nint)ptr - (nint)_First);
+        return (uint)((nint)ptr - (nint)_First);
     }
 
     internal static int DeleteFile(char* lpFileName)
@@ -666,7 +649,6 @@ internal unsafe partial class Module1
         return ptr;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static bool WStringEmpty(std.wstring* self)
     {
         return *(uint*)((byte*)self + 16) == 0;
@@ -825,7 +807,6 @@ internal unsafe partial class Module1
         return *(std.wstring**)self;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool WStringVectorIteratorNotEqual(std.wstring_vector_iterator* self, std.wstring_vector_iterator* _Right)
     {
         return *(std.wstring**)self != *(std.wstring**)_Right;
@@ -890,7 +871,6 @@ internal unsafe partial class Module1
         return self;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal unsafe static bool WStringVectorIteratorEqual(std.wstring_vector_iterator* self, std.wstring_vector_iterator* _Right)
     {
         return *(std.wstring**)self == *(std.wstring**)_Right;
@@ -1179,7 +1159,6 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal unsafe static bool SetCurrentMarkupValue(CXMarkup* self, int nValue)
     {
         // Passes the position held at offset 12 of the markup object together with nValue.
