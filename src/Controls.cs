@@ -21,7 +21,6 @@ internal unsafe partial class Module1
 	internal static CRuntimeClass* HoverButtonClass() => hoverClass != null ? hoverClass : hoverClass = RuntimeClass("CHoverButton", sizeof(CHoverButton), null);
 	internal static CRuntimeClass* EditWithButtonClass() => editClass != null ? editClass : editClass = RuntimeClass("CEditWithButton", sizeof(CEditWithButton), null);
 	internal static CRuntimeClass* RegistryClass() => registryClass != null ? registryClass : registryClass = RuntimeClass("CARRegistry", sizeof(CARRegistry), &CreateRegistryObject);
-	internal static CRuntimeClass* RegistryBaseClass() => RegistryClass();
 
 	// A map of (message, handler's form, handler) entries ending with a zero entry, on the map of
 	// the MFC base classes (CWnd, CDialog, CWinApp), which are outside.

@@ -1088,7 +1088,7 @@ internal partial class Module1
 	{
 		if (wp == 21)
 		{
-			MainDlgUIStartProgress(g_pMainDlgUI);
+			MainDlgStartTimer(g_pMainDlgUI);
 		}
 
 		return 0;

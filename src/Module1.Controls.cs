@@ -811,7 +811,7 @@ internal unsafe partial class Module1
 
     internal static int SetRuntimeClassIfDerived(CRuntimeClass* pRTI)
     {
-        if (pRTI != null && CRuntimeClass_IsDerivedFrom(pRTI, RegistryBaseClass()) == 0)
+        if (pRTI != null && CRuntimeClass_IsDerivedFrom(pRTI, RegistryClass()) == 0)
         {
             return 0;
         }

@@ -112,9 +112,9 @@ internal partial class Module1
 	/// Waits on the worker thread handle at +4. It returns the raw WaitForSingleObject result, so a
 	/// timeout shows up as 258.
 	/// </summary>
-	internal unsafe static int RedirectorWait(CRedirector* self, uint dwTimwout)
+	internal unsafe static int RedirectorWait(CRedirector* self, uint dwTimeout)
 	{
-		return (int)WaitForSingleObject(*(int*)((nint)self + 4), dwTimwout);
+		return (int)WaitForSingleObject(*(int*)((nint)self + 4), dwTimeout);
 	}
 
 	internal unsafe static CRuntimeClass* GetRuntimeClassInfo()

@@ -83,8 +83,6 @@ internal unsafe partial class Module1
 
 	internal static void TextPageSetSelection(CDialog* textPage, int selection) => SendMessageW(*(int*)((byte*)textPage + WindowHandleOffset), SelectionMessage, (uint)selection, 0);
 
-	internal static void MainDlgUIStartProgress(CMainDlgUI* self) => MainDlgStartTimer(self);
-
 	// The end message carries no result: the run's end is result 0.
 	internal static void MainDlgUIStopProgress(CMainDlgUI* self) => MainDlgStopTimer(self, 0);
 
